@@ -12,7 +12,7 @@ namespace SysaTix.Core.Math
         /// </summary>
         /// <param name="q"></param>
         /// <returns></returns>
-        public static void NormalizeQuaternion(ref Quaternion q)
+        public static void NormalizeQuaternion(ref this Quaternion q)
         {
             float n =  q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w;
             if (n > float.MaxValue)
@@ -109,7 +109,7 @@ namespace SysaTix.Core.Math
         /// <param name="matrixRotate">회전행렬</param>
         /// <param name="viewAxisDir">뷰축 방향</param>
         /// <returns>회전각도</returns>
-        public static float GetGradientPlaneAxis(Matrix4x4 matrixRotate, AxisDirection viewAxisDir)
+        public static float GetGradientPlaneAxis(this Matrix4x4 matrixRotate, AxisDirection viewAxisDir)
         {
             Vector3 vCheckDirX = Vector3.right;
             Vector3 vCheckDirY = Vector3.up;
@@ -263,7 +263,7 @@ namespace SysaTix.Core.Math
         /// <param name="axisDir">축방향</param>
         /// <param name="limit">제한각도</param>
         /// <returns></returns>
-        public static bool IsRotateLimit(Quaternion rotate, AxisDirection axisDir, float limit)
+        public static bool IsRotateLimit(this Quaternion rotate, AxisDirection axisDir, float limit)
         {
             bool isLimit = false;
             switch (axisDir)

@@ -46,8 +46,8 @@ namespace SysaTix.Core.Model {
                     }
 
                     colors.Add(body.faces[i].color1);
-                    colors.Add(body.faces[i].color2);
-                    colors.Add(body.faces[i].color3);
+                    colors.Add(isNegativeZ ? body.faces[i].color3 : body.faces[i].color2);
+                    colors.Add(isNegativeZ ? body.faces[i].color2 : body.faces[i].color3);
 
                     triangles.Add(count);
                     triangles.Add((count + 1));

@@ -1,0 +1,96 @@
+// Stand-in for Unity's Input (the engine can't be had here): the console Player feeds it between frames;
+// what is pressed or released counts for the next frame only.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum TouchPhase
+    {
+        Began,
+        Moved,
+        Stationary,
+        Ended,
+        Canceled
+    }
+
+    public struct Touch
+    {
+        public Vector2 position { get; set; }
+
+        public Vector2 deltaPosition { get; set; }
+
+        public float deltaTime { get; set; }
+
+        public TouchPhase phase { get; set; }
+    }
+
+    public static class Input
+    {
+        private static readonly HashSet<string> s_ButtonsUp = new HashSet<string>();
+        private static readonly bool[] s_MouseHeld = new bool[3];
+        private static readonly bool[] s_MouseDown = new bool[3];
+        private static readonly bool[] s_MouseUp = new bool[3];
+
+        public static Vector3 mousePosition { get; set; }
+
+        public static int touchCount
+        {
+            get { return 0; }
+        }
+
+        public static bool anyKey
+        {
+            get { return s_ButtonsUp.Count > 0; }
+        }
+
+        public static Touch GetTouch(int index)
+        {
+            throw new System.ArgumentException("Index out of bounds.");
+        }
+
+        public static float GetAxis(string axisName)
+        {
+            return 0f;
+        }
+
+        public static bool GetButtonUp(string buttonName)
+        {
+            return s_ButtonsUp.Contains(buttonName);
+        }
+
+        public static bool GetMouseButton(int button)
+        {
+            return s_MouseHeld[button];
+        }
+
+        public static bool GetMouseButtonDown(int button)
+        {
+            return s_MouseDown[button];
+        }
+
+        public static bool GetMouseButtonUp(int button)
+        {
+            return s_MouseUp[button];
+        }
+
+        /// <summary>Player API: the virtual button is released during the next frame.</summary>
+        public static void ReleaseButton(string buttonName)
+        {
+            s_ButtonsUp.Add(buttonName);
+        }
+
+        /// <summary>Player API: presses or releases a mouse button for the next frame.</summary>
+        public static void SetMouseButton(int button, bool down)
+        {
+            s_MouseHeld[button] = down;
+            (down ? s_MouseDown : s_MouseUp)[button] = true;
+        }
+
+        internal static void EndFrame()
+        {
+            s_ButtonsUp.Clear();
+            System.Array.Clear(s_MouseDown, 0, 3);
+            System.Array.Clear(s_MouseUp, 0, 3);
+        }
+    }
+}
