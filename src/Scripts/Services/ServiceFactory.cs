@@ -1,7 +1,4 @@
-using OBRANOR.Mobile.API.Lite.Common;
-using OBRANOR.Mobile.API.Lite.Services.Base;
 using OBRANOR.Mobile.API.Lite.Services.Order;
-using OBRANOR.Mobile.API.Lite.Services.Patient;
 using OBRANOR.Mobile.API.Lite.Services.User;
 using OBRANOR.Mobile.Framework;
 

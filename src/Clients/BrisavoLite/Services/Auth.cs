@@ -2,10 +2,8 @@ using OBRANOR.Mobile.API.Common;
 using OBRANOR.Mobile.API.Common.Authentication;
 using OBRANOR.Mobile.API.Common.Utility;
 using OBRANOR.Mobile.API.ServiceProxy;
-using OBRANOR.Mobile.API.ServiceProxy.Services;
 using OBRANOR.Mobile.Framework;
 using OBRANOR.Mobile.Framework.Net.Web;
-using OBRANOR.Mobile.Framework.Net.Web.Http;
 using System;
 using UniRx;
 

@@ -2,7 +2,6 @@ using OBRANOR.Mobile.API.Common.Utility;
 using OBRANOR.Mobile.API.ServiceProxy;
 using OBRANOR.Mobile.Framework;
 using OBRANOR.Mobile.Framework.Net.Web;
-using OBRANOR.Mobile.Framework.Net.Web.Http;
 using System;
 using UniRx;
 

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using OBRANOR.Mobile.API.Common;
 using OBRANOR.Mobile.Framework.Net.Web;
-using OBRANOR.Mobile.Framework.Net.Web.Http;
 using System;
 using System.Collections.Generic;
 using UniRx;

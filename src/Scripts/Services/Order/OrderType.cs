@@ -20,4 +20,18 @@ namespace OBRANOR.Mobile.API.Lite.Services.Order
 		Custom,
 		Merging
 	}
+
+	public enum OrderProcessType
+	{
+		Create,
+		Confirm,
+		ConfirmButModified,
+		Rework
+	}
+
+	public enum AttachType
+	{
+		Project,
+		Diagnose
+	}
 }

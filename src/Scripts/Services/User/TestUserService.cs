@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using OBRANOR.Mobile.Framework.Net.Web;
-using OBRANOR.Mobile.Framework.Net.Web.Http;
 using System;
 using UniRx;
 

@@ -1,4 +1,3 @@
-using OBRANOR.Mobile.API.ServiceProxy.Utility;
 using OBRANOR.Mobile.API.Common.Utility;
 using OBRANOR.Mobile.Framework;
 using OBRANOR.Mobile.Framework.Net.Web;
