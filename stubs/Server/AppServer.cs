@@ -8,6 +8,7 @@ using System.Linq;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.Json.Serialization;
+using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
@@ -48,7 +49,7 @@ namespace SysaTix.Server
         {
             var state = new ServerState(DataPath);
             WebApplication app = Build(new[] { "--urls", url }, state);
-            app.StartAsync().GetAwaiter().GetResult();
+            Task.Run(() => app.StartAsync()).GetAwaiter().GetResult();
             string bound = app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
             return new AppServer(app, state, bound.TrimEnd('/') + "/");
         }
@@ -76,7 +77,7 @@ namespace SysaTix.Server
 
         public void Dispose()
         {
-            _app.StopAsync().GetAwaiter().GetResult();
+            Task.Run(() => _app.StopAsync()).GetAwaiter().GetResult();
             ((IDisposable)_app).Dispose();
         }
     }

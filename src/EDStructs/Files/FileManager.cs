@@ -48,7 +48,7 @@ namespace SysaTix.Core.Files
                     int abSubType     = 0;
 
                     if (node.Attributes.GetNamedItem("AbtmentSubType") == null)
-                        this.GetChangeSubType(abType, ref abType, ref abSubType);
+                        GetChangeSubType(abType, ref abType, ref abSubType);
                     else
                         abSubType = ConvertUnitEX.IntParse(node.Attributes.GetNamedItem("AbtmentSubType").Value);
 

@@ -89,7 +89,8 @@ namespace UnityEngine
 
         public static int height { get; private set; } = 1080;
 
-        public static bool fullScreen { get; set; }
+        /// <summary>A desktop player starts full screen, as Unity's default player settings have it.</summary>
+        public static bool fullScreen { get; set; } = true;
 
         public static Resolution[] resolutions
         {

@@ -1,11 +1,13 @@
 // Stand-in for the Unity player loop (the engine can't be had here). Not a Unity class: the console
 // Player and the tests drive it. It holds every live object, sends the script messages, runs coroutines,
-// Invoke and deferred Destroy, and loads scenes through builders registered by name.
+// Invoke, awaited continuations and deferred Destroy, and loads scenes through builders registered by name.
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -21,6 +23,7 @@ namespace UnityEngine
         private static readonly List<(AsyncOperation op, Action run)> s_SceneOps = new List<(AsyncOperation, Action)>();
         private static readonly Dictionary<string, Action> s_Builders = new Dictionary<string, Action>();
         private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> s_Messages = new Dictionary<Type, Dictionary<string, MethodInfo>>();
+        private static readonly MainThreadContext s_Context = new MainThreadContext();
         private static SceneData s_Building;
 
         /// <summary>Exceptions thrown by script messages and coroutines (Unity logs them and goes on).</summary>
@@ -39,6 +42,7 @@ namespace UnityEngine
         /// <summary>Runs one frame: scene loads, Start, Update, coroutines, Invoke, LateUpdate, end of frame, Destroy.</summary>
         public static void Step(float deltaTime)
         {
+            SynchronizationContext.SetSynchronizationContext(s_Context);
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
             Time.frameCount++;
@@ -61,6 +65,7 @@ namespace UnityEngine
                 }
             }
             SendToStarted("Update");
+            s_Context.RunPosted();
             ResumeWaiting(c => c.IsReady());
             foreach (var invoke in s_Invokes.Where(i => i.time <= Time.time).ToList())
             {
@@ -82,6 +87,7 @@ namespace UnityEngine
         /// <summary>Destroys every object and forgets all state, as a fresh start of the player.</summary>
         public static void Reset()
         {
+            SynchronizationContext.SetSynchronizationContext(s_Context);
             foreach (GameObject go in s_Objects.ToList())
             {
                 if (go.transform.parent == null)
@@ -131,10 +137,7 @@ namespace UnityEngine
                 return;
             s_Behaviours.Add(mb);
             if (s_Building != null)
-            {
                 s_PendingAwake.Add(mb);
-                SceneWiring.Wire(mb);
-            }
             else if (mb.gameObject.activeInHierarchy)
             {
                 Awake(mb);
@@ -293,7 +296,33 @@ namespace UnityEngine
         }
         #endregion
 
-        #region Coroutines and Invoke
+        #region Coroutines, Invoke and awaits
+        /// <summary>As Unity's main-thread context: awaited continuations run during the next frame.</summary>
+        private sealed class MainThreadContext : SynchronizationContext
+        {
+            private readonly ConcurrentQueue<(SendOrPostCallback callback, object state)> m_Posted = new ConcurrentQueue<(SendOrPostCallback, object)>();
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                m_Posted.Enqueue((d, state));
+            }
+
+            internal void RunPosted()
+            {
+                for (int n = m_Posted.Count; n > 0 && m_Posted.TryDequeue(out var item); n--)
+                {
+                    try
+                    {
+                        item.callback(item.state);
+                    }
+                    catch (Exception e)
+                    {
+                        LogException(e);
+                    }
+                }
+            }
+        }
+
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             var c = new Coroutine(owner, routine);
@@ -369,6 +398,8 @@ namespace UnityEngine
             try
             {
                 s_Builders[sceneName]();
+                for (int i = 0; i < s_PendingAwake.Count; i++)
+                    SceneWiring.Wire(s_PendingAwake[i]);
             }
             finally
             {

@@ -1,5 +1,5 @@
-// Stand-in for what a Unity scene file holds (the engine can't be had here): when a scene builder adds a
-// script, each of its serialized references that is still null gets a child object named after the field,
+// Stand-in for what a Unity scene file holds (the engine can't be had here): once a scene builder has run,
+// each serialized reference of its scripts that is still null gets a child object named after the field,
 // carrying that component, and serialized strings, arrays, lists and events start empty, not null.
 using System;
 using System.Collections;
@@ -54,10 +54,10 @@ namespace UnityEngine
                 Transform child = CreateChild(parent, name);
                 return child.gameObject.AddComponent(type);
             }
+            if (type == typeof(string))
+                return value ?? string.Empty;
             if (value != null && !(type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Events.UnityEventBase).IsAssignableFrom(type)))
                 return value;
-            if (type == typeof(string))
-                return string.Empty;
             if (type.IsArray)
                 return Array.CreateInstance(type.GetElementType(), 0);
             if (type.IsGenericType && typeof(IList).IsAssignableFrom(type) || typeof(Events.UnityEventBase).IsAssignableFrom(type))

@@ -628,7 +628,7 @@ namespace SysaTix.Core.Files
 				LocalProjectDelete(keys[i]);
 		}
 		#region 주문서에 대한 메모 기능
-		public void ProjectNoteLoadBytes(string orderNo, string fileName, Action<FileLoadState> call)
+		public void ProjectNoteLoadBytes(string orderNo, string fileName, Action<FileLoadState> call = null)
 		{
 			if (string.IsNullOrEmpty(orderNo) || string.IsNullOrEmpty(fileName))
 			{

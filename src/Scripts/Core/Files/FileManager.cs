@@ -1,9 +1,5 @@
 using SysaTix.Content.Popup;
-using SysaTix.Core.Cast;
-using SysaTix.Core.Contact;
 using SysaTix.Core.Defines;
-using SysaTix.Core.STL;
-using SA.iOS.Security;
 using System;
 using System.Collections.Generic;
 #if !(UNITY_EDITOR)

@@ -110,7 +110,7 @@ namespace SysaTix.Core.Files
         }
 
 
-        public void STDPackHeaderLoadBytes(string orderNo, string fileName, Action<FileLoadState> call)
+        public void STDPackHeaderLoadBytes(string orderNo, string fileName, Action<FileLoadState> call = null)
         {
             if (string.IsNullOrEmpty(orderNo) || string.IsNullOrEmpty(fileName))
             {

@@ -6,13 +6,8 @@ namespace SysaTix.Core.Files
     using System.Text;
     using System.Xml;
     using Defines;
-    using DG.Tweening;
-    using Save;
-    using Scan;
-    using SFB;
     using UnityEngine;
     using UnityEngine.UI;
-    using Views;
 
     public partial class FileManager : MonoBehaviour
     {

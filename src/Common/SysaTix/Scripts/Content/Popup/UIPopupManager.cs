@@ -410,7 +410,7 @@ namespace SysaTix.Content.Popup
         /// <param name="type"></param>
         /// <param name="strText"></param>
         /// <param name="call"></param>
-        public void PopupOpen(PopupButtonType type, string strText, Action<PopupEvent> call)
+        public void PopupOpen(PopupButtonType type, string strText, Action<PopupEvent> call = null)
         {
             if (currentPopup != PopupWindowType.CLOSE)
             {
@@ -791,7 +791,7 @@ namespace SysaTix.Content.Popup
         /// <param name="code"></param>
         /// <param name="args"></param>
         /// <param name="callback"></param>
-        public void WarningOpen(ErrorCode code, string[] args, Action<PopupEvent> callback)
+        public void WarningOpen(ErrorCode code, string[] args = null, Action<PopupEvent> callback = null)
         {
             string subSysCode = string.Empty;
 
@@ -950,7 +950,7 @@ namespace SysaTix.Content.Popup
         /// </summary>
         /// <param name="strText"></param>
         /// <param name="cancelCall">개별 Async List를 파악하고 서버에 종료를 명령</param>
-        public void DownloadOpen(string strText, Action<PopupEvent> cancelCall)
+        public void DownloadOpen(string strText, Action<PopupEvent> cancelCall = null)
         {
             if (currentPopup != PopupWindowType.CLOSE)
             {
@@ -1001,7 +1001,7 @@ namespace SysaTix.Content.Popup
         /// </summary>
         /// <param name="strText"></param>
         /// <param name="cancelCall"></param>
-        public void UploadOpen(string strText, Action<PopupEvent> cancelCall)
+        public void UploadOpen(string strText, Action<PopupEvent> cancelCall = null)
         {
             if (currentPopup != PopupWindowType.CLOSE)
             {

@@ -564,7 +564,7 @@ namespace SysaTix.Core.Files
         /// <summary>
         /// Dental Project XML Doc으로 정보 만들기
         /// </summary>
-        public XmlDocument GetXMLProject(bool isTempProject)
+        public XmlDocument GetXMLProject(bool isTempProject = false)
         {
             XmlDocument prjoectDoc = new XmlDocument();
             XmlDeclaration xmlVersion = prjoectDoc.CreateXmlDeclaration("1.0", "UTF-8", string.Empty);

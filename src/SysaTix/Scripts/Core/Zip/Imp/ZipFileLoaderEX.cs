@@ -1,4 +1,3 @@
-using Crosstales.Common.Util;
 using ICSharpCode.SharpZipLib.Core;
 using ICSharpCode.SharpZipLib.Zip;
 using SysaTix.Core.Defines;
@@ -118,7 +117,7 @@ namespace SysaTix.Core.Zip
 
         public static void GetZipFileOnIOS(List<ZipFileInfo> fileInfoList, Action<bool> call)
         {
-            var extensions = new ExtensionInfo(extenName: "Zip File",
+            var extensions = new ExtensionInfo(title: "Zip File",
                utis: new string[] { "public.item" },
                extend: ConstFileValue.BackFileExts);
 

@@ -6,7 +6,6 @@ using SysaTix.Core.Defines;
 using SysaTix.Core.Zip;
 using System.Text;
 using System.IO;
-using Crosstales.Common.Util;
 using Crosstales.FB;
 using SysaTix.Content.Popup;
 using System.Runtime.Serialization;
@@ -42,7 +41,7 @@ namespace SysaTix.Core.Files
                 backMsg.AppendLine(this.GetLanguageData(80023));
                 backMsg.AppendLine();
                 backMsg.AppendLine(this.GetLanguageData(91092));
-                UIPopupManager.Instance.PopupOpen<PopupButtonType>(PopupButtonType.CHECK, backMsg.ToString(), null);
+                UIPopupManager.Instance.PopupOpen(PopupButtonType.CHECK, backMsg.ToString(), null);
                 return;
             }
 
@@ -69,7 +68,7 @@ namespace SysaTix.Core.Files
                 backMsg.AppendLine(this.GetLanguageData(80023));
                 backMsg.AppendLine();
                 backMsg.AppendLine(this.GetLanguageData(91092));
-                UIPopupManager.Instance.PopupOpen<PopupButtonType>(PopupButtonType.CHECK, backMsg.ToString(), null);
+                UIPopupManager.Instance.PopupOpen(PopupButtonType.CHECK, backMsg.ToString(), null);
             }
         }
 
@@ -94,7 +93,7 @@ namespace SysaTix.Core.Files
                     backMsg.AppendLine(this.GetLanguageData(80023));
                     backMsg.AppendLine();
                     backMsg.AppendLine(this.GetLanguageData(91091));
-                    UIPopupManager.Instance.PopupOpen<PopupButtonType>(PopupButtonType.CHECK, backMsg.ToString(), null);
+                    UIPopupManager.Instance.PopupOpen(PopupButtonType.CHECK, backMsg.ToString(), null);
                 }
             });
         }
@@ -159,7 +158,7 @@ namespace SysaTix.Core.Files
                     backMsg.AppendLine(this.GetLanguageData(80023));
                     backMsg.AppendLine();
                     backMsg.AppendLine(this.GetLanguageData(91091));
-                    UIPopupManager.Instance.PopupOpen<PopupButtonType>(PopupButtonType.CHECK, backMsg.ToString(), null);
+                    UIPopupManager.Instance.PopupOpen(PopupButtonType.CHECK, backMsg.ToString(), null);
                 }
 
                 dicFiles.Clear();
@@ -223,7 +222,7 @@ namespace SysaTix.Core.Files
                     backMsg.AppendLine(this.GetLanguageData(80023));
                     backMsg.AppendLine();
                     backMsg.AppendLine(this.GetLanguageData(91098));
-                    UIPopupManager.Instance.PopupOpen<PopupButtonType>(PopupButtonType.CHECK, backMsg.ToString(), null);
+                    UIPopupManager.Instance.PopupOpen(PopupButtonType.CHECK, backMsg.ToString(), null);
                 }
             }));
         }
@@ -494,7 +493,7 @@ namespace SysaTix.Core.Files
                     backMsg.AppendLine(this.GetLanguageData(80023));
                     backMsg.AppendLine();
                     backMsg.AppendLine(this.GetLanguageData(91091));
-                    UIPopupManager.Instance.PopupOpen<PopupButtonType>(PopupButtonType.CHECK, backMsg.ToString(), null);
+                    UIPopupManager.Instance.PopupOpen(PopupButtonType.CHECK, backMsg.ToString(), null);
                 }
                 else
                 {
@@ -502,7 +501,7 @@ namespace SysaTix.Core.Files
                     backMsg.AppendLine(this.GetLanguageData(80023));
                     backMsg.AppendLine();
                     backMsg.AppendLine(this.GetLanguageData(91092));
-                    UIPopupManager.Instance.PopupOpen<PopupButtonType>(PopupButtonType.CHECK, backMsg.ToString(), null);
+                    UIPopupManager.Instance.PopupOpen(PopupButtonType.CHECK, backMsg.ToString(), null);
                 }
             }));
         }
@@ -633,7 +632,7 @@ namespace SysaTix.Core.Files
 
                 while (skipBytes > 0)
                 {
-                    int bytesToRead = (int)Math.Min(skipBuffer.Length, skipBytes);
+                    int bytesToRead = (int)System.Math.Min(skipBuffer.Length, skipBytes);
                     int bytesRead = reader.Read(skipBuffer, 0, bytesToRead);
 
                     if (bytesRead == 0)
@@ -655,7 +654,7 @@ namespace SysaTix.Core.Files
 
                 while (skipBytes > 0)
                 {
-                    int bytesToRead = (int)Math.Min(skipBuffer.Length, skipBytes);
+                    int bytesToRead = (int)System.Math.Min(skipBuffer.Length, skipBytes);
                     int bytesRead = reader.Read(skipBuffer, 0, bytesToRead);
 
                     if (bytesRead == 0)
@@ -671,7 +670,7 @@ namespace SysaTix.Core.Files
 
             while (remainingBytes > 0)
             {
-                int bytesToRead = (int)Math.Min(buffer.Length, remainingBytes);
+                int bytesToRead = (int)System.Math.Min(buffer.Length, remainingBytes);
                 int bytesRead = reader.Read(buffer, 0, bytesToRead);
 
                 if (bytesRead == 0)
