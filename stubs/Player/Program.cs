@@ -5,6 +5,8 @@ using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -61,7 +63,8 @@ namespace SysaTix.Player
 
         private static string FindStreamingAssets()
         {
-            foreach (string start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
+            string sourceRoot = typeof(Program).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "SourceRoot").Value;
+            foreach (string start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory(), sourceRoot })
             {
                 for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
                 {

@@ -65,6 +65,13 @@ namespace SysaTix.Server
             return app;
         }
 
+        /// <summary>Publishes a new version of an app (Lite, ODLite, FGLite), as a release on the real server does.</summary>
+        public void Release(string appType, string version)
+        {
+            lock (_state.Lock)
+                _state.Meta[appType]["Version"] = version;
+        }
+
         /// <summary>Makes every API key issued so far invalid, as when keys expire (sign-in and refresh keys stay).</summary>
         public void ExpireApiKeys()
         {
