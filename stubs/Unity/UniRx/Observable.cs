@@ -1,8 +1,7 @@
 // Stand-in for UniRx: hands on to System.Reactive; FromCoroutine runs on the engine's coroutines through a
-// hidden main-thread dispatcher, and time-based operators count game time on it, as UniRx does in Unity.
+// hidden main-thread dispatcher, as UniRx does in Unity.
 using System;
 using System.Collections;
-using System.Reactive.Concurrency;
 using System.Reactive.Disposables;
 using System.Threading;
 using UnityEngine;
@@ -25,11 +24,6 @@ namespace UniRx
         public static IObservable<TResult> SelectMany<T, TResult>(this IObservable<T> source, Func<T, IObservable<TResult>> selector)
         {
             return Rx.SelectMany(source, selector);
-        }
-
-        public static IObservable<T> Timeout<T>(this IObservable<T> source, TimeSpan dueTime)
-        {
-            return Rx.Timeout(source, dueTime, MainThreadDispatcher.Scheduler);
         }
 
         public static IObservable<T> FromCoroutine<T>(Func<IObserver<T>, IEnumerator> coroutine)
@@ -130,12 +124,10 @@ namespace UniRx
         }
     }
 
-    // Hidden, kept across scene loads, as UniRx's MainThreadDispatcher: runs coroutines and scheduled work.
+    // Hidden, kept across scene loads, as UniRx's MainThreadDispatcher: runs the coroutines.
     internal sealed class MainThreadDispatcher : MonoBehaviour
     {
         private static MainThreadDispatcher s_Instance;
-
-        internal static readonly IScheduler Scheduler = new MainThreadScheduler();
 
         internal static void StartRoutine(IEnumerator routine)
         {
@@ -148,44 +140,5 @@ namespace UniRx
             s_Instance.StartCoroutine(routine);
         }
 
-        // Due times count game time (WaitForSeconds), as UniRx's Scheduler.MainThread.
-        private sealed class MainThreadScheduler : IScheduler
-        {
-            public DateTimeOffset Now
-            {
-                get { return DateTimeOffset.UtcNow; }
-            }
-
-            public IDisposable Schedule<TState>(TState state, Func<IScheduler, TState, IDisposable> action)
-            {
-                return Schedule(state, TimeSpan.Zero, action);
-            }
-
-            public IDisposable Schedule<TState>(TState state, DateTimeOffset dueTime, Func<IScheduler, TState, IDisposable> action)
-            {
-                return Schedule(state, dueTime - Now, action);
-            }
-
-            public IDisposable Schedule<TState>(TState state, TimeSpan dueTime, Func<IScheduler, TState, IDisposable> action)
-            {
-                var cancel = new BooleanDisposable();
-                var work = new SingleAssignmentDisposable();
-                StartRoutine(Delay(dueTime, () =>
-                {
-                    if (!cancel.IsDisposed)
-                        work.Disposable = action(this, state);
-                }));
-                return StableCompositeDisposable.Create(cancel, work);
-            }
-
-            private static IEnumerator Delay(TimeSpan dueTime, Action action)
-            {
-                if (dueTime > TimeSpan.Zero)
-                    yield return new WaitForSeconds((float)dueTime.TotalSeconds);
-                else
-                    yield return null;
-                action();
-            }
-        }
     }
 }

@@ -60,22 +60,12 @@ namespace UnityEngine.EventSystems
 
         public Vector2 delta { get; set; }
 
-        public Vector2 pressPosition { get; set; }
-
         public InputButton button { get; set; } = InputButton.Left;
-
-        public int clickCount { get; set; }
     }
 
     public struct RaycastResult
     {
         public GameObject gameObject;
         public float distance;
-        public Vector2 screenPosition;
-
-        public bool isValid
-        {
-            get { return gameObject != null; }
-        }
     }
 }

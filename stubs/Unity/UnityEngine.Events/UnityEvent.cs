@@ -22,11 +22,6 @@ namespace UnityEngine.Events
             m_Listeners.Add(call);
         }
 
-        public void RemoveListener(TAction call)
-        {
-            m_Listeners.Remove(call);
-        }
-
         public override void RemoveAllListeners()
         {
             m_Listeners.Clear();

@@ -83,11 +83,6 @@ namespace UnityEngine
             m_Vectors[name] = value;
         }
 
-        public Vector4 GetVector(string name)
-        {
-            return m_Vectors.TryGetValue(name, out Vector4 value) ? value : Vector4.zero;
-        }
-
         public void SetTexture(string name, Texture value)
         {
             m_Textures[name] = value;

@@ -13,21 +13,6 @@ namespace UnityEngine
 
         public bool isTrigger { get; set; }
 
-        // The world-space box around the collider.
-        public Bounds bounds
-        {
-            get
-            {
-                Bounds local = LocalBounds();
-                Matrix4x4 m = transform.localToWorldMatrix;
-                Vector3 lo = local.min, hi = local.max;
-                var world = new Bounds(m.MultiplyPoint3x4(lo), Vector3.zero);
-                for (int i = 1; i < 8; i++)
-                    world.Encapsulate(m.MultiplyPoint3x4(new Vector3((i & 1) != 0 ? hi.x : lo.x, (i & 2) != 0 ? hi.y : lo.y, (i & 4) != 0 ? hi.z : lo.z)));
-                return world;
-            }
-        }
-
         internal virtual Bounds LocalBounds()
         {
             return new Bounds(Vector3.zero, Vector3.zero);
@@ -192,27 +177,11 @@ namespace UnityEngine
     public struct RaycastHit
     {
         internal Collider m_Collider;
-        internal Vector3 m_Point;
         internal float m_Distance;
-
-        public Collider collider
-        {
-            get { return m_Collider; }
-        }
 
         public Transform transform
         {
             get { return m_Collider != null ? m_Collider.transform : null; }
-        }
-
-        public Vector3 point
-        {
-            get { return m_Point; }
-        }
-
-        public float distance
-        {
-            get { return m_Distance; }
         }
     }
 
@@ -234,7 +203,7 @@ namespace UnityEngine
                     if (c is Collider collider && collider.enabled && !collider.m_Destroyed
                         && collider.Raycast(ray, out Vector3 point, out float distance) && distance <= maxDistance)
                     {
-                        hits.Add(new RaycastHit { m_Collider = collider, m_Point = point, m_Distance = distance });
+                        hits.Add(new RaycastHit { m_Collider = collider, m_Distance = distance });
                     }
                 }
             }

@@ -43,12 +43,6 @@ namespace UnityEngine
 
         public ReflectionProbeUsage reflectionProbeUsage { get; set; } = ReflectionProbeUsage.BlendProbes;
 
-        public Material sharedMaterial
-        {
-            get { return m_SharedMaterial; }
-            set { m_SharedMaterial = value; }
-        }
-
         // As Unity: the first read clones the shared material into this renderer's own instance and keeps it,
         // so later reads (and changes through them) stay with this renderer. A renderer that has no material
         // yet gets a default one, as the scene's objects all carry one.
@@ -114,11 +108,6 @@ namespace UnityEngine
                 return;
             }
             m_Positions[index] = position;
-        }
-
-        public Vector3 GetPosition(int index)
-        {
-            return index >= 0 && index < m_Positions.Count ? m_Positions[index] : Vector3.zero;
         }
     }
 }

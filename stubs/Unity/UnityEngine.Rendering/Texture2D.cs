@@ -59,11 +59,6 @@ namespace UnityEngine
             m_Pixels[Index(x, y)] = color;
         }
 
-        public Color GetPixel(int x, int y)
-        {
-            return m_Pixels[Index(x, y)];
-        }
-
         public void SetPixels(Color[] colors)
         {
             if (colors == null)
@@ -71,11 +66,6 @@ namespace UnityEngine
             if (colors.Length < m_Pixels.Length)
                 throw new ArgumentException("SetPixels: array size " + colors.Length + " is smaller than width*height " + m_Pixels.Length);
             Array.Copy(colors, m_Pixels, m_Pixels.Length);
-        }
-
-        public Color[] GetPixels()
-        {
-            return (Color[])m_Pixels.Clone();
         }
 
         // Uploads to the GPU in Unity; here the pixels are already where they are read from.

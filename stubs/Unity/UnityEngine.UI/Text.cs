@@ -29,12 +29,6 @@ namespace UnityEngine.UI
             set { m_Font = value; }
         }
 
-        public int fontSize
-        {
-            get { return m_FontSize; }
-            set { m_FontSize = value; }
-        }
-
         public virtual float preferredWidth
         {
             get

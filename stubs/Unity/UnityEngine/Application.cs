@@ -61,7 +61,6 @@ namespace UnityEngine
                 if (!handler())
                     return;
             }
-            Engine.Broadcast("OnApplicationQuit");
             Engine.QuitRequested = true;
             Debug.Log("Application.Quit");
         }
@@ -152,11 +151,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value)
         {
             s_Ints[key] = value;
-        }
-
-        public static void DeleteAll()
-        {
-            s_Ints.Clear();
         }
     }
 

@@ -31,11 +31,6 @@ namespace UnityEngine
             set { m_GameObject.tag = value; }
         }
 
-        public bool CompareTag(string tag)
-        {
-            return m_GameObject.CompareTag(tag);
-        }
-
         public T GetComponent<T>()
         {
             return m_GameObject.GetComponent<T>();
@@ -59,11 +54,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             return m_GameObject.GetComponentsInChildren<T>(includeInactive);
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            return m_GameObject.GetComponentInParent<T>();
         }
 
         internal override void OnDestroyInternal()
@@ -122,24 +112,10 @@ namespace UnityEngine
             Engine.StopCoroutine(this, routine);
         }
 
-        public void StopAllCoroutines()
-        {
-            Engine.StopAllCoroutines(this);
-        }
-
         public void Invoke(string methodName, float time)
         {
             Engine.ScheduleInvoke(this, methodName, time);
         }
 
-        public void CancelInvoke()
-        {
-            Engine.CancelInvoke(this);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
     }
 }

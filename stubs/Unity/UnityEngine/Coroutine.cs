@@ -24,40 +24,13 @@ namespace UnityEngine
     {
     }
 
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-
-        public object Current
-        {
-            get { return null; }
-        }
-
-        public bool MoveNext()
-        {
-            return keepWaiting;
-        }
-
-        public void Reset()
-        {
-        }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; private set; }
 
-        public float progress
-        {
-            get { return isDone ? 1f : 0f; }
-        }
-
-        public event Action<AsyncOperation> completed;
-
         internal void Complete()
         {
             isDone = true;
-            completed?.Invoke(this);
         }
     }
 
@@ -115,8 +88,6 @@ namespace UnityEngine
                     return c.m_Done;
                 case AsyncOperation op:
                     return op.isDone;
-                case CustomYieldInstruction custom:
-                    return !custom.keepWaiting;
                 default:
                     return true;
             }
@@ -158,7 +129,6 @@ namespace UnityEngine
                         return;
                     case Coroutine _:
                     case AsyncOperation _:
-                    case CustomYieldInstruction _:
                         if (IsDone(current))
                             continue;
                         m_Kind = Wait.Other;

@@ -239,15 +239,6 @@ namespace UnityEngine
             s_PendingAwake.Remove(mb);
         }
 
-        /// <summary>Sends a message to every awake behaviour (e.g. OnApplicationQuit).</summary>
-        internal static void Broadcast(string message)
-        {
-            foreach (MonoBehaviour mb in s_Behaviours.ToList())
-            {
-                if (mb.m_Awoken && !mb.m_Destroyed)
-                    SendMessage(mb, message);
-            }
-        }
         #endregion
 
         #region Messages
@@ -362,10 +353,6 @@ namespace UnityEngine
             s_Invokes.Add((target, method, Time.time + time));
         }
 
-        internal static void CancelInvoke(MonoBehaviour target)
-        {
-            s_Invokes.RemoveAll(i => i.target == target);
-        }
         #endregion
 
         #region Scenes

@@ -67,11 +67,6 @@ namespace UnityEngine
             get { return !m_Destroyed && m_ActiveSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
         }
 
-        public bool CompareTag(string tag)
-        {
-            return this.tag == tag;
-        }
-
         public void SetActive(bool value)
         {
             if (m_ActiveSelf == value)
@@ -95,11 +90,8 @@ namespace UnityEngine
                 return transform;
             foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type needed in new[] { require.m_Type0, require.m_Type1 })
-                {
-                    if (needed != null && GetComponent(needed) == null)
-                        AddComponent(needed);
-                }
+                if (GetComponent(require.m_Type) == null)
+                    AddComponent(require.m_Type);
             }
             Component c = CreateComponent(componentType);
             Engine.OnComponentAdded(c);
@@ -160,17 +152,6 @@ namespace UnityEngine
             found.AddRange(go.GetComponents<T>());
             foreach (Transform child in go.transform.Children)
                 CollectInChildren(child.gameObject, includeInactive, found);
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                T c = t.gameObject.GetComponent<T>();
-                if (c != null && !(c is Object o && o == null))
-                    return c;
-            }
-            return default(T);
         }
         #endregion
 

@@ -27,11 +27,8 @@ namespace UnityEngine
     public static class Input
     {
         private static readonly HashSet<string> s_ButtonsUp = new HashSet<string>();
-        private static readonly bool[] s_MouseHeld = new bool[3];
-        private static readonly bool[] s_MouseDown = new bool[3];
-        private static readonly bool[] s_MouseUp = new bool[3];
 
-        public static Vector3 mousePosition { get; set; }
+        public static Vector3 mousePosition { get; }
 
         public static int touchCount
         {
@@ -60,17 +57,17 @@ namespace UnityEngine
 
         public static bool GetMouseButton(int button)
         {
-            return s_MouseHeld[button];
+            return false;
         }
 
         public static bool GetMouseButtonDown(int button)
         {
-            return s_MouseDown[button];
+            return false;
         }
 
         public static bool GetMouseButtonUp(int button)
         {
-            return s_MouseUp[button];
+            return false;
         }
 
         /// <summary>Player API: the virtual button is released during the next frame.</summary>
@@ -79,18 +76,9 @@ namespace UnityEngine
             s_ButtonsUp.Add(buttonName);
         }
 
-        /// <summary>Player API: presses or releases a mouse button for the next frame.</summary>
-        public static void SetMouseButton(int button, bool down)
-        {
-            s_MouseHeld[button] = down;
-            (down ? s_MouseDown : s_MouseUp)[button] = true;
-        }
-
         internal static void EndFrame()
         {
             s_ButtonsUp.Clear();
-            System.Array.Clear(s_MouseDown, 0, 3);
-            System.Array.Clear(s_MouseUp, 0, 3);
         }
     }
 }

@@ -58,11 +58,6 @@ namespace UnityEngine.SceneManagement
         {
             get { return m_Data != null && m_Data.isLoaded; }
         }
-
-        public bool IsValid()
-        {
-            return m_Data != null;
-        }
     }
 
     public static class SceneManager
@@ -88,11 +83,6 @@ namespace UnityEngine.SceneManagement
         public static Scene GetSceneByName(string name)
         {
             return new Scene(SceneData.Loaded.LastOrDefault(s => s.name == name));
-        }
-
-        public static Scene GetActiveScene()
-        {
-            return new Scene(SceneData.Active);
         }
     }
 }

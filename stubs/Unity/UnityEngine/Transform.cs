@@ -115,19 +115,6 @@ namespace UnityEngine
             return current;
         }
 
-        public int GetSiblingIndex()
-        {
-            return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this);
-        }
-
-        public void SetSiblingIndex(int index)
-        {
-            if (m_Parent == null)
-                return;
-            m_Parent.m_Children.Remove(this);
-            m_Parent.m_Children.Insert(System.Math.Min(index, m_Parent.m_Children.Count), this);
-        }
-
         internal void TakeOver(Transform old)
         {
             m_LocalPosition = old.m_LocalPosition;
@@ -199,21 +186,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 right
-        {
-            get { return rotation * Vector3.right; }
-        }
-
-        public Vector3 up
-        {
-            get { return rotation * Vector3.up; }
-        }
-
-        public Vector3 forward
-        {
-            get { return rotation * Vector3.forward; }
-        }
-
         public Matrix4x4 localToWorldMatrix
         {
             get
@@ -256,15 +228,6 @@ namespace UnityEngine
                 rotation = q * rotation;
         }
 
-        public Vector3 TransformPoint(Vector3 p)
-        {
-            return localToWorldMatrix.MultiplyPoint3x4(p);
-        }
-
-        public Vector3 InverseTransformPoint(Vector3 p)
-        {
-            return worldToLocalMatrix.MultiplyPoint3x4(p);
-        }
         #endregion
 
         private static float Div(float a, float b)
