@@ -23,14 +23,15 @@ namespace SysaTix.Player
                 return 0f;
             string arg = parts.Length > 1 ? parts[1] : string.Empty;
             string rest = parts.Length > 2 ? parts[2] : string.Empty;
+            string whole = (arg + " " + rest).Trim();
             switch (parts[0])
             {
                 case "click":
-                    return Act(arg, output, go => { Down(go); Up(go); });
+                    return Act(whole, output, go => { Down(go); Up(go); });
                 case "down":
-                    return Act(arg, output, Down);
+                    return Act(whole, output, Down);
                 case "up":
-                    return Act(arg, output, Up);
+                    return Act(whole, output, Up);
                 case "type":
                     return Act(arg, output, go => Type(go, rest));
                 case "toggle":
@@ -94,11 +95,13 @@ namespace SysaTix.Player
             if (es != null && ExecuteEvents.GetEventHandler<ISelectHandler>(go) != es.currentSelectedGameObject)
                 es.SetSelectedGameObject(null);
             s_Pressed = go;
+            Input.PressMouseButton(0);
             ExecuteEvents.Execute(go, Pointer(), ExecuteEvents.pointerDownHandler);
         }
 
         private static void Up(GameObject go)
         {
+            Input.ReleaseMouseButton(0);
             ExecuteEvents.Execute(go, Pointer(), ExecuteEvents.pointerUpHandler);
             if (s_Pressed == go)
                 ExecuteEvents.Execute(go, Pointer(), ExecuteEvents.pointerClickHandler);

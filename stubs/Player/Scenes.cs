@@ -22,7 +22,7 @@ using UnityEngine.UI;
 
 namespace SysaTix.Player
 {
-    public static class Scenes
+    public static partial class Scenes
     {
         public const string ApplicationVersion = "1.0.0";
 
@@ -35,6 +35,8 @@ namespace SysaTix.Player
             Engine.RegisterScene("Option", Option);
             Engine.RegisterScene("Login", Login);
             Engine.RegisterScene("Coupon", Coupon);
+            Engine.RegisterScene("List", List);
+            Engine.RegisterScene("FileLoader", FileLoader);
         }
 
         #region Scenes
@@ -213,10 +215,10 @@ namespace SysaTix.Player
             return text;
         }
 
-        private static Button Labelled(Button button, int languageIndex)
+        private static T Labelled<T>(T selectable, int languageIndex) where T : Component
         {
-            Label(button.gameObject, "Text", languageIndex);
-            return button;
+            Label(selectable.gameObject, "Text", languageIndex);
+            return selectable;
         }
 
         private static GuiTween Tween(GameObject go, EndTweenType end)

@@ -132,7 +132,7 @@ namespace SysaTix.Tests
             var files = Run(Orders.GetAttachedFiles("R-24050110")).Content.ToList();
             var unknown = Run(Orders.GetAttachedFiles("R-99999999"));
 
-            Assert.Equal(new[] { "R-24050110.ctd", "R-24050110.smd", "R-24050110.mpack", "R-24050110.proj" }, files.Select(f => f.Name));
+            Assert.Equal(new[] { "R-24050110.ctd", "R-24050110.smd", "R-24050110.mpack", "R-24050110.proj", "R-24050110.txt" }, files.Select(f => f.Name));
             Assert.Equal(AttachType.Project, files[3].Type);
             Assert.NotEmpty(Download(files[3].AccessUrl));
             Assert.Equal(ErrorType.L_OS_GetAttachedFiles_NotFound, unknown.Error.Type);

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using SysaTix.Content.Popup;
 using SysaTix.Core.Defines;
 using SysaTix.Core.Sceen;
@@ -15,81 +12,8 @@ using Xunit;
 namespace SysaTix.Tests
 {
     /// <summary>The first screens as the Player starts them, driven by its console commands, against the server stand-in.</summary>
-    public class ScreenTests : IDisposable
+    public class ScreenTests : PlayerScreen
     {
-        private const string Doctor = "doctor@sysatix.example";
-        private const string Password = "implant1234";
-
-        private readonly TestServer _server = new TestServer();
-        private readonly string _data = Path.Combine(Path.GetTempPath(), "sysatix-screens-" + Guid.NewGuid().ToString("N"));
-        private readonly StringWriter _log = new StringWriter();
-        private readonly TextWriter _console = Console.Out;
-
-        public ScreenTests()
-        {
-            Console.SetOut(_log);
-        }
-
-        public void Dispose()
-        {
-            Console.SetOut(_console);
-            _server.Dispose();
-            Directory.Delete(_data, true);
-        }
-
-        #region Helpers
-        /// <summary>Starts the Player's first scene against a server and runs frames until the screen shows what is awaited.</summary>
-        private void Start(string server, string awaited)
-        {
-            Program.Boot(_data, server);
-            Until(awaited);
-        }
-
-        private void Until(string awaited)
-        {
-            StepUntil(() => Screen().Contains(awaited), awaited);
-        }
-
-        private static void StepUntil(Func<bool> done, string what)
-        {
-            var clock = Stopwatch.StartNew();
-            while (!done())
-            {
-                Assert.True(clock.Elapsed.TotalSeconds < 20, "the screen never showed " + what);
-                Engine.Step(TestServer.Frame * 5);
-                Thread.Sleep(1);
-            }
-        }
-
-        private static void Do(params string[] commands)
-        {
-            foreach (string command in commands)
-                Commands.Run(command, TextWriter.Null);
-        }
-
-        private static string Screen()
-        {
-            var screen = new StringWriter();
-            Commands.Run("screen", screen);
-            return screen.ToString();
-        }
-
-        private void LogIn(string password)
-        {
-            Start(_server.Url, "btnHistoryExit");
-            Do("click btnHistoryExit", "type inputMail " + Doctor, "type inputPW " + password, "click btnLogin");
-        }
-
-        private static string ClosedPort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return $"http://127.0.0.1:{port}/";
-        }
-        #endregion
-
         [Fact]
         public void StartShowsLoginWithAppNameVersionAndTheServersHistory()
         {

@@ -1,9 +1,10 @@
 // Stand-in for Unity's UnityEngine.UI.ScrollRect (the engine can't be had here): the view is the ScrollRect's own
 // RectTransform and the content is anchored at the view's top-left, so content.anchoredPosition.y = 0 shows the
 // top (verticalNormalizedPosition 1) and grows as the view scrolls down. As in Unity, content smaller than the
-// view counts as the view's size, a content left outside its range is brought back (at once, where Unity's
-// elastic movement takes a moment), and onValueChanged(normalizedPosition) fires in LateUpdate whenever the
-// content's position or size or the view's size changed since the last time.
+// view counts as the view's size, and onValueChanged(normalizedPosition) fires in LateUpdate whenever the
+// content's position or size or the view's size changed since the last time. A content pulled outside its range
+// stays there while the mouse button is held; in the frame the button is released it is reported there once
+// more and then brought back (in one frame, where Unity's elastic movement takes a few).
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -96,15 +97,16 @@ namespace UnityEngine.UI
             Vector2 position = m_Content.anchoredPosition;
             float x = Math.Max(-Hidden(0), Math.Min(0f, position.x));
             float y = Math.Max(0f, Math.Min(Hidden(1), position.y));
-            if (x != position.x || y != position.y)
-                m_Content.anchoredPosition = new Vector2(x, y);
-            if (m_Content.anchoredPosition != m_PrevPosition || m_Content.sizeDelta != m_PrevContentSize || ViewSize != m_PrevViewSize)
+            bool outside = x != position.x || y != position.y;
+            if (position != m_PrevPosition || m_Content.sizeDelta != m_PrevContentSize || ViewSize != m_PrevViewSize || outside && Input.GetMouseButtonUp(0))
             {
                 m_OnValueChanged.Invoke(new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition));
-                m_PrevPosition = m_Content.anchoredPosition;
+                m_PrevPosition = position;
                 m_PrevContentSize = m_Content.sizeDelta;
                 m_PrevViewSize = ViewSize;
             }
+            if (outside && !Input.GetMouseButton(0))
+                m_Content.anchoredPosition = new Vector2(x, y);
         }
     }
 }

@@ -27,6 +27,9 @@ namespace UnityEngine
     public static class Input
     {
         private static readonly HashSet<string> s_ButtonsUp = new HashSet<string>();
+        private static readonly HashSet<int> s_MouseHeld = new HashSet<int>();
+        private static readonly HashSet<int> s_MouseDown = new HashSet<int>();
+        private static readonly HashSet<int> s_MouseUp = new HashSet<int>();
 
         public static Vector3 mousePosition { get; }
 
@@ -57,17 +60,31 @@ namespace UnityEngine
 
         public static bool GetMouseButton(int button)
         {
-            return false;
+            return s_MouseHeld.Contains(button);
         }
 
         public static bool GetMouseButtonDown(int button)
         {
-            return false;
+            return s_MouseDown.Contains(button);
         }
 
         public static bool GetMouseButtonUp(int button)
         {
-            return false;
+            return s_MouseUp.Contains(button);
+        }
+
+        /// <summary>Player API: the mouse button goes down (GetMouseButtonDown during the next frame) and stays held.</summary>
+        public static void PressMouseButton(int button)
+        {
+            s_MouseHeld.Add(button);
+            s_MouseDown.Add(button);
+        }
+
+        /// <summary>Player API: the mouse button is released (GetMouseButtonUp during the next frame).</summary>
+        public static void ReleaseMouseButton(int button)
+        {
+            s_MouseHeld.Remove(button);
+            s_MouseUp.Add(button);
         }
 
         /// <summary>Player API: the virtual button is released during the next frame.</summary>
@@ -79,6 +96,8 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             s_ButtonsUp.Clear();
+            s_MouseDown.Clear();
+            s_MouseUp.Clear();
         }
     }
 }

@@ -755,7 +755,7 @@ namespace SysaTix.Core.Files
 			string strPath = FilePath.GetPersistentPath();
 			string strSubPath = "PROJECT/";
 			string strBackUpPath = "BACKUP/";
-			string fileName = string.Format("{0}{1}_backup.{2}", "SysaTix_", DateTime.Now.ToString("yyyyMMdd_HHmmss"), ConstFileValue.BackFileExts[2]);
+			string fileName = string.Format("{0}{1}_backup.{2}", "SysaTix_", DateTime.Now.ToString("yyyyMMdd_HHmmss"), ConstFileValue.BackFileExts[0]);
 
 			UIPopupManager.Instance.DownloadOpen(GetLanguageData((int)LanguageID.DOWNLOAD_017), null);
 			ZipFileLoaderEX.CompressFolderAsync(this, strPath + strBackUpPath + fileName, null, strPath + strSubPath, (current, maxCount) =>

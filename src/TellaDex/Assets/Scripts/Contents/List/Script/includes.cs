@@ -8,7 +8,6 @@ using SysaTix.Core.Files;
 using SysaTix.Core.RalsaBex;
 using SysaTix.Core.Sceen;
 using SysaTix.Core.Sound;
-using SysaTix.Native.LICENSE.TYPE_311;
 using SysaTix.Core.Language;
 using SysaTix.Content.Popup;
 using static SysaTix.Core.Sceen.SceneControl;
