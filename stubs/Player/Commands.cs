@@ -54,6 +54,15 @@ namespace SysaTix.Player
                         Up(go);
                         ExecuteEvents.Execute(go, Pointer(), ExecuteEvents.endDragHandler);
                     });
+                case "mouse":
+                case "tap":
+                    Input.MoveMouse(new Vector3(float.Parse(arg, CultureInfo.InvariantCulture), float.Parse(rest, CultureInfo.InvariantCulture), 0f));
+                    if (parts[0] == "tap")
+                    {
+                        Input.PressMouseButton(0);
+                        Input.ReleaseMouseButton(0);
+                    }
+                    return 0f;
                 case "key":
                     Input.ReleaseButton(arg);
                     return 0f;
@@ -69,7 +78,7 @@ namespace SysaTix.Player
                     Application.Quit();
                     return 0f;
                 default:
-                    output.WriteLine("unknown command: " + parts[0] + " (click, down, up, type, toggle, select, slide, key, file, wait, screen, quit)");
+                    output.WriteLine("unknown command: " + parts[0] + " (click, down, up, type, toggle, select, slide, mouse, tap, key, file, wait, screen, quit)");
                     return 0f;
             }
         }

@@ -37,6 +37,8 @@ namespace SysaTix.Player
             Engine.RegisterScene("Coupon", Coupon);
             Engine.RegisterScene("List", List);
             Engine.RegisterScene("FileLoader", FileLoader);
+            Engine.RegisterScene("Project", Project);
+            Engine.RegisterScene("ProjectUI", ProjectUI);
         }
 
         #region Scenes

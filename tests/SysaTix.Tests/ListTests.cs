@@ -19,15 +19,6 @@ namespace SysaTix.Tests
     public class ListTests : PlayerScreen
     {
         #region Helpers
-        /// <summary>Logs in, and (the device licence being refused) goes on to the List by the test's own call.</summary>
-        private void OnlineList()
-        {
-            LogIn(Password);
-            Until("btnSubmit");
-            SceneControl.Instance.SceneChangeBegin("List");
-            Until("textID: \"R-24050109\"");
-        }
-
         private static int Rows()
         {
             return GameObject.Find("scrollViewOrderList").GetComponent<ScrollRect>().content.childCount;
@@ -43,27 +34,6 @@ namespace SysaTix.Tests
             Engine.Step(TestServer.Frame);
         }
 
-        /// <summary>Starts without a server and takes the offline mode to the List.</summary>
-        private void OfflineList()
-        {
-            Start(ClosedPort(), "btnPopupCheck");
-            Do("click btnPopupCheck");
-            Until("offline mode");
-            Do("click btnPopupConfirm");
-            StepUntil(() => UnityEngine.Object.FindObjectOfType<FileLoader>() != null && GameObject.Find("goBackground") == null, "the List with its file loader");
-            Engine.Step(TestServer.Frame);
-        }
-
-        /// <summary>Loads the sample .mpack through the file loader into the local projects; returns its folder name.</summary>
-        private string LoadLocal()
-        {
-            Do("file " + Path.Combine(AppServer.DataPath, "sample.mpack"), "click btnLocalProjectLoad");
-            Until("toggleFindedCTD: toggle on");
-            Do("click btnLoaderOk", "click toggleLocalProject");
-            Until("textFileName: \"sample\"");
-            return Directory.GetDirectories(Path.Combine(_data, "PROJECT")).Select(Path.GetFileName).Single();
-        }
-
         private int OrderRequests()
         {
             return _server.Server.Requests.Count(r => r.StartsWith("GET /api/me/orders?"));
@@ -73,7 +43,7 @@ namespace SysaTix.Tests
         [Fact]
         public void OnlineListShowsUserOrdersTabsAndPages()
         {
-            OnlineList();
+            OnlineList("R-24050109");
             string screen = Screen();
             Assert.Contains("textUserMail: \"Kim Minjun (doctor@sysatix.example)\"", screen);
             Assert.Contains("textOrderState: \"Diagnosis\"", screen);
@@ -96,7 +66,7 @@ namespace SysaTix.Tests
         [Fact]
         public void PickingAnOnlineOrderDownloadsItsFilesAndOpensTheProject()
         {
-            OnlineList();
+            OnlineList("R-24050109");
             Do("click R-24050106");
             Until("The order files will be downloaded from the server.");
             Do("click btnPopupConfirm");
@@ -114,7 +84,7 @@ namespace SysaTix.Tests
         [Fact]
         public void PagingStopsAtTheLastPageAndOrdersBeforeDiagnosisDoNotOpen()
         {
-            OnlineList();
+            OnlineList("R-24050109");
             Do("toggle toggleOnlyDiagnose off");
             StepUntil(() => Rows() == 12, "the first page of all orders");
             Pull(340f);
@@ -133,7 +103,7 @@ namespace SysaTix.Tests
         [Fact]
         public void OptionsFromTheListAreSavedAndAppliedAndLogoutLeadsToLogin()
         {
-            OnlineList();
+            OnlineList("R-24050109");
             Do("click btnOption", "click toggleBG_Black", "toggle toggleSound off", "click toggleUniversal", "toggle toggleFullscreen off", "select dropResolution 0");
             Do("slide sliderCTZoom 1", "slide sliderCTMove 2", "slide sliderSTLZoom 3", "slide sliderSTLMove 4", "slide sliderSTLRotate 5");
             Do("click btnPathOpen", "click btnPopupConfirm", "click btnDeleteOrderFiles", "click btnPopupConfirm");

@@ -4,6 +4,10 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Linq;
+using SysaTix.Content.Loader;
+using SysaTix.Content.Project;
+using SysaTix.Core.Sceen;
 using SysaTix.Player;
 using UnityEngine;
 using Xunit;
@@ -77,6 +81,50 @@ namespace SysaTix.Tests
             Start(_server.Url, "btnHistoryExit");
             Do("click btnHistoryExit", "type inputMail " + Doctor, "type inputPW " + password, "click btnLogin");
         }
+
+        /// <summary>Starts without a server and takes the offline mode to the List.</summary>
+        protected void OfflineList()
+        {
+            Start(ClosedPort(), "btnPopupCheck");
+            Do("click btnPopupCheck");
+            Until("offline mode");
+            Do("click btnPopupConfirm");
+            StepUntil(() => UnityEngine.Object.FindObjectOfType<FileLoader>() != null && GameObject.Find("goBackground") == null, "the List with its file loader");
+            Engine.Step(TestServer.Frame);
+        }
+
+        /// <summary>Loads the sample .mpack through the file loader into the local projects; returns its folder name.</summary>
+        protected string LoadLocal()
+        {
+            Do("file " + Path.Combine(SysaTix.Server.AppServer.DataPath, "sample.mpack"), "click btnLocalProjectLoad");
+            Until("toggleFindedCTD: toggle on");
+            Do("click btnLoaderOk", "click toggleLocalProject");
+            Until("textFileName: \"sample\"");
+            return Directory.GetDirectories(Path.Combine(_data, "PROJECT")).Select(Path.GetFileName).Single();
+        }
+
+        /// <summary>Logs in, goes on to the List by the test's own call (the device licence being refused) and waits for the order.</summary>
+        protected void OnlineList(string order)
+        {
+            LogIn(Password);
+            Until("btnSubmit");
+            SceneControl.Instance.SceneChangeBegin("List");
+            Until("textID: \"" + order + "\"");
+        }
+
+        /// <summary>Clicks a row of the List, confirms, and runs frames until the project is open and its CT images are drawn.</summary>
+        protected static void OpenRow(string row)
+        {
+            Do("click " + row);
+            StepUntil(() => Screen().Contains("btnPopupConfirm"), "the confirmation");
+            Do("click btnPopupConfirm");
+            StepUntil(() => Surgery != null && Surgery.LoadingDone, "the opened project");
+            for (int i = 0; i < 10; i++)
+                Engine.Step(0.2f);
+            Assert.Empty(Engine.UnhandledExceptions);
+        }
+
+        protected static SurgeryControl Surgery => UnityEngine.Object.FindObjectOfType<SurgeryControl>();
 
         protected static string ClosedPort()
         {

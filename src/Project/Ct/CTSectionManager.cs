@@ -318,7 +318,7 @@ namespace SysaTix.Content.Project
         /// <summary>
         /// CT가 표시되는 위치를 설정하는 함수.
         /// </summary>
-        public void SetPositionAndRotation( Vector3 position, Quaternion rotation, float yaw) {
+        public void SetPositionAndRotation( Vector3 position, Quaternion rotation, float yaw = 0f) {
             currentCTPosition = position;
             currentCTRotation = rotation;
             currentCTYaw = yaw;
@@ -1280,6 +1280,7 @@ namespace SysaTix.Content.Project
             HideSectionLines(ViewKind.FRONT, LinePosType.IMPLANT, teethNum);
             HideSectionLines(ViewKind.SIDE, LinePosType.IMPLANT, teethNum);
 
+            HideSectionLines(ViewKind.TOP, LinePosType.ABUTMENT, teethNum);
             HideSectionLines(ViewKind.FRONT, LinePosType.ABUTMENT, teethNum);
             HideSectionLines(ViewKind.SIDE, LinePosType.ABUTMENT, teethNum);
         }

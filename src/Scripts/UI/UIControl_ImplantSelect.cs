@@ -277,7 +277,7 @@ namespace SysaTix.Content.Project.UI
             return btnInfo.isChanged;
         }
 
-        public void SetChangeMarkOfImplant(int teethNumber, bool isChange)
+        public void SetChangeMarkOfImplant(int teethNumber, bool isChange = true)
         {
             UIButtonInfo btnInfo = null;
             if (teethButtons.TryGetValue(teethNumber, out btnInfo))

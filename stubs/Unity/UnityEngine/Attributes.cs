@@ -35,3 +35,11 @@ namespace UnityEngine
         }
     }
 }
+
+namespace UnityEngine.Scripting
+{
+    /// <summary>The namespace UIControl_ControlBar imports; nothing from it is called.</summary>
+    public sealed class PreserveAttribute : Attribute
+    {
+    }
+}

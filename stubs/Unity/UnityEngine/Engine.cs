@@ -106,6 +106,7 @@ namespace UnityEngine
             QuitRequested = false;
             Time.time = 0f;
             Time.frameCount = 0;
+            Screen.SetResolution(1920, 1080, true);
             Application.ResetQuitHandlers();
         }
         #endregion

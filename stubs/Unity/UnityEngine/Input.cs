@@ -31,7 +31,9 @@ namespace UnityEngine
         private static readonly HashSet<int> s_MouseDown = new HashSet<int>();
         private static readonly HashSet<int> s_MouseUp = new HashSet<int>();
 
-        public static Vector3 mousePosition { get; }
+        private static Vector3 s_MouseDelta;
+
+        public static Vector3 mousePosition { get; private set; }
 
         public static int touchCount
         {
@@ -48,9 +50,10 @@ namespace UnityEngine
             throw new System.ArgumentException("Index out of bounds.");
         }
 
+        // "Mouse X"/"Mouse Y": the pointer's movement this frame times the Input Manager's default sensitivity 0.1.
         public static float GetAxis(string axisName)
         {
-            return 0f;
+            return axisName == "Mouse X" ? s_MouseDelta.x * 0.1f : axisName == "Mouse Y" ? s_MouseDelta.y * 0.1f : 0f;
         }
 
         public static bool GetButtonUp(string buttonName)
@@ -87,6 +90,13 @@ namespace UnityEngine
             s_MouseUp.Add(button);
         }
 
+        /// <summary>Player API: the pointer moves to a screen point (its movement counts for the next frame).</summary>
+        public static void MoveMouse(Vector3 position)
+        {
+            s_MouseDelta += position - mousePosition;
+            mousePosition = position;
+        }
+
         /// <summary>Player API: the virtual button is released during the next frame.</summary>
         public static void ReleaseButton(string buttonName)
         {
@@ -98,6 +108,7 @@ namespace UnityEngine
             s_ButtonsUp.Clear();
             s_MouseDown.Clear();
             s_MouseUp.Clear();
+            s_MouseDelta = Vector3.zero;
         }
     }
 }

@@ -1,8 +1,6 @@
 using SysaTix.Content.Popup;
-using SysaTix.Contents;
 using SysaTix.Core.Defines;
 using SysaTix.Core.Files;
-using SysaTix.Core.Ridgid;
 using SysaTix.Core.Sound;
 using System.Collections.Generic;
 using System.Text;
@@ -310,7 +308,7 @@ namespace SysaTix.Content.Project.UI
             return pinInfo.isChanged;
         }
 
-        public void SetChangeMarkOfAnchorPin(int pinNumber, bool isChange)
+        public void SetChangeMarkOfAnchorPin(int pinNumber, bool isChange = true)
         {
             UIButtonInfo pinInfo = null;
             if (pinButtons.TryGetValue(pinNumber, out pinInfo))

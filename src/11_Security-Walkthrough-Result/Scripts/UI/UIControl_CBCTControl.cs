@@ -1,4 +1,3 @@
-using SysaTix.Contents;
 using SysaTix.Core.Defines;
 using SysaTix.Core.Sound;
 using UnityEngine;

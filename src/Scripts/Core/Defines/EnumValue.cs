@@ -182,4 +182,81 @@ namespace SysaTix.Core.Defines
         SystemException_NotifyAttachmentsUploadComplete,
         SystemException_Version,
     }
+
+    public enum JawType
+    {
+        NONE = 0,
+        MAXILLA,
+        MANDIBLE,
+    }
+
+    /// <summary>
+    /// The 2D views; the ordinals line up with CameraState
+    /// </summary>
+    public enum ViewKind
+    {
+        NONE = 0,
+        TOP,
+        SIDE,
+        FRONT,
+        MODEL,
+    }
+
+    public enum CameraState
+    {
+        NORMAL = 0,
+        TOP_BIG,
+        SIDE_BIG,
+        FRONT_BIG,
+        MODEL_BIG,
+    }
+
+    public enum SelectedObjectType
+    {
+        NONE = 0,
+        IMPLANT,
+        ANCHOR_PIN,
+    }
+
+    /// <summary>
+    /// The main menu panel of the project screen
+    /// </summary>
+    public enum UIHighLevelState
+    {
+        NONE = 0,
+        IMPLANT,
+        ANCHOR_PIN,
+        CBCT_CONTROL,
+        STL_CONTROL,
+        MEASURE_TOOL,
+        REQUEST,
+        CONFIRM,
+    }
+
+    /// <summary>
+    /// The sub-panel of the project screen
+    /// </summary>
+    public enum UILowLevelState
+    {
+        NONE = 0,
+        IMPLANT_MENU,
+        ANCHOR_PIN_MENU,
+        REQUEST_MENU,
+        CONFIRM_MENU,
+        SERVICE_MENU,
+    }
+
+    /// <summary>
+    /// The model a section line is cut from; the names are part of the line object names
+    /// </summary>
+    public enum LinePosType
+    {
+        CAST = 0,
+        ANTAGONIST,
+        WAXUP,
+        IMPLANT,
+        ABUTMENT,
+        ANCHORPIN,
+        NERVECANAL,
+    }
 }

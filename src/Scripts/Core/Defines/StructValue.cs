@@ -14,6 +14,14 @@ namespace SysaTix.Core.Defines
         public Vector3 pos_0, pos_1, pos_2;
     }
 
+    /// <summary>
+    /// A cut line segment in the frame of a CT section plane
+    /// </summary>
+    public struct SectionLinePosition
+    {
+        public Vector3 vStartPos, vEndPos;
+    }
+
     public struct CTPixelValue
     {
         public byte type;

@@ -1,12 +1,6 @@
 using SysaTix.Core.Defines;
-using SysaTix.Core.Defines.Calculation;
-using SysaTix.Core.Defines.OSPC;
-using SysaTix.Core.Defines.STL;
 using SysaTix.Core.Files;
-using SysaTix.Core.Localize;
 using SysaTix.Core.Sound;
-using SysaTix.Network;
-using SysaTix.Network.Defines;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -11,7 +11,6 @@ using UnityEngine;
 using OBRANOR.Mobile.API;
 using OBRANOR.Mobile.API.Lite;
 using OBRANOR.Mobile.API.Lite.Services.Order;
-using SysaTix.Content.Project.IO;
 using SysaTix.Core.Files;
 using SysaTix.Core.Defines;
 using SysaTix.Core.Sceen;

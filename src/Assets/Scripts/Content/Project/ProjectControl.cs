@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using OBRANOR.Mobile.API.Lite.Services.Order;
-using SysaTix.Content.Project.IO;
 using SysaTix.Core.Files;
 using SysaTix.Core.Defines;
 

@@ -259,9 +259,9 @@ namespace SysaTix.Content.Project
             STLMgrInstance.SetYawImplant(selectedImplantData, newYaw);
 
             ChangeImplant(selectedImplantData.teethNumber,
-                          selectedImplantData.originCompanyName,
-                          selectedImplantData.originBrandName,
-                          selectedImplantData.originImplantName,
+                          selectedImplantData.originCompanyCode,
+                          selectedImplantData.originBrandCode,
+                          selectedImplantData.originImplantCode,
                           selectedImplantData.originAbutmentBaseType,
                           selectedImplantData.originAbutmentSubType,
                           onNext);
@@ -336,9 +336,9 @@ namespace SysaTix.Content.Project
                     float                                           originNewYaw = implantData.originRotateYaw + implantData.originYawKeyInput;
                     STLMgrInstance.SetYawImplant(implantData, originNewYaw);
                     ChangeImplant(teethNumber,
-                                  implantData.originCompanyName,
-                                  implantData.originBrandName,
-                                  implantData.originImplantName,
+                                  implantData.originCompanyCode,
+                                  implantData.originBrandCode,
+                                  implantData.originImplantCode,
                                   implantData.originAbutmentBaseType,
                                   implantData.originAbutmentSubType,
                                   null);

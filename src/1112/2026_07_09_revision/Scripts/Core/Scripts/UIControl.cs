@@ -4,13 +4,9 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using UniRx;
-using SysaTix.Content.Main;
 using SysaTix.Core.Defines;
-using SysaTix.Core.Device;
 using SysaTix.Core.Files;
-using SysaTix.Core.Service;
 using SysaTix.Core.Sound;
-using SysaTix.Content.Project.Surgery;
 
 namespace SysaTix.Content.Project.UI
 {

@@ -11,7 +11,6 @@ using UniRx;
 using SysaTix.Core.Defines;
 using SysaTix.Core.Files;
 using SysaTix.Core.Sound;
-using SysaTix.Core.Device;
 using SysaTix.Content.Popup;
 
 namespace SysaTix.Content.Project.UI
