@@ -525,6 +525,7 @@ namespace SysaTix.Content.Project.UI
 
                 switch (type)
                 {
+                    default:
                     case DentalType.International:
                         string t2Number = UICtrlImplantSelect.GetDentalNumber(iTeethNumber, DentalType.Universal);
                         strDentalNumber = string.Format("{0}({1})", iTeethNumber, t2Number);
@@ -713,6 +714,7 @@ namespace SysaTix.Content.Project.UI
             {
                 switch (optValue.dentalType)
                 {
+                    default:
                     case DentalType.International:
                         dentalPropertyText = $"{FileManager.Instance.GetLanguageData(80025)} ( {FileManager.Instance.GetLanguageData(80026)} )\r\n";
                         break;

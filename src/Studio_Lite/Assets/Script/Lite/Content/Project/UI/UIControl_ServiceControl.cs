@@ -99,7 +99,7 @@ namespace SysaTix.Content.Project.UI
                 var btnRequest = FindButton("btnServiceRequest");
                 if (btnRequest != null)
                 {
-                    Image btnImage = btnRequest.GetComponentInChildren<Image>();
+                    Image btnImage = btnRequest.transform.Find("Image")?.GetComponent<Image>();
                     if (btnImage != null)
                     {
                         btnImage.color = Color.white;
@@ -115,7 +115,7 @@ namespace SysaTix.Content.Project.UI
                 var btnConfirm = FindButton("btnServiceConfirm");
                 if (btnConfirm != null)
                 {
-                    Image btnImage = btnConfirm.GetComponentInChildren<Image>();
+                    Image btnImage = btnConfirm.transform.Find("Image")?.GetComponent<Image>();
                     if (btnImage != null)
                     {
                         btnImage.color = Color.white;
