@@ -1,10 +1,8 @@
-using System;
 using System.IO;
 using System.Linq;
 using SysaTix.Content.Loader;
 using SysaTix.Core.Defines;
 using SysaTix.Core.Sceen;
-using SysaTix.Player;
 using SysaTix.Server;
 using UnityEngine;
 using UnityEngine.UI;
@@ -53,6 +51,7 @@ namespace SysaTix.Tests
             Do("toggle toggleOnlyDiagnose off");
             StepUntil(() => Rows() == 12, "the first page of all orders");
             Assert.Contains("textItemCount: \"15\"", Screen());
+            Assert.Equal(1f, GameObject.Find("scrollViewOrderList").GetComponent<ScrollRect>().verticalNormalizedPosition);
 
             Pull(340f);
             StepUntil(() => Rows() == 15, "the next page");

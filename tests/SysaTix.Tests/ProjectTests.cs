@@ -8,7 +8,6 @@ using SysaTix.Content.Project;
 using SysaTix.Content.Project.UI;
 using SysaTix.Core.Defines;
 using SysaTix.Core.Files;
-using SysaTix.Core.Sceen;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;

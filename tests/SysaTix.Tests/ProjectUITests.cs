@@ -1,12 +1,9 @@
 using System.IO;
 using System.Linq;
-using SysaTix.Content.Loader;
 using SysaTix.Content.Project;
 using SysaTix.Content.Project.UI;
 using SysaTix.Core.Defines;
 using SysaTix.Core.Files;
-using SysaTix.Core.Sceen;
-using SysaTix.Server;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;

@@ -1535,7 +1535,7 @@ namespace SysaTix.Content.OrderList
 			}
 
 			// 스크롤 맨 위로 이동
-			scrollViewOrderList.verticalNormalizedPosition = 0f;
+			scrollViewOrderList.verticalNormalizedPosition = 1f;
 		}
 
 		/// <summary>
