@@ -107,6 +107,7 @@ namespace UnityEngine
             Time.time = 0f;
             Time.frameCount = 0;
             Screen.SetResolution(1920, 1080, true);
+            Input.Reset();
             Application.ResetQuitHandlers();
         }
         #endregion

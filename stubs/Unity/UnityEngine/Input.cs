@@ -103,6 +103,14 @@ namespace UnityEngine
             s_ButtonsUp.Add(buttonName);
         }
 
+        /// <summary>A fresh start of the player: nothing held, the pointer at the origin.</summary>
+        internal static void Reset()
+        {
+            s_MouseHeld.Clear();
+            mousePosition = Vector3.zero;
+            EndFrame();
+        }
+
         internal static void EndFrame()
         {
             s_ButtonsUp.Clear();
