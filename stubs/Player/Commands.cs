@@ -14,6 +14,7 @@ namespace SysaTix.Player
     public static class Commands
     {
         private static GameObject s_Pressed;
+        private static GameObject s_Dragged;
 
         /// <summary>Runs one command; returns the seconds to wait before the next one.</summary>
         public static float Run(string line, TextWriter output)
@@ -56,12 +57,24 @@ namespace SysaTix.Player
                     });
                 case "mouse":
                 case "tap":
+                    Vector3 start = Input.mousePosition;
                     Input.MoveMouse(new Vector3(float.Parse(arg, CultureInfo.InvariantCulture), float.Parse(rest, CultureInfo.InvariantCulture), 0f));
                     if (parts[0] == "tap")
                     {
                         Input.PressMouseButton(0);
                         Input.ReleaseMouseButton(0);
                     }
+                    else if (s_Pressed != null)
+                        Drag(start);
+                    return 0f;
+                case "button":
+                    if (rest == "down")
+                        Input.PressMouseButton(int.Parse(arg, CultureInfo.InvariantCulture));
+                    else
+                        Input.ReleaseMouseButton(int.Parse(arg, CultureInfo.InvariantCulture));
+                    return 0f;
+                case "wheel":
+                    Input.TurnWheel(float.Parse(arg, CultureInfo.InvariantCulture));
                     return 0f;
                 case "key":
                     Input.ReleaseButton(arg);
@@ -78,7 +91,7 @@ namespace SysaTix.Player
                     Application.Quit();
                     return 0f;
                 default:
-                    output.WriteLine("unknown command: " + parts[0] + " (click, down, up, type, toggle, select, slide, mouse, tap, key, file, wait, screen, quit)");
+                    output.WriteLine("unknown command: " + parts[0] + " (click, down, up, type, toggle, select, slide, mouse, tap, button, wheel, key, file, wait, screen, quit)");
                     return 0f;
             }
         }
@@ -104,6 +117,7 @@ namespace SysaTix.Player
             if (es != null && ExecuteEvents.GetEventHandler<ISelectHandler>(go) != es.currentSelectedGameObject)
                 es.SetSelectedGameObject(null);
             s_Pressed = go;
+            s_Dragged = null;
             Input.PressMouseButton(0);
             ExecuteEvents.Execute(go, Pointer(), ExecuteEvents.pointerDownHandler);
         }
@@ -114,7 +128,24 @@ namespace SysaTix.Player
             ExecuteEvents.Execute(go, Pointer(), ExecuteEvents.pointerUpHandler);
             if (s_Pressed == go)
                 ExecuteEvents.Execute(go, Pointer(), ExecuteEvents.pointerClickHandler);
+            if (s_Dragged != null)
+                ExecuteEvents.Execute(s_Dragged, Pointer(), ExecuteEvents.endDragHandler);
             s_Pressed = null;
+            s_Dragged = null;
+        }
+
+        /// <summary>The pointer moved from a start point while held on an object: the drag begins there, then follows the pointer.</summary>
+        private static void Drag(Vector3 start)
+        {
+            var data = new PointerEventData(EventSystem.current) { position = start };
+            if (s_Dragged == null)
+            {
+                s_Dragged = ExecuteEvents.GetEventHandler<IDragHandler>(s_Pressed);
+                ExecuteEvents.Execute(s_Dragged, data, ExecuteEvents.beginDragHandler);
+            }
+            data.position = Input.mousePosition;
+            data.delta = Input.mousePosition - start;
+            ExecuteEvents.Execute(s_Dragged, data, ExecuteEvents.dragHandler);
         }
 
         private static void Type(GameObject go, string text)

@@ -9,7 +9,8 @@ namespace SysaTix.Player
     {
         /// <summary>
         /// One object holding the project's controls and managers; the 3D models live under "ModelBase" in CT pixels,
-        /// each CT view is a holder (scaled so that its camera's size fits the section) with its camera and section quad.
+        /// each CT view is a holder with its camera and section quad, scaled so that at its reset size (times the pixel rate, 0.4 at
+        /// 0.5 mm) the camera shows the section with a small margin, within ViewControl's size limits (1 to 2.5; 70 to 250 in 3D).
         /// </summary>
         private static void Project()
         {
@@ -33,15 +34,15 @@ namespace SysaTix.Player
             Set(surgery, "ctShaderInfos", filters);
 
             string[] views = { "Top", "Side", "Front" };
-            float[] sizes = { 1.0f, 1.5f, 1.5f };
+            float[] sizes = { 3.0f, 4.0f, 4.0f };
             for (int i = 0; i < views.Length; i++)
             {
                 var holder = new GameObject("View" + views[i]);
                 holder.transform.position = new Vector3(1000f * (i + 1), 0f, 0f);
-                holder.transform.localScale = Vector3.one * 0.01f;
+                holder.transform.localScale = Vector3.one * 0.025f;
                 var camera = new GameObject("camera" + views[i]).AddComponent<Camera>();
                 camera.transform.SetParent(holder.transform, false);
-                camera.transform.localPosition = new Vector3(0f, 0f, -10f);
+                camera.transform.localPosition = new Vector3(0f, 0f, -400f); // 10 world units before the section, past the near clip plane
                 camera.orthographicSize = sizes[i];
                 var section = new GameObject("Section" + views[i]);
                 section.transform.SetParent(holder.transform, false);
@@ -61,7 +62,7 @@ namespace SysaTix.Player
             var model = new GameObject("cameraModel").AddComponent<Camera>();
             model.transform.SetParent(preset.transform, false);
             model.transform.localPosition = new Vector3(0f, 0f, -500f);
-            model.orthographicSize = 150f;
+            model.orthographicSize = 250f;
             var gizmo = new GameObject("cameraGizmo").AddComponent<Camera>();
             gizmo.transform.SetParent(preset.transform, false);
             gizmo.transform.localPosition = model.transform.localPosition;

@@ -22,11 +22,10 @@ namespace SysaTix.Tests
             return GameObject.Find("scrollViewOrderList").GetComponent<ScrollRect>().content.childCount;
         }
 
-        /// <summary>Drags the online list's content to a position, as a finger pulling past its end, and lets go.</summary>
+        /// <summary>Drags the online list (up if positive) with the pointer held on it, as a finger pulling past its end, and lets go.</summary>
         private static void Pull(float y)
         {
-            Do("down scrollViewOrderList");
-            GameObject.Find("scrollViewOrderList").GetComponent<ScrollRect>().content.anchoredPosition = new Vector2(0f, y);
+            Do("mouse 400 300", "down scrollViewOrderList", "mouse 400 " + (300f + y).ToString(System.Globalization.CultureInfo.InvariantCulture));
             Engine.Step(TestServer.Frame);
             Do("up scrollViewOrderList");
             Engine.Step(TestServer.Frame);

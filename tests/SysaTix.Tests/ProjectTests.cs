@@ -112,8 +112,8 @@ namespace SysaTix.Tests
             Assert.Contains("mandible / 0.500mm", Screen());
 
             AssertNear(new Vector3(0f, 9f, 1.02f), GameObject.Find("ModelCamPreset").transform.localPosition, 0.05f);
-            Assert.Equal(0.4f, GameObject.Find("cameraTop").GetComponent<Camera>().orthographicSize, 2);
-            Assert.Equal(0.6f, GameObject.Find("cameraFront").GetComponent<Camera>().orthographicSize, 2);
+            Assert.Equal(1.2f, GameObject.Find("cameraTop").GetComponent<Camera>().orthographicSize, 2);
+            Assert.Equal(1.6f, GameObject.Find("cameraFront").GetComponent<Camera>().orthographicSize, 2);
             Assert.Empty(Engine.UnhandledExceptions);
         }
 

@@ -79,6 +79,51 @@ namespace SysaTix.Tests
         }
 
         [Fact]
+        public void TheWheelZoomsTheViewUnderThePointerDragsPanAndTurnTheModelOrTheImplantAndTheCameraResetRestoresTheViews()
+        {
+            OpenSample();
+            Camera top = GameObject.Find("cameraTop").GetComponent<Camera>(), model = GameObject.Find("cameraModel").GetComponent<Camera>();
+            Transform preset = GameObject.Find("ModelCamPreset").transform;
+            Vector3 home = preset.localPosition;
+            Do("mouse 630 345", "wheel 0.1");
+            Frames(1);
+            Assert.InRange(top.orthographicSize, 1f, 1.199f);
+            Do("wheel -0.1");
+            Frames(1);
+            Do("wheel -0.1");
+            Frames(1);
+            Assert.InRange(top.orthographicSize, 1.201f, 2.5f);
+            Do("mouse 630 800", "wheel 0.1");
+            Frames(1);
+            Assert.InRange(model.orthographicSize, 70f, 99.99f);
+
+            Do("button 1 down", "mouse 680 800");
+            Frames(1);
+            Do("button 1 up");
+            Assert.True(Vector3.Distance(home, preset.localPosition) > 1f, "panned");
+            Do("button 0 down", "mouse 680 850");
+            Frames(1);
+            Do("button 0 up");
+            Frames(1);
+            Assert.NotEqual(Quaternion.identity, preset.localRotation);
+            Do("toggle toggleLock off");
+            Frames(1);
+            Do("mouse 700 400", "button 0 down");
+            Frames(1);
+            Do("mouse 760 345");
+            Frames(1);
+            Do("button 0 up");
+            Assert.NotEqual(Quaternion.identity, Implant(36).currentRotation);
+
+            Do("click btnCameraReset");
+            Frames(20);
+            Assert.Equal(1.2f, top.orthographicSize, 2);
+            Assert.Equal(100f, model.orthographicSize, 1);
+            Assert.Equal(Quaternion.identity, preset.localRotation);
+            Assert.True(preset.localPosition == home);
+        }
+
+        [Fact]
         public void ToothButtonsAddSelectChangeRemoveAndLockImplants()
         {
             OpenSample();
@@ -154,6 +199,12 @@ namespace SysaTix.Tests
             Do("up btnArrowTop");
             Assert.False(Surgery.IsControlMove);
             Assert.True(Implant(36).currentPosition == new Vector3(43f, 4f, 39f), "moved with the pointer in the top view");
+
+            Do("down btnSecondFreeMove", "mouse 630 345");
+            Frames(1);
+            Do("up btnSecondFreeMove");
+            Assert.False(Surgery.IsControlMove);
+            Assert.True(Implant(36).currentPosition == new Vector3(18f, 4f, 14f), "dragged back with the free-move button");
         }
 
         [Fact]

@@ -1,8 +1,9 @@
 // Stand-in for Unity's UnityEngine.UI.ScrollRect (the engine can't be had here): the view is the ScrollRect's own
 // RectTransform and the content is anchored at the view's top-left, so content.anchoredPosition.y = 0 shows the
 // top (verticalNormalizedPosition 1) and grows as the view scrolls down. As in Unity, content smaller than the
-// view counts as the view's size, and onValueChanged(normalizedPosition) fires in LateUpdate whenever the
-// content's position or size or the view's size changed since the last time. A content pulled outside its range
+// view counts as the view's size, a drag moves the content with the pointer from where the drag began, and
+// onValueChanged(normalizedPosition) fires in LateUpdate whenever the content's position or size or the view's
+// size changed since the last time. A content pulled outside its range
 // stays there while the mouse button is held; in the frame the button is released it is reported there once
 // more and then brought back (in one frame, where Unity's elastic movement takes a few).
 using System;
@@ -12,7 +13,7 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI
 {
     [RequireComponent(typeof(RectTransform))]
-    public class ScrollRect : UIBehaviour
+    public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler
     {
         [Serializable]
         public class ScrollRectEvent : UnityEvent<Vector2>
@@ -30,6 +31,10 @@ namespace UnityEngine.UI
         private Vector2 m_PrevContentSize;
         [NonSerialized]
         private Vector2 m_PrevViewSize;
+        [NonSerialized]
+        private Vector2 m_PointerStart;
+        [NonSerialized]
+        private Vector2 m_ContentStartPosition;
 
         public RectTransform content
         {
@@ -88,6 +93,19 @@ namespace UnityEngine.UI
             float view = axis == 0 ? ViewSize.x : ViewSize.y;
             float size = axis == 0 ? m_Content.sizeDelta.x : m_Content.sizeDelta.y;
             return Math.Max(size, view) - view;
+        }
+
+        public virtual void OnBeginDrag(PointerEventData eventData)
+        {
+            m_PointerStart = eventData.position;
+            if (m_Content != null)
+                m_ContentStartPosition = m_Content.anchoredPosition;
+        }
+
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+            if (m_Content != null)
+                m_Content.anchoredPosition = m_ContentStartPosition + eventData.position - m_PointerStart;
         }
 
         protected virtual void LateUpdate()

@@ -32,6 +32,7 @@ namespace UnityEngine
         private static readonly HashSet<int> s_MouseUp = new HashSet<int>();
 
         private static Vector3 s_MouseDelta;
+        private static float s_Wheel;
 
         public static Vector3 mousePosition { get; private set; }
 
@@ -50,10 +51,11 @@ namespace UnityEngine
             throw new System.ArgumentException("Index out of bounds.");
         }
 
-        // "Mouse X"/"Mouse Y": the pointer's movement this frame times the Input Manager's default sensitivity 0.1.
+        // "Mouse X"/"Mouse Y": the pointer's movement this frame times the Input Manager's default sensitivity 0.1;
+        // "Mouse ScrollWheel": the wheel's turn this frame (positive forward).
         public static float GetAxis(string axisName)
         {
-            return axisName == "Mouse X" ? s_MouseDelta.x * 0.1f : axisName == "Mouse Y" ? s_MouseDelta.y * 0.1f : 0f;
+            return axisName == "Mouse X" ? s_MouseDelta.x * 0.1f : axisName == "Mouse Y" ? s_MouseDelta.y * 0.1f : axisName == "Mouse ScrollWheel" ? s_Wheel : 0f;
         }
 
         public static bool GetButtonUp(string buttonName)
@@ -97,6 +99,12 @@ namespace UnityEngine
             mousePosition = position;
         }
 
+        /// <summary>Player API: the mouse wheel turns (forward if positive) during the next frame.</summary>
+        public static void TurnWheel(float amount)
+        {
+            s_Wheel += amount;
+        }
+
         /// <summary>Player API: the virtual button is released during the next frame.</summary>
         public static void ReleaseButton(string buttonName)
         {
@@ -117,6 +125,7 @@ namespace UnityEngine
             s_MouseDown.Clear();
             s_MouseUp.Clear();
             s_MouseDelta = Vector3.zero;
+            s_Wheel = 0f;
         }
     }
 }
