@@ -3,9 +3,9 @@
 // top (verticalNormalizedPosition 1) and grows as the view scrolls down. As in Unity, content smaller than the
 // view counts as the view's size, a drag moves the content with the pointer from where the drag began, and
 // onValueChanged(normalizedPosition) fires in LateUpdate whenever the content's position or size or the view's
-// size changed since the last time. A content pulled outside its range
-// stays there while the mouse button is held; in the frame the button is released it is reported there once
-// more and then brought back (in one frame, where Unity's elastic movement takes a few).
+// size changed since the last time. A content pulled outside its range stays there while the mouse button is
+// held; in the frame the button is released it is reported there once more and then brought back (in one
+// frame, where Unity's elastic movement takes a few).
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
