@@ -95,6 +95,14 @@ namespace SysaTix.Core.Files
                     backMsg.AppendLine(this.GetLanguageData(91091));
                     UIPopupManager.Instance.PopupOpen(PopupButtonType.CHECK, backMsg.ToString(), null);
                 }
+                else
+                {
+                    StringBuilder backMsg = new StringBuilder();
+                    backMsg.AppendLine(this.GetLanguageData(80023));
+                    backMsg.AppendLine();
+                    backMsg.AppendLine(this.GetLanguageData(91092));
+                    UIPopupManager.Instance.PopupOpen(PopupButtonType.CHECK, backMsg.ToString(), null);
+                }
             });
         }
 
@@ -110,13 +118,23 @@ namespace SysaTix.Core.Files
 
             using (MemoryStream mStream = new MemoryStream())
             {
-                byte[] bytes = File.ReadAllBytes(fileName);
-                mStream.Write(bytes, 0, bytes.Length);
-                mStream.Position = 0;
+                Dictionary<string, byte[]> dicFiles = null;
+
+                try
+                {
+                    byte[] bytes = File.ReadAllBytes(fileName);
+                    mStream.Write(bytes, 0, bytes.Length);
+                    mStream.Position = 0;
+
+                    dicFiles = binaryFormatter.Deserialize(mStream) as Dictionary<string, byte[]>;
+                }
+                catch (Exception exe)
+                {
+                    Debug.Log(string.Format("restore file load failed : {0} msg : {1}", fileName, exe.Message));
+                    isSuccess = false;
+                }
 
                 int count = 0;
-
-                Dictionary<string, byte[]> dicFiles = binaryFormatter.Deserialize(mStream) as Dictionary<string, byte[]>;
 
                 if (dicFiles != null)
                 {
@@ -125,6 +143,15 @@ namespace SysaTix.Core.Files
                     while (iter.MoveNext())
                     {
                         string contentsPath = iter.Current.Key;
+
+                        if (IsPathInsideFolder(destPath, destPath + contentsPath) == false)
+                        {
+                            Debug.Log(string.Format("restory file path not allowed : {0}", contentsPath));
+                            isSuccess = false;
+                            count = count + 1;
+                            continue;
+                        }
+
                         string directoryName = Path.GetDirectoryName(destPath + contentsPath);
                         string fullPath = Path.GetFullPath(destPath + contentsPath);
 
@@ -160,8 +187,16 @@ namespace SysaTix.Core.Files
                     backMsg.AppendLine(this.GetLanguageData(91091));
                     UIPopupManager.Instance.PopupOpen(PopupButtonType.CHECK, backMsg.ToString(), null);
                 }
+                else
+                {
+                    StringBuilder backMsg = new StringBuilder();
+                    backMsg.AppendLine(this.GetLanguageData(80023));
+                    backMsg.AppendLine();
+                    backMsg.AppendLine(this.GetLanguageData(91092));
+                    UIPopupManager.Instance.PopupOpen(PopupButtonType.CHECK, backMsg.ToString(), null);
+                }
 
-                dicFiles.Clear();
+                dicFiles?.Clear();
 
                 binaryFormatter = null;
             }
@@ -175,9 +210,33 @@ namespace SysaTix.Core.Files
             public override Type BindToType(string assemblyName, string typeName)
             {
                 if (assemblyName.StartsWith("mscorlib") && typeName.StartsWith("System.Collections.Generic."))
-                    return Type.GetType(string.Format("{0}, {1}", typeName, assemblyName));
+                {
+                    Type type = Type.GetType(string.Format("{0}, {1}", typeName, assemblyName));
+                    if (type != null && IsAllowedType(type))
+                        return type;
+                }
 
                 throw new SerializationException("restore type not allowed : " + typeName);
+            }
+
+            private static bool IsAllowedType(Type type)
+            {
+                if (type == typeof(string) || type == typeof(byte[]))
+                    return true;
+
+                if (type.IsArray)
+                    return IsAllowedType(type.GetElementType());
+
+                if (type.Namespace != "System.Collections.Generic")
+                    return false;
+
+                foreach (Type argument in type.GetGenericArguments())
+                {
+                    if (IsAllowedType(argument) == false)
+                        return false;
+                }
+
+                return true;
             }
         }
 
@@ -390,17 +449,25 @@ namespace SysaTix.Core.Files
             catch (Exception e)
             {
                 Debug.LogError($"백업 파일 헤더 작성 실패: {e.Message}");
-                writer?.Close();
-                fs?.Close();
+                DiscardIncompleteBackup(writer, fs, targetFile);
                 yield break;
             }
 
             // 실제 파일 데이터 작성 (비동기)
             int processedFiles = 0;
 
+            Exception writeError = null;
+
             foreach (var entry in fileEntries)
             {
-                yield return WriteFileDataCoroutine(writer, entry);
+                yield return RunSafely(WriteFileDataCoroutine(writer, entry), e => writeError = e);
+
+                if (writeError != null)
+                {
+                    Debug.LogError($"백업 파일 데이터 작성 실패: {writeError.Message}");
+                    DiscardIncompleteBackup(writer, fs, targetFile);
+                    yield break;
+                }
 
                 processedFiles++;
 
@@ -423,7 +490,7 @@ namespace SysaTix.Core.Files
             if (sourceStream == null)
             {
                 Debug.LogError($"파일 열기 실패: {entry.FullPath}");
-                yield break;
+                throw new IOException($"파일 열기 실패: {entry.FullPath}");
             }
 
             byte[] buffer = new byte[BUFFER_SIZE];
@@ -593,11 +660,26 @@ namespace SysaTix.Core.Files
             // 실제 데이터 복원 (비동기)
             int restoredFiles = 0;
 
+            Exception restoreError = null;
+
             foreach (var entry in fileEntries)
             {
                 string targetPath = Path.Combine(restoreFolder, entry.RelativePath);
 
-                yield return ReadFileDataCoroutine(reader, targetPath, entry);
+                if (IsPathInsideFolder(restoreFolder, targetPath))
+                    yield return RunSafely(ReadFileDataCoroutine(reader, targetPath, entry), e => restoreError = e);
+                else
+                    restoreError = new IOException($"복원 경로 허용 안 됨: {entry.RelativePath}");
+
+                if (restoreError != null)
+                {
+                    Debug.LogError($"파일 복원 실패: {restoreError.Message}");
+                    reader?.Close();
+                    fs?.Close();
+                    isBackupInProgress = false;
+                    done?.Invoke(false);
+                    yield break;
+                }
 
                 restoredFiles++;
 
@@ -676,7 +758,8 @@ namespace SysaTix.Core.Files
                 if (bytesRead == 0)
                 {
                     Debug.LogError($"예상치 못한 파일 종료: {targetPath}");
-                    break;
+                    targetStream.Close();
+                    throw new EndOfStreamException($"예상치 못한 파일 종료: {targetPath}");
                 }
 
                 targetStream.Write(buffer, 0, bytesRead);
@@ -741,6 +824,64 @@ namespace SysaTix.Core.Files
             catch (Exception e)
             {
                 Debug.LogWarning($"타임스탬프 설정 실패: {filePath} - {e.Message}");
+            }
+        }
+
+        private IEnumerator RunSafely(IEnumerator routine, Action<Exception> onError)
+        {
+            while (true)
+            {
+                object current;
+                try
+                {
+                    if (routine.MoveNext() == false)
+                        yield break;
+                    current = routine.Current;
+                }
+                catch (Exception e)
+                {
+                    onError?.Invoke(e);
+                    yield break;
+                }
+                yield return current;
+            }
+        }
+
+        private void DiscardIncompleteBackup(BinaryWriter writer, FileStream fs, string filePath)
+        {
+            try
+            {
+                writer?.Close();
+                fs?.Close();
+            }
+            catch (Exception e)
+            {
+                Debug.LogWarning($"백업 파일 닫기 실패: {filePath} - {e.Message}");
+            }
+
+            try
+            {
+                File.Delete(filePath);
+            }
+            catch (Exception e)
+            {
+                Debug.LogWarning($"백업 파일 삭제 실패: {filePath} - {e.Message}");
+            }
+        }
+
+        private static bool IsPathInsideFolder(string folder, string path)
+        {
+            try
+            {
+                string root = Path.GetFullPath(folder);
+                if (root.EndsWith(Path.DirectorySeparatorChar.ToString()) == false && root.EndsWith(Path.AltDirectorySeparatorChar.ToString()) == false)
+                    root += Path.DirectorySeparatorChar;
+
+                return Path.GetFullPath(path).StartsWith(root, StringComparison.Ordinal);
+            }
+            catch (Exception)
+            {
+                return false;
             }
         }
 
