@@ -72,7 +72,7 @@ namespace SysaTix.Core.Files
                 if (File.Exists(stdPath) == true)
                 {
                     stdBytes = File.ReadAllBytes(stdPath);
-                    startstdindex = startindex + smdBytes.Length;
+                    startstdindex = (smdBytes != null) ? startindex + smdBytes.Length : 28 + projBytes.Length + ctdBytes.Length;
 
                     ChangeStartIndexInTexHeaderForMPack(ref stdBytes, false, startstdindex);
                 }
