@@ -69,6 +69,9 @@ namespace OBRANOR.Mobile.Framework.Net.Web
             {
                 try
                 {
+                    if (webRequest.result != UnityWebRequest.Result.Success)
+                        throw new Exception(webRequest.error);
+
                     byte[] resultFileData = webRequest.downloadHandler.data;
 
                     var resultTransferFile = new ByteTransferResult()
@@ -178,6 +181,9 @@ namespace OBRANOR.Mobile.Framework.Net.Web
                         {
                             try
                             {
+                                if (webRequest.result != UnityWebRequest.Result.Success)
+                                    throw new Exception(webRequest.error);
+
                                 byte[] resultFileData = webRequest.downloadHandler.data;
                                 File.WriteAllBytes(currentProcessTransferEntity.LocalPath, resultFileData);
                             }
@@ -198,6 +204,20 @@ namespace OBRANOR.Mobile.Framework.Net.Web
                         }
                         break;
                     case FileTransferMode.Upload:
+                        if (webRequest.result != UnityWebRequest.Result.Success)
+                        {
+                            var failUploadFile = new FileTransferResult()
+                            {
+                                Entity = currentProcessTransferEntity,
+                                Status = FileTransferStatus.Fail,
+                                Message = webRequest.error
+                            };
+
+                            observer.OnNext(failUploadFile);
+                            observer.OnCompleted();
+
+                            yield break;
+                        }
                         break;
                 }
 
