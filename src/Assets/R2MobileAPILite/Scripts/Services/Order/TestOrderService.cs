@@ -199,6 +199,7 @@ namespace OBRANOR.Mobile.API.Lite.Services.Order
 
 				sb.Append(((int)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds).ToString());
 				sb.Append(new Random().Next(1, 9));
+				sb.Append(i.ToString("D2"));
 
 				var orderInfo = new OrderInfo()
 				{
