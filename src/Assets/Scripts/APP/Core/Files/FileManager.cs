@@ -645,7 +645,8 @@ namespace SysaTix.Core.Files
                 yield break;
             }
 
-            IsVersionParsing(asset.downloadHandler.data, done);
+            if (false == IsVersionParsing(asset.downloadHandler.data, done))
+                done?.Invoke(false, string.Empty);
 
             asset.Dispose();
             Resources.UnloadUnusedAssets();
