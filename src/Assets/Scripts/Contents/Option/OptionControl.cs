@@ -303,7 +303,7 @@ namespace SysaTix.Content.Option
                     case "toggleBG_Black":
                         {
                             if (optionValue.projectBGColor == UnityEngine.Color.white)
-                                item.isOn = true;
+                                item.isOn = false;
                             else
                             {
                                 item.isOn = false;
@@ -317,7 +317,7 @@ namespace SysaTix.Content.Option
                     case "toggleBG_Green":
                         {
                             if (optionValue.projectBGColor == UnityEngine.Color.white)
-                                item.isOn = true;
+                                item.isOn = false;
                             else
                             {
                                 item.isOn = false;
