@@ -444,6 +444,7 @@ namespace SysaTix.Core.RalsaBex
                     {
                         // 에러 팝업
                         ResponseError(infoResponse.Error, FunctionCode.GetOrderInfo);
+                        onNext?.Invoke(null);
                     }
                 },
                 e =>

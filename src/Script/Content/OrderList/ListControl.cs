@@ -782,6 +782,9 @@ namespace SysaTix.Content.OrderList
 					RalsaBexEX.GetOrderInfo(orderNo,
 						(info) =>
 						{
+							if ( info == null )
+								return;
+
 							RemoveOnlineOrderList();
 							List<OrderInfo> tmp = new List<OrderInfo>();
 							tmp.Add(info);
