@@ -1084,7 +1084,7 @@ namespace SysaTix.Content.Project
             {
                 // 위에서 받은 모델 정보에 Null Check
                 // 선택되어 있는 모델 이름과 index의 Implant stlModel 성의 이름이 같은 경우 하이라이트 = true, else false
-                bool bIsHighLight = selectedModel != null && UICtrlInstance.GetCurrentObjectType == SelectedObjectType.IMPLANT ?
+                bool bIsHighLight = selectedModel != null && implants[i].stlModel != null && UICtrlInstance.GetCurrentObjectType == SelectedObjectType.IMPLANT ?
                                     string.Equals(selectedModel.name, implants[i].stlModel.name) : false;
 
                 // 절단선 생성
@@ -1103,7 +1103,7 @@ namespace SysaTix.Content.Project
             for (int i = 0; i < pins.Length; ++i)
             {
                 // 위 과정과 마찬가지로 진행
-                bool bIsHighLight = selectedModel != null && UICtrlInstance.GetCurrentObjectType == SelectedObjectType.ANCHOR_PIN ?
+                bool bIsHighLight = selectedModel != null && pins[i].stlModel != null && UICtrlInstance.GetCurrentObjectType == SelectedObjectType.ANCHOR_PIN ?
                                     string.Equals(selectedModel.name, pins[i].stlModel.name) : false;
                 CreateAnchorPinSectionLine(pins[i], bIsHighLight, vCenterPos, vNormalTop, vNormalFront, vNormalSide);
             }
