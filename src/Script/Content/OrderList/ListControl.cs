@@ -235,6 +235,7 @@ namespace SysaTix.Content.OrderList
 					if ( filePath.Contains(".mpack") )
 					{
 						string fileName = System.IO.Path.GetFileNameWithoutExtension(filePath);
+						string packPath = filePath;
 
 						StringBuilder message = new StringBuilder();
 						message.AppendLine(FileManager.Instance.GetLanguageData(91096));
@@ -245,7 +246,7 @@ namespace SysaTix.Content.OrderList
 							{
 								if ( eventData == PopupEvent.CONFIRM )
 								{
-									byte[] bytes = FileManager.Instance.LoadLocalFileBytes(filePath);
+									byte[] bytes = FileManager.Instance.LoadLocalFileBytes(packPath);
 									SaveAndStartMpack(bytes, fileName);
 								}
 							});
