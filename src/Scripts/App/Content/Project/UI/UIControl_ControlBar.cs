@@ -46,6 +46,8 @@ namespace SysaTix.Content.Project.UI
 
         /// <summary> Store container of arrow object for move </summary>
         private Transform updateMoveArrow = null;
+        /// <summary> Store free move button drag state </summary>
+        private bool isFreeMoveDragging = false;
         /// <summary> Store Main UI Camera </summary>
         private Camera uiMainCamera = null;
 
@@ -693,6 +695,13 @@ namespace SysaTix.Content.Project.UI
             {
                 return;
             }
+
+            // Drag event repeats every frame; handle only its first call.
+            if (isDown == true && isFreeMoveDragging == true)
+            {
+                return;
+            }
+            isFreeMoveDragging = isDown;
 
             //-----------------------------------
             // Play click sound.
