@@ -503,6 +503,11 @@ namespace SysaTix.Content.Project.UI
 
                 selectedProduct = item.name;
                 selectedInformation = FileManager.Instance.GetFirstImplantCodeOfImplantList(selectedManufacture, selectedProduct);
+                if (FileManager.Instance.IsShowAbutmentList(selectedBaseType, selectedManufacture, selectedProduct) == false)
+                {
+                    selectedBaseType = 0;   // 클라운 기준 정보
+                    selectedSubType = 0;    // 클라운 세분화 정보
+                }
 
                 ScrollViewItemEX.RemoveScrollViewItem(scrollImplantInfomations.content);
                 CreateImplantInformationItems();
