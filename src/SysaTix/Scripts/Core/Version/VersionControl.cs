@@ -53,7 +53,7 @@ namespace SysaTix.Core.Version
 
                     if (currentVersion < nextVersion)
                     {
-                        VersionUpdate(true, metaInfo.Version, metaInfo.Url, isWarningOnly);
+                        VersionUpdate(true, metaInfo.Version, metaInfo.Url, isWarningOnly, () => call?.Invoke(VersionCheckStatus.PASS, metaInfo.HistoryUrl));
                     }
                     else
                     {
@@ -67,7 +67,7 @@ namespace SysaTix.Core.Version
             });
         }
 
-        private void VersionUpdate(bool isUp, string NextVersion, string UpdateURL, bool isWarningOnly)
+        private void VersionUpdate(bool isUp, string NextVersion, string UpdateURL, bool isWarningOnly, Action warned)
         {
             StringBuilder sb = new StringBuilder();
 
@@ -118,6 +118,10 @@ namespace SysaTix.Core.Version
                             SceneControl.Instance.IsQuitImmediate = true;
                             Application.Quit();
                         }
+                    }
+                    else
+                    {
+                        warned?.Invoke();
                     }
                 }
             });
