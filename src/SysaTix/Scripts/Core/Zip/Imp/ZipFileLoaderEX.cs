@@ -147,6 +147,10 @@ namespace SysaTix.Core.Zip
 
                     UnZipMemoryStream(zipBytes, fileInfoList, call);
                 }
+                else
+                {
+                    call?.Invoke(false);
+                }
             }));
         }
         #endregion
@@ -266,7 +270,10 @@ namespace SysaTix.Core.Zip
         private static IEnumerator CompressFolderAsync(ZipOutputStream zipStream, int folderOffset, string[] files, Action<int, int> progress, Action done)
         {
             if (files == null || files.Length <= 0)
+            {
+                done?.Invoke();
                 yield break;
+            }
 
             int iMaxCount = files.Length;
             progress?.Invoke(0, iMaxCount);
@@ -364,7 +371,7 @@ namespace SysaTix.Core.Zip
                 return;
             }
 
-            behaviour.StartCoroutine(ExtractFolderAsync(
+            behaviour.StartCoroutine(RunGuarded(ExtractFolderAsync(
                 fileName,
                 password,
                 desPath,
@@ -372,61 +379,88 @@ namespace SysaTix.Core.Zip
             () =>
             {
                 onNext?.Invoke(true);
-            }));
+            }), () => onNext?.Invoke(false)));
         }
 
         private static IEnumerator ExtractFolderAsync(string fileName, string password, string desPath, Action<int, int> progress, Action done)
         {
             var stream = File.OpenRead(fileName);
-            var zipFile = new ZipFile(stream);
-
-            if (!string.IsNullOrEmpty(password))
+            ZipFile zipFile = null;
+            try
             {
-                zipFile.Password = password;
-            }
+                zipFile = new ZipFile(stream);
 
-            int iMaxCount = (int)zipFile.Count;
-            progress?.Invoke(0, iMaxCount);
-
-            yield return new WaitForSeconds(1.0f);
-
-            ZipStrings.CodePage = ZipStrings.SystemDefaultCodePage;
-
-            int iCount = 0;
-            foreach (ZipEntry entry in zipFile)
-            {
-                iCount++;
-
-                if (entry.IsFile)
+                if (!string.IsNullOrEmpty(password))
                 {
-                    string fileName2 = entry.Name;
-                    byte[] buffer = new byte[4096];
-                    string fileFullName = Path.Combine(desPath, fileName2);
-                    if (!IsInsideFolder(desPath, fileFullName))
-                        continue;
-                    Stream zipStream = zipFile.GetInputStream(entry);
-                    string directoryName = Path.GetDirectoryName(fileFullName);
-                    if (!string.IsNullOrEmpty(directoryName))
-                    {
-                        Directory.CreateDirectory(directoryName);
-                    }
+                    zipFile.Password = password;
+                }
 
-                    using (FileStream streamWriter = File.Create(fileFullName))
+                int iMaxCount = (int)zipFile.Count;
+                progress?.Invoke(0, iMaxCount);
+
+                yield return new WaitForSeconds(1.0f);
+
+                ZipStrings.CodePage = ZipStrings.SystemDefaultCodePage;
+
+                int iCount = 0;
+                foreach (ZipEntry entry in zipFile)
+                {
+                    iCount++;
+
+                    if (entry.IsFile)
                     {
-                        StreamUtils.Copy(zipStream, streamWriter, buffer);
+                        string fileName2 = entry.Name;
+                        byte[] buffer = new byte[4096];
+                        string fileFullName = Path.Combine(desPath, fileName2);
+                        if (!IsInsideFolder(desPath, fileFullName))
+                            continue;
+                        Stream zipStream = zipFile.GetInputStream(entry);
+                        string directoryName = Path.GetDirectoryName(fileFullName);
+                        if (!string.IsNullOrEmpty(directoryName))
+                        {
+                            Directory.CreateDirectory(directoryName);
+                        }
+
+                        using (FileStream streamWriter = File.Create(fileFullName))
+                        {
+                            StreamUtils.Copy(zipStream, streamWriter, buffer);
+                        }
+                        progress?.Invoke(iCount, iMaxCount);
+                        yield return new WaitForEndOfFrame();
                     }
-                    progress?.Invoke(iCount, iMaxCount);
-                    yield return new WaitForEndOfFrame();
                 }
             }
-
-            if (zipFile != null)
+            finally
             {
-                zipFile.IsStreamOwner = true;
-                zipFile.Close();
+                if (zipFile != null)
+                {
+                    zipFile.IsStreamOwner = true;
+                    zipFile.Close();
+                }
+                else
+                    stream.Close();
             }
 
             done?.Invoke();
+        }
+
+        private static IEnumerator RunGuarded(IEnumerator routine, Action fail)
+        {
+            while (true)
+            {
+                try
+                {
+                    if (!routine.MoveNext())
+                        yield break;
+                }
+                catch (Exception ex)
+                {
+                    Debug.Log("ExtractZipFile fail : " + ex.Message);
+                    fail?.Invoke();
+                    yield break;
+                }
+                yield return routine.Current;
+            }
         }
         #endregion
 
