@@ -136,7 +136,7 @@ namespace OBRANOR.Mobile.Framework.Net.Web
 
                 webResponseMessage.StatusCode = (WebStatusCode)Enum.ToObject(typeof(WebStatusCode), unityWebRequest.responseCode);
 
-                byte[] bytes = (unityWebRequest.downloadHandler.data != null)
+                byte[] bytes = (unityWebRequest.downloadHandler != null && unityWebRequest.downloadHandler.data != null)
                     ? unityWebRequest.downloadHandler.data : new byte[0];
 
                 webResponseMessage.Content.Set(bytes);
