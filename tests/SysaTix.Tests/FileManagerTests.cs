@@ -258,6 +258,20 @@ namespace SysaTix.Tests
             Assert.Equal("<Project/>", File.ReadAllText(Path.Combine(persistent, "PROJECT/ORD1/ORD1.proj")));
             Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(persistent, "PROJECT/ORD1/m_ORD1.ctd")));
             Assert.Empty(Engine.UnhandledExceptions);
+
+            popup.CloseAll();
+            FileManager.Instance.LanguagePackHeaderLoadBytes(null);
+            FileManager.Instance.LanguagePackDataLoadBytes("English");
+            File.WriteAllBytes(backup, File.ReadAllBytes(backup)[..^1]);
+            FileManager.Instance.StartRestore(backup, FilePath.GetPersistentPath() + "PROJECT/");
+            RunUntil(() => popup.IsOpenedPopup() && !popup.IsDownloadOpened());
+            Assert.EndsWith("Failed.", GameObject.Find("textPopup").GetComponent<Text>().text.TrimEnd());
+
+            popup.CloseAll();
+            File.WriteAllBytes(backup, Encoding.UTF8.GetBytes("PK not a zip"));
+            FileManager.Instance.RestoreProjectToZip(backup, FilePath.GetPersistentPath() + "PROJECT/");
+            RunUntil(() => popup.IsOpenedPopup() && !popup.IsDownloadOpened());
+            Assert.EndsWith("Failed.", GameObject.Find("textPopup").GetComponent<Text>().text.TrimEnd());
         }
 
         #region Helpers
