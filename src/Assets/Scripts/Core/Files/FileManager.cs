@@ -839,7 +839,7 @@ namespace SysaTix.Core.Files
                     for (int i = 0; i < headerCount; ++i)
                     {
                         ModelPackHeader getHeader = new ModelPackHeader();
-                        fileNameBytes = br.ReadBytes(EMailWordSize);
+                        fileNameBytes = br.ReadBytes(PackNameSize);
                         fileName = System.Text.Encoding.UTF8.GetString(fileNameBytes);
                         fileName = fileName.Trim(' ', '\r', '\n', '\0');
                         fileName = fileName.Split('\0')[0];

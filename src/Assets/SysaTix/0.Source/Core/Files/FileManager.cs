@@ -12,7 +12,7 @@ namespace SysaTix.Core.Files
 {
     public partial class FileManager : MonoBehaviour
     {
-        private const int EMailWordSize = 100;
+        private const int PackNameSize = 100;
 
         #region Variables
 
@@ -81,7 +81,7 @@ namespace SysaTix.Core.Files
         {
             get
             {
-                return (uint)((_projHeadInfo.verHigh * 10000) + (_projHeadInfo.verMid * EMailWordSize) + _projHeadInfo.verLow);
+                return (uint)((_projHeadInfo.verHigh * 10000) + (_projHeadInfo.verMid * 100) + _projHeadInfo.verLow);
             }
         }
 
@@ -686,7 +686,7 @@ namespace SysaTix.Core.Files
                     int iVersionMid = br.ReadInt32();
                     int iVersionLow = br.ReadInt32();
 
-                    int uiVersion = (iVersionHigh * 10000) + (iVersionMid * EMailWordSize) + iVersionLow;
+                    int uiVersion = (iVersionHigh * 10000) + (iVersionMid * 100) + iVersionLow;
                     if (10300 <= uiVersion && warningSA != null)
                     {
                         warningSA.Invoke();

@@ -269,7 +269,7 @@ namespace SysaTix.Core.Files
 
                 UIPopupManager.Instance.DownloadClose();
 
-                await Task.Delay(EMailWordSize);
+                await Task.Delay(100);
 
                 if (isSuccess)
                 {
@@ -552,7 +552,7 @@ namespace SysaTix.Core.Files
 
                 UIPopupManager.Instance.DownloadClose();
 
-                await Task.Delay(EMailWordSize);
+                await Task.Delay(100);
 
                 if (isSuccess)
                 {
@@ -1023,14 +1023,14 @@ namespace SysaTix.Core.Files
                             verLow = verLow
                         };
 
-                        bytePackName = br.ReadBytes(EMailWordSize); // 서브 메쉬 이름
+                        bytePackName = br.ReadBytes(PackNameSize); // 서브 메쉬 이름
                         packName = System.Text.Encoding.UTF8.GetString(bytePackName);
                         packName = packName.Trim(new char[] { ' ', '\r', '\n', '\0' });
                         packName = packName.Split('\0')[0];
 
                         if (verAll >= 101) // 버전체크
                         {
-                            byteTexName = br.ReadBytes(EMailWordSize); // 서브 메쉬 텍스쳐 이름
+                            byteTexName = br.ReadBytes(PackNameSize); // 서브 메쉬 텍스쳐 이름
                             header.texture = System.Text.Encoding.UTF8.GetString(byteTexName);
                             header.texture = header.texture.Trim(new char[] { ' ', '\r', '\n', '\0' });
                             header.texture = header.texture.Split('\0')[0];

@@ -38,7 +38,7 @@ namespace SysaTix.Core.Files
 
                     for (int i = 0; i < modelPackCount; ++i)
                     {
-                        buf = reader.ReadBytes(EMailWordSize);
+                        buf = reader.ReadBytes(PackNameSize);
                         title = Encoding.UTF8.GetString(buf);
                         title = title.Trim(new char[] { ' ', '\r', '\n', '\0' });
                         title = title.Split(new char[] { '\0' })[0];
@@ -91,7 +91,7 @@ namespace SysaTix.Core.Files
                     {
                         ModelPackHeader newModelPackHeader = new ModelPackHeader();
 
-                        buf = reader.ReadBytes(EMailWordSize);
+                        buf = reader.ReadBytes(PackNameSize);
                         title = Encoding.UTF8.GetString(buf);
                         title = title.Trim(new char[] { ' ', '\r', '\n', '\0' });
                         title = title.Split(new char[] { '\0' })[0];
