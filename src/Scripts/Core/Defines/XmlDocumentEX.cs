@@ -9,7 +9,7 @@ namespace SysaTix.Core.Defines
     /// </summary>
     public static class XmlDocumentEX
     {
-        public static XmlDocument GetXMLEncoding(byte[] bytes)
+        public static XmlDocument LoadXmlDocument(byte[] bytes)
         {
             if (bytes == null || bytes.Length == 0)
                 return null;
@@ -29,7 +29,7 @@ namespace SysaTix.Core.Defines
             }
         }
 
-        public static string GetStringEncoding(byte[] bytes)
+        public static string ReadText(byte[] bytes)
         {
             if (bytes == null || bytes.Length == 0)
                 return string.Empty;

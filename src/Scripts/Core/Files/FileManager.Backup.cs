@@ -47,17 +47,17 @@ namespace SysaTix.Core.Files
 
 
 
-            var extean = System.IO.Path.GetExtension(builder.ToString()).ToLower();
+            var fileExtension = System.IO.Path.GetExtension(builder.ToString()).ToLower();
 
-            if (extean.Contains(ConstFileValue.BackFileExts[0]))
+            if (fileExtension.Contains(ConstFileValue.BackFileExts[0]))
             {
                 RestoreProjectToZip(builder.ToString(), FilePath.GetPersistentPath() + "PROJECT/");
             }
-            else if (extean.Contains(ConstFileValue.BackFileExts[2]))
+            else if (fileExtension.Contains(ConstFileValue.BackFileExts[2]))
             {
                 StartCoroutine(RestoreProjectToBinary(builder.ToString(), FilePath.GetPersistentPath() + "PROJECT/"));
             }
-            else if (extean.Contains(ConstFileValue.BackFileExts[4]))
+            else if (fileExtension.Contains(ConstFileValue.BackFileExts[4]))
             {
                 StartRestore(builder.ToString(), FilePath.GetPersistentPath() + "PROJECT/");
             }
@@ -256,7 +256,7 @@ namespace SysaTix.Core.Files
             var backuppath = $"BACKUP/";
             var backupFile = $"{"SysaTix_"}{DateTime.Now.ToString("yyyyMMdd_HHmmss")}_backup.{ConstFileValue.BackFileExts[4]}";
 
-            UIPopupManager.Instance.DownloadOpen(this.GetLanguageData(80022));
+            UIPopupManager.Instance.DownloadOpen(this.GetLanguageData((int)LanguageID.DOWNLOAD_017));
 
             StartCoroutine(BackupToBinaryCoroutine(path + sourceFolder, path + backuppath + backupFile,
             (fileCount, progress) =>
@@ -1010,7 +1010,7 @@ namespace SysaTix.Core.Files
 
                     verHigh = (uint)br.ReadInt32(); // 버전 파일 상위
                     verLow = (uint)br.ReadInt32(); // 버전 파일 하위
-                    verAll = (uint)(verHigh * 100 + verLow); // 버전 파일 번호
+                    verAll = verHigh * 100 + verLow; // 버전 파일 번호
 
                     br.BaseStream.Seek(4, SeekOrigin.Current); // 체크 섬
                     iPackCount = br.ReadInt32(); // 팩 수

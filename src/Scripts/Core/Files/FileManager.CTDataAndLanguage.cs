@@ -191,7 +191,7 @@ namespace SysaTix.Core.Files
 
             if (fileExt == ".proj" || fileExt == ".troj")
             {
-                var xmlDoc = XmlDocumentEX.GetXMLEncoding(bytes);
+                var xmlDoc = XmlDocumentEX.LoadXmlDocument(bytes);
 
                 if (!ProjectFileSave(xmlDoc, filePath.ToString()))
                 {
@@ -814,16 +814,16 @@ namespace SysaTix.Core.Files
             XmlNode xmlRoot = null;
             XmlNodeList xmlRootList = null;
             XmlNodeList xmlSubList = null;
-            XmlNode xmlSubException = null;
-            XmlNodeList xmlSubExceptionList = null;
-            XmlNode xmlCondition = null;
-            XmlNodeList xmlConditionList = null;
-            XmlNode xmlCondition2 = null;
+            XmlNode xmlCompany = null;
+            XmlNodeList xmlCompanyChildren = null;
+            XmlNode xmlBrand = null;
+            XmlNodeList xmlBrandChildren = null;
+            XmlNode xmlItem = null;
 
             _implantData.implantInfoLists.Clear();
             try
             {
-                XmlDocument xmlDoc = XmlDocumentEX.GetXMLEncoding(xmlBytes);
+                XmlDocument xmlDoc = XmlDocumentEX.LoadXmlDocument(xmlBytes);
                 if (xmlDoc == null || !xmlDoc.HasChildNodes)
                 {
                     return false;
@@ -843,55 +843,55 @@ namespace SysaTix.Core.Files
                     {
                         for (int j = 0; j < xmlSubList.Count; j++)
                         {
-                            xmlSubException = xmlSubList[j];
-                            xmlSubExceptionList = xmlSubException.ChildNodes;
+                            xmlCompany = xmlSubList[j];
+                            xmlCompanyChildren = xmlCompany.ChildNodes;
 
-                            if (string.Equals(xmlSubException.Name, "Company"))
+                            if (string.Equals(xmlCompany.Name, "Company"))
                             {
                                 var implantinfo = new ImplantCompanyData
                                 {
-                                    index = ConvertUnitEX.IntParse(xmlSubException.Attributes.GetNamedItem("index").Value),
-                                    name = xmlSubException.Attributes.GetNamedItem("name").Value,
-                                    code = xmlSubException.Attributes.GetNamedItem("code").Value
+                                    index = ConvertUnitEX.IntParse(xmlCompany.Attributes.GetNamedItem("index").Value),
+                                    name = xmlCompany.Attributes.GetNamedItem("name").Value,
+                                    code = xmlCompany.Attributes.GetNamedItem("code").Value
                                 };
 
-                                for (int k = 0; k < xmlSubExceptionList.Count; k++)
+                                for (int k = 0; k < xmlCompanyChildren.Count; k++)
                                 {
-                                    xmlCondition = xmlSubExceptionList[k];
-                                    xmlConditionList = xmlCondition.ChildNodes;
-                                    if (string.Equals(xmlCondition.Name, "Brand"))
+                                    xmlBrand = xmlCompanyChildren[k];
+                                    xmlBrandChildren = xmlBrand.ChildNodes;
+                                    if (string.Equals(xmlBrand.Name, "Brand"))
                                     {
-                                        var exceptionInfo = new ImplantBrandData()
+                                        var brandData = new ImplantBrandData()
                                         {
-                                            index = ConvertUnitEX.IntParse(xmlCondition.Attributes.GetNamedItem("index").Value),
-                                            name = xmlCondition.Attributes.GetNamedItem("name").Value,
-                                            code = xmlCondition.Attributes.GetNamedItem("code").Value,
-                                            highRevision = ConvertUnitEX.IntParse(xmlCondition.Attributes.GetNamedItem("highVersion").Value),
-                                            lowRevision = ConvertUnitEX.IntParse(xmlCondition.Attributes.GetNamedItem("lowVersion").Value)
+                                            index = ConvertUnitEX.IntParse(xmlBrand.Attributes.GetNamedItem("index").Value),
+                                            name = xmlBrand.Attributes.GetNamedItem("name").Value,
+                                            code = xmlBrand.Attributes.GetNamedItem("code").Value,
+                                            highRevision = ConvertUnitEX.IntParse(xmlBrand.Attributes.GetNamedItem("highVersion").Value),
+                                            lowRevision = ConvertUnitEX.IntParse(xmlBrand.Attributes.GetNamedItem("lowVersion").Value)
                                         };
 
-                                        exceptionInfo.details.Clear();
-                                        for (int l = 0; l < xmlConditionList.Count; l++)
+                                        brandData.details.Clear();
+                                        for (int l = 0; l < xmlBrandChildren.Count; l++)
                                         {
-                                            xmlCondition2 = xmlConditionList[l];
-                                            if (string.Equals(xmlCondition2.Name, "Item"))
+                                            xmlItem = xmlBrandChildren[l];
+                                            if (string.Equals(xmlItem.Name, "Item"))
                                             {
                                                 var detailInfo = new ImplantDetail()
                                                 {
-                                                    index = ConvertUnitEX.IntParse(xmlCondition2.Attributes.GetNamedItem("index").Value),
-                                                    name = xmlCondition2.Attributes.GetNamedItem("name").Value,
-                                                    code = xmlCondition2.Attributes.GetNamedItem("code").Value,
-                                                    title = xmlCondition2.Attributes.GetNamedItem("title").Value,
-                                                    diameter = ConvertUnitEX.FloatParse(xmlCondition2.Attributes.GetNamedItem("diameter").Value),
-                                                    length = ConvertUnitEX.FloatParse(xmlCondition2.Attributes.GetNamedItem("length").Value),
-                                                    cuff = ConvertUnitEX.FloatParse(xmlCondition2.Attributes.GetNamedItem("cuff").Value)
+                                                    index = ConvertUnitEX.IntParse(xmlItem.Attributes.GetNamedItem("index").Value),
+                                                    name = xmlItem.Attributes.GetNamedItem("name").Value,
+                                                    code = xmlItem.Attributes.GetNamedItem("code").Value,
+                                                    title = xmlItem.Attributes.GetNamedItem("title").Value,
+                                                    diameter = ConvertUnitEX.FloatParse(xmlItem.Attributes.GetNamedItem("diameter").Value),
+                                                    length = ConvertUnitEX.FloatParse(xmlItem.Attributes.GetNamedItem("length").Value),
+                                                    cuff = ConvertUnitEX.FloatParse(xmlItem.Attributes.GetNamedItem("cuff").Value)
                                                 };
 
-                                                exceptionInfo.details.Add(detailInfo);
+                                                brandData.details.Add(detailInfo);
                                             }
                                         }
 
-                                        implantinfo.brandDatas.Add(exceptionInfo);
+                                        implantinfo.brandDatas.Add(brandData);
                                     }
                                 }
 

@@ -28,7 +28,7 @@ namespace SysaTix.Core.Files
 
             try
             {
-                XmlDocument xmlDoc = XmlDocumentEX.GetXMLEncoding(xmlBytes);
+                XmlDocument xmlDoc = XmlDocumentEX.LoadXmlDocument(xmlBytes);
                 if (xmlDoc == null || !xmlDoc.HasChildNodes)
                     return false;
 
@@ -129,7 +129,7 @@ namespace SysaTix.Core.Files
 
             try
             {
-                XmlDocument xmlDoc = XmlDocumentEX.GetXMLEncoding(xmlBytes);
+                XmlDocument xmlDoc = XmlDocumentEX.LoadXmlDocument(xmlBytes);
                 if (xmlDoc == null || !xmlDoc.HasChildNodes)
                     return false;
 
@@ -184,7 +184,7 @@ namespace SysaTix.Core.Files
 
             try
             {
-                XmlDocument xmlDoc = XmlDocumentEX.GetXMLEncoding(xmlBytes);
+                XmlDocument xmlDoc = XmlDocumentEX.LoadXmlDocument(xmlBytes);
                 if (xmlDoc == null || !xmlDoc.HasChildNodes)
                     return false;
 
@@ -681,7 +681,7 @@ namespace SysaTix.Core.Files
 
             try
             {
-                XmlDocument xmlDoc = XmlDocumentEX.GetXMLEncoding(xmlBytes);
+                XmlDocument xmlDoc = XmlDocumentEX.LoadXmlDocument(xmlBytes);
                 if (xmlDoc == null || !xmlDoc.HasChildNodes)
                     return false;
 

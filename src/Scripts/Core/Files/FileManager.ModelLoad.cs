@@ -23,7 +23,7 @@ namespace SysaTix.Core.Files
         /// <param name="startIndex">패킹 배열 인덱스[바디 시작지점]</param>
         /// <param name="offset">좌표 오프셋[모델 스왑 시 가끔 다른 위치에 로딩될 수 있기 때문에 강제로 위치 고정시킨다.]</param>
         /// <returns>STL Body 파싱 함수</returns>
-        private STLData IsSMDPackBodyParsing(byte[] assetBytes, uint faceCount, int startIndex, Vector3 offset)
+        private STLData ParseSMDPackBody(byte[] assetBytes, uint faceCount, int startIndex, Vector3 offset)
         {
             if (assetBytes == null || assetBytes.Length == 0 || faceCount <= 0)
             {
@@ -91,7 +91,7 @@ namespace SysaTix.Core.Files
         /// <param name="header">STL 패킹 헤더</param>
         /// <param name="offset">좌표 오프셋[모델 스왑 시 가끔 다른 위치에 로딩될 수 있기 때문에 강제로 위치 고정시킨다.]</param>
         /// <returns>STL Body 파싱 함수</returns>
-        private STLData IsSMDPackBodyParsing(byte[] bytes, ModelPackHeader header, Vector3 offset)
+        private STLData ParseSMDPackBody(byte[] bytes, ModelPackHeader header, Vector3 offset)
         {
             if (bytes == null || bytes.Length == 0 || header.faceCount <= 0)
             {
@@ -521,7 +521,7 @@ namespace SysaTix.Core.Files
                 #region 모델 파일 바디 파싱
                 STLData stlData = null;
 
-                uint arrangeNum = (uint)(getHeader.verHigh * 100 + getHeader.verLow);
+                uint arrangeNum = getHeader.verHigh * 100 + getHeader.verLow;
 
                 // 버텍스 인덱스로 모델링된 SMD 파일
                 if (arrangeNum >= 102)
@@ -531,11 +531,11 @@ namespace SysaTix.Core.Files
                 // STL BODY 파싱
                 else if (arrangeNum >= 101)
                 {
-                    stlData = IsSMDPackBodyParsing(bytes, getHeader, offsetPos);
+                    stlData = ParseSMDPackBody(bytes, getHeader, offsetPos);
                 }
                 else
                 {
-                    stlData = IsSMDPackBodyParsing(bytes, (uint)getHeader.faceCount, getHeader.startIndex, offsetPos);
+                    stlData = ParseSMDPackBody(bytes, (uint)getHeader.faceCount, getHeader.startIndex, offsetPos);
                 }
 
                 _projCastDataInfo.vBoundMin = stlData.vBoundMin;
@@ -649,7 +649,7 @@ namespace SysaTix.Core.Files
 
                 #region 모델 파일 바디 파싱
                 STLData stlData = null;
-                uint arrangeNum = (uint)(getHeader.verHigh * 100 + getHeader.verLow);
+                uint arrangeNum = getHeader.verHigh * 100 + getHeader.verLow;
 
                 // 버텍스 인덱스로 모델링된 SMD 파일
                 if (arrangeNum >= 102)
@@ -659,11 +659,11 @@ namespace SysaTix.Core.Files
                 // STL BODY 파싱
                 else if (arrangeNum >= 101)
                 {
-                    stlData = IsSMDPackBodyParsing(bytes, getHeader, offsetPos);
+                    stlData = ParseSMDPackBody(bytes, getHeader, offsetPos);
                 }
                 else
                 {
-                    stlData = IsSMDPackBodyParsing(bytes, (uint)getHeader.faceCount, getHeader.startIndex, offsetPos);
+                    stlData = ParseSMDPackBody(bytes, (uint)getHeader.faceCount, getHeader.startIndex, offsetPos);
                 }
 
                 _projectEZWaxupDataInfo.antagonist.vBoundMin = stlData.vBoundMin;
@@ -776,7 +776,7 @@ namespace SysaTix.Core.Files
 
                 #region 모델 파일 바디 파싱
                 STLData stlData = null;
-                uint arrangeNum = (uint)(getHeader.verHigh * 100 + getHeader.verLow);
+                uint arrangeNum = getHeader.verHigh * 100 + getHeader.verLow;
 
                 // 버텍스 인덱스로 모델링된 SMD 파일
                 if (arrangeNum >= 102)
@@ -786,12 +786,12 @@ namespace SysaTix.Core.Files
                 // STL BODY 파싱
                 else if (arrangeNum >= 101)
                 {
-                    stlData = IsSMDPackBodyParsing(bytes, getHeader, offsetPos);
+                    stlData = ParseSMDPackBody(bytes, getHeader, offsetPos);
                 }
                 else
                 {
 
-                    stlData = IsSMDPackBodyParsing(bytes, (uint)getHeader.faceCount, getHeader.startIndex, offsetPos);
+                    stlData = ParseSMDPackBody(bytes, (uint)getHeader.faceCount, getHeader.startIndex, offsetPos);
                 }
 
                 // 모델 파일 생성

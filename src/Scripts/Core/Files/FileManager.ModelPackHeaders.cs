@@ -434,19 +434,19 @@ namespace SysaTix.Core.Files
                 assetPath.Append(".pack");
             }
 
-            bool isSamePackSize = false;
+            bool isParsed = false;
 
             try
             {
                 byte[] assetBytes = File.ReadAllBytes(assetPath.ToString());
-                isSamePackSize = IsAbutmentModelPackHeaderParsing(assetBytes, modelPackHeaders);
+                isParsed = IsAbutmentModelPackHeaderParsing(assetBytes, modelPackHeaders);
             }
             catch (Exception e)
             {
                 Debug.Log($"AbutmentModelPackHeaderLoadBytes fail : {e.Message}");
             }
 
-            call?.Invoke(isSamePackSize ? FileLoadState.SUCCESS : FileLoadState.LOAD_FAIL);
+            call?.Invoke(isParsed ? FileLoadState.SUCCESS : FileLoadState.LOAD_FAIL);
 
             Resources.UnloadUnusedAssets();
         }
@@ -479,7 +479,7 @@ namespace SysaTix.Core.Files
             UnityWebRequest request = UnityWebRequest.Get(assetPath.ToString());
             yield return request.SendWebRequest();
 
-            bool isSamePackSize = false;
+            bool isParsed = false;
             if (request.result == UnityWebRequest.Result.ConnectionError || request.result == UnityWebRequest.Result.ProtocolError)
             {
                 Debug.Log(request.error);
@@ -488,7 +488,7 @@ namespace SysaTix.Core.Files
             {
                 try
                 {
-                    isSamePackSize = IsAbutmentModelPackHeaderParsing(request.downloadHandler.data, modelPackHeaders);
+                    isParsed = IsAbutmentModelPackHeaderParsing(request.downloadHandler.data, modelPackHeaders);
                 }
                 catch (Exception e)
                 {
@@ -496,7 +496,7 @@ namespace SysaTix.Core.Files
                 }
             }
 
-            call?.Invoke(isSamePackSize ? FileLoadState.SUCCESS : FileLoadState.LOAD_FAIL);
+            call?.Invoke(isParsed ? FileLoadState.SUCCESS : FileLoadState.LOAD_FAIL);
 
             Resources.UnloadUnusedAssets();
         }
@@ -629,7 +629,7 @@ namespace SysaTix.Core.Files
             try
             {
                 byte[] assetBytes = File.ReadAllBytes(assetPath.ToString());
-                created = MeshEX.Create3DModel(IsSMDPackBodyParsing(assetBytes, (uint)infoData.faceCount, infoData.startIndex, Vector3.zero),
+                created = MeshEX.Create3DModel(ParseSMDPackBody(assetBytes, (uint)infoData.faceCount, infoData.startIndex, Vector3.zero),
                                                                implantTransform, implantData.fixtureMaterial, true);
             }
             catch (Exception e)
@@ -687,7 +687,7 @@ namespace SysaTix.Core.Files
                 try
                 {
                     byte[] assetBytes = request.downloadHandler.data;
-                    created = MeshEX.Create3DModel(IsSMDPackBodyParsing(assetBytes, (uint)infoData.faceCount, infoData.startIndex, Vector3.zero),
+                    created = MeshEX.Create3DModel(ParseSMDPackBody(assetBytes, (uint)infoData.faceCount, infoData.startIndex, Vector3.zero),
                                                                    implantTransform, implantData.fixtureMaterial, true);
                 }
                 catch (Exception e)
@@ -749,7 +749,7 @@ namespace SysaTix.Core.Files
             try
             {
                 byte[] assetBytes = File.ReadAllBytes(assetPath.ToString());
-                created = MeshEX.Create3DModel(IsSMDPackBodyParsing(assetBytes, (uint)infoData.faceCount, infoData.startIndex, new Vector3(0f, -offsetHeight, 0f)),
+                created = MeshEX.Create3DModel(ParseSMDPackBody(assetBytes, (uint)infoData.faceCount, infoData.startIndex, new Vector3(0f, -offsetHeight, 0f)),
                                                                abutmentTrasnform, implantData.abutmentMaterial, true);
             }
             catch (Exception e)
@@ -818,7 +818,7 @@ namespace SysaTix.Core.Files
             {
                 try
                 {
-                    created = MeshEX.Create3DModel(IsSMDPackBodyParsing(request.downloadHandler.data, (uint)infoData.faceCount, infoData.startIndex, new Vector3(0f, -offsetHeight, 0f)),
+                    created = MeshEX.Create3DModel(ParseSMDPackBody(request.downloadHandler.data, (uint)infoData.faceCount, infoData.startIndex, new Vector3(0f, -offsetHeight, 0f)),
                                                                    abutmentTrasnform, implantData.abutmentMaterial, true);
                 }
                 catch (Exception e)

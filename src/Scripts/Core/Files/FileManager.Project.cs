@@ -35,7 +35,7 @@ namespace SysaTix.Core.Files
 			XmlDocument xmlDoc = null;
 			try
 			{
-				xmlDoc = XmlDocumentEX.GetXMLEncoding(bytes);
+				xmlDoc = XmlDocumentEX.LoadXmlDocument(bytes);
 				if (xmlDoc == null || xmlDoc.HasChildNodes == false)
 				{
 					return null;
@@ -156,7 +156,7 @@ namespace SysaTix.Core.Files
 			if (xmlBytes == null || xmlBytes.Length <= 0 || string.IsNullOrEmpty(fullpath))
 				return false;
 
-			XmlDocument xmlDoc = XmlDocumentEX.GetXMLEncoding(xmlBytes);
+			XmlDocument xmlDoc = XmlDocumentEX.LoadXmlDocument(xmlBytes);
 			
 			return ProjectFileSave(xmlDoc, fullpath);
 		}
@@ -409,7 +409,7 @@ namespace SysaTix.Core.Files
 
 			try
 			{
-				XmlDocument xmlDoc = XmlDocumentEX.GetXMLEncoding(xmlBytes);
+				XmlDocument xmlDoc = XmlDocumentEX.LoadXmlDocument(xmlBytes);
 				if (xmlDoc == null || xmlDoc.HasChildNodes == false)
 					return false;
 
@@ -670,7 +670,7 @@ namespace SysaTix.Core.Files
 			{
 				byte[] data = File.ReadAllBytes(strPath.ToString());
 				this._projNote += "\r\n\r\n";
-				this._projNote += XmlDocumentEX.GetStringEncoding(data);
+				this._projNote += XmlDocumentEX.ReadText(data);
 				isSuccess = true;
 			}
 			catch (Exception e)
@@ -699,9 +699,9 @@ namespace SysaTix.Core.Files
 
 			try
 			{
-				string testFileName = Path.GetFileNameWithoutExtension(fileName);
+				string baseFileName = Path.GetFileNameWithoutExtension(fileName);
 				string extension = Path.GetExtension(fileName).Replace(".", "");
-				string path = FileBrowser.Instance.SaveFile(testFileName, extension);
+				string path = FileBrowser.Instance.SaveFile(baseFileName, extension);
 
 				if (string.IsNullOrEmpty(path))
 				{
@@ -728,9 +728,9 @@ namespace SysaTix.Core.Files
 
 			try
 			{
-				string testFileName = Path.GetFileNameWithoutExtension(fileName);
+				string baseFileName = Path.GetFileNameWithoutExtension(fileName);
 				string extension = Path.GetExtension(fileName).Replace(".", "");
-				string path = FileBrowser.Instance.SaveFile(testFileName, extension);
+				string path = FileBrowser.Instance.SaveFile(baseFileName, extension);
 
 				if (string.IsNullOrEmpty(path))
 				{

@@ -85,7 +85,7 @@ namespace SysaTix.Core.Files
 
             try
             {
-                var xdoc = XmlDocumentEX.GetXMLEncoding(xmlBytes);
+                var xdoc = XmlDocumentEX.LoadXmlDocument(xmlBytes);
                 if (xdoc == null || xdoc.HasChildNodes == false) { return false; }
 
                 tempList = xdoc.SelectNodes("Project");
@@ -252,7 +252,7 @@ namespace SysaTix.Core.Files
             castElement.SetAttribute("Matching", projCast.isMatching.ToString(numberCulture).ToUpper());
 
             XmlElement castPathElement = xmlDoc.CreateElement("TeethSTLDataPath");
-            castPathElement.SetAttribute("path", projCast.stlName.ToString());
+            castPathElement.SetAttribute("path", projCast.stlName);
 
             XmlElement castOffsetPosElement = xmlDoc.CreateElement("TeethSTLOffsetPos");
             castOffsetPosElement.SetAttribute("x", projCast.offsetPos.x.ToString(numberCulture));

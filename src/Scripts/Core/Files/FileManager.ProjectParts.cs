@@ -25,23 +25,23 @@ namespace SysaTix.Core.Files
                 case "ImplantCompanyOrig":
                     implant.originCompanyName = node.Attributes.GetNamedItem("Company").Value;
 
-                    XmlNode coder = node.Attributes.GetNamedItem("Code");
-                    if (coder != null)
-                        implant.originCompanyCode = coder.Value;
+                    XmlNode companyCode = node.Attributes.GetNamedItem("Code");
+                    if (companyCode != null)
+                        implant.originCompanyCode = companyCode.Value;
                     break;
                 case "BrandNameOrig":
                     implant.originBrandName = node.Attributes.GetNamedItem("Brand").Value;
 
-                    XmlNode brander = node.Attributes.GetNamedItem("Code");
-                    if (brander != null)
-                        implant.originBrandCode = brander.Value;
+                    XmlNode brandCode = node.Attributes.GetNamedItem("Code");
+                    if (brandCode != null)
+                        implant.originBrandCode = brandCode.Value;
                     break;
                 case "ImplantNameOrig":
                     implant.originImplantName = node.Attributes.GetNamedItem("Implant").Value;
 
-                    XmlNode implanter = node.Attributes.GetNamedItem("Code");
-                    if (implanter != null)
-                        implant.originImplantCode = implanter.Value;
+                    XmlNode implantCode = node.Attributes.GetNamedItem("Code");
+                    if (implantCode != null)
+                        implant.originImplantCode = implantCode.Value;
                     break;
                 case "ImplantTypeOrig":
                     int abType        = ConvertUnitEX.IntParse(node.Attributes.GetNamedItem("AbtmentType").Value);
@@ -115,7 +115,7 @@ namespace SysaTix.Core.Files
                 nodeList = root.ChildNodes;
                 if (root.Name.Equals("ImplantData"))
                 {
-                    ProjectImplantData originProjIpant = new ProjectImplantData()
+                    ProjectImplantData deletedImplant = new ProjectImplantData()
                     {
                         isGeneratedByProject = true,
                         teethNumber = ConvertUnitEX.IntParse(root.Attributes.GetNamedItem("Num").Value),
@@ -124,11 +124,11 @@ namespace SysaTix.Core.Files
                     for (int no = 0; no < nodeList.Count; no++)
                     {
                         implant = nodeList[no];
-                        SetDeleteImplantProjectBasicInfo(implant, isTempProject, ref originProjIpant);
-                        SetDeleteImplantProjectOriginInfo(implant, isTempProject, ref originProjIpant);
+                        SetDeleteImplantProjectBasicInfo(implant, isTempProject, ref deletedImplant);
+                        SetDeleteImplantProjectOriginInfo(implant, isTempProject, ref deletedImplant);
                     }
 
-                    projDelImplants.Add(originProjIpant.teethNumber, originProjIpant);
+                    projDelImplants.Add(deletedImplant.teethNumber, deletedImplant);
                 }
             }
         }

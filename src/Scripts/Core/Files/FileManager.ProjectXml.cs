@@ -566,27 +566,27 @@ namespace SysaTix.Core.Files
         /// </summary>
         public XmlDocument GetXMLProject(bool isTempProject = false)
         {
-            XmlDocument prjoectDoc = new XmlDocument();
-            XmlDeclaration xmlVersion = prjoectDoc.CreateXmlDeclaration("1.0", "UTF-8", string.Empty);
+            XmlDocument projectDoc = new XmlDocument();
+            XmlDeclaration xmlVersion = projectDoc.CreateXmlDeclaration("1.0", "UTF-8", string.Empty);
 
             // XML
-            prjoectDoc.AppendChild(xmlVersion);
+            projectDoc.AppendChild(xmlVersion);
 
             //XML > Project
-            XmlElement projectElement = prjoectDoc.CreateElement("Project");
+            XmlElement projectElement = projectDoc.CreateElement("Project");
             projectElement.SetAttribute("HighVersion", _projHeadInfo.verHigh.ToString(numberCulture));
             projectElement.SetAttribute("MidVersion", _projHeadInfo.verMid.ToString(numberCulture));
             projectElement.SetAttribute("LowVersion", _projHeadInfo.verLow.ToString(numberCulture));
             projectElement.InnerXml = _projOtherStrings.ToString();
             // xml 에 추가
-            AddEZWaxupDataToXML(_projectEZWaxupDataInfo, prjoectDoc, projectElement, isTempProject);
-            AddImplantDataToXML(_projImplantDatas, prjoectDoc, projectElement, isTempProject);
-            AddDeletedImplantDataToXML(_deleteImplantDatas, prjoectDoc, projectElement, isTempProject);
-            AddAnchorPinDataToXML(_projAnchorPinDatas, prjoectDoc, projectElement, isTempProject);
-            AddDeletedAnchorPinDataToXML(_deleteAnchorPinDatas, prjoectDoc, projectElement, isTempProject);
-            prjoectDoc.AppendChild(projectElement); // 본문 XML에 추가
+            AddEZWaxupDataToXML(_projectEZWaxupDataInfo, projectDoc, projectElement, isTempProject);
+            AddImplantDataToXML(_projImplantDatas, projectDoc, projectElement, isTempProject);
+            AddDeletedImplantDataToXML(_deleteImplantDatas, projectDoc, projectElement, isTempProject);
+            AddAnchorPinDataToXML(_projAnchorPinDatas, projectDoc, projectElement, isTempProject);
+            AddDeletedAnchorPinDataToXML(_deleteAnchorPinDatas, projectDoc, projectElement, isTempProject);
+            projectDoc.AppendChild(projectElement); // 본문 XML에 추가
 
-            return prjoectDoc;
+            return projectDoc;
         }
     }
 }

@@ -187,9 +187,9 @@ namespace SysaTix.Core.Files
         {
             if (string.IsNullOrEmpty(companyCode) || string.IsNullOrEmpty(brandCode)) return null;
 
-            var comData = GetImplantBrandDatasByCode(companyCode);
-            if (comData == null) return null;
-            return comData.Find(x => string.Equals(x.code, brandCode));
+            var brandDatas = GetImplantBrandDatasByCode(companyCode);
+            if (brandDatas == null) return null;
+            return brandDatas.Find(x => string.Equals(x.code, brandCode));
         }
 
         public ImplantDetail GetImplantBrandDetailDataByCode(string companyCode, string brandCode, string implantCode)
@@ -229,9 +229,9 @@ namespace SysaTix.Core.Files
         {
             if (string.IsNullOrEmpty(companyCode) || string.IsNullOrEmpty(brandCode)) return string.Empty;
 
-            var comData = GetImplantBrandDataByCode(companyCode, brandCode);
-            if (comData == null) return string.Empty;
-            return comData.name;
+            var brandData = GetImplantBrandDataByCode(companyCode, brandCode);
+            if (brandData == null) return string.Empty;
+            return brandData.name;
         }
 
         public string GetImplantFileName(string companyCode, string brandCode, string implantCode)
@@ -524,17 +524,17 @@ namespace SysaTix.Core.Files
                 strPath.Append("loginEncInfo.opt");
                 using (BinaryWriter BW = new BinaryWriter(new FileStream(strPath.ToString(), FileMode.Create)))
                 {
-                    var enzEMail = CryptoEX.AESEncrypt256(_loginEMail);
-                    var enzPW = CryptoEX.AESEncrypt256(_loginPW);
+                    var encEMail = CryptoEX.AESEncrypt256(_loginEMail);
+                    var encPW = CryptoEX.AESEncrypt256(_loginPW);
 
-                    int eMailByteCount = Encoding.UTF8.GetByteCount(enzEMail);
+                    int eMailByteCount = Encoding.UTF8.GetByteCount(encEMail);
                     BW.Write(eMailByteCount);
-                    byte[] EMailByte = Encoding.UTF8.GetBytes(enzEMail);
+                    byte[] EMailByte = Encoding.UTF8.GetBytes(encEMail);
                     BW.Write(EMailByte);
 
-                    int pwByteCount = Encoding.UTF8.GetByteCount(enzPW);
+                    int pwByteCount = Encoding.UTF8.GetByteCount(encPW);
                     BW.Write(pwByteCount);
-                    byte[] PWByte = Encoding.UTF8.GetBytes(enzPW);
+                    byte[] PWByte = Encoding.UTF8.GetBytes(encPW);
                     BW.Write(PWByte);
                 }
             }
@@ -686,8 +686,8 @@ namespace SysaTix.Core.Files
                     int iVersionMid = br.ReadInt32();
                     int iVersionLow = br.ReadInt32();
 
-                    int uiVersion = (iVersionHigh * 10000) + (iVersionMid * 100) + iVersionLow;
-                    if (10300 <= uiVersion && warningSA != null)
+                    int version = (iVersionHigh * 10000) + (iVersionMid * 100) + iVersionLow;
+                    if (10300 <= version && warningSA != null)
                     {
                         warningSA.Invoke();
                     }
@@ -727,13 +727,13 @@ namespace SysaTix.Core.Files
                         stlMemory = tempBuff;
                     }
 
-                    int iPackBytesLength = 28 + iProjectBytesLength + iCTBytesLength;
+                    int stlStartOffset = 28 + iProjectBytesLength + iCTBytesLength;
 
-                    ChangeStartIndexInSMDHeaderForMPack(ref stlMemory, isnewStl, -iPackBytesLength);
+                    ChangeStartIndexInSMDHeaderForMPack(ref stlMemory, isnewStl, -stlStartOffset);
 
-                    int iStlBytesLength = iPackBytesLength + iSTLBytesLength;
+                    int texStartOffset = stlStartOffset + iSTLBytesLength;
 
-                    ChangeStartIndexInTexHeaderForMPack(ref texMemory, false, -iStlBytesLength);
+                    ChangeStartIndexInTexHeaderForMPack(ref texMemory, false, -texStartOffset);
 
                     if (0 < iProjectBytesLength)
                         tempDic.Add(".proj", projectMemory);

@@ -45,7 +45,7 @@ namespace SysaTix.Core.Files
             {
                 var bytes = File.ReadAllBytes(builder.ToString());
 
-                var rawData = IsSMDPackBodyParsing(bytes, (uint)infoData.faceCount, infoData.startIndex, Vector3.zero);
+                var rawData = ParseSMDPackBody(bytes, (uint)infoData.faceCount, infoData.startIndex, Vector3.zero);
                 bResult = MeshEX.Create3DModel(rawData, anchorPinTransform, anchorPinData.anchorPinMaterial, true);
             }
             catch (Exception e)
@@ -96,7 +96,7 @@ namespace SysaTix.Core.Files
             {
                 try
                 {
-                    var rawData = IsSMDPackBodyParsing(request.downloadHandler.data, (uint)infoData.faceCount, infoData.startIndex, Vector3.zero);
+                    var rawData = ParseSMDPackBody(request.downloadHandler.data, (uint)infoData.faceCount, infoData.startIndex, Vector3.zero);
                     bResult = MeshEX.Create3DModel(rawData, anchorPinTransform, anchorPinData.anchorPinMaterial, true);
                 }
                 catch (Exception e)
@@ -173,36 +173,36 @@ namespace SysaTix.Core.Files
 
             try
             {
-                using (BinaryReader readResult = new BinaryReader(new MemoryStream(bytes)))
+                using (BinaryReader reader = new BinaryReader(new MemoryStream(bytes)))
                 {
                     if (true == isHash)
-                        readResult.BaseStream.Seek(4, SeekOrigin.Current);
+                        reader.BaseStream.Seek(4, SeekOrigin.Current);
 
-                    readResult.BaseStream.Seek(4, SeekOrigin.Current);
-                    readResult.BaseStream.Seek(4, SeekOrigin.Current);
+                    reader.BaseStream.Seek(4, SeekOrigin.Current);
+                    reader.BaseStream.Seek(4, SeekOrigin.Current);
 
-                    texCount = readResult.ReadInt32();
+                    texCount = reader.ReadInt32();
 
                     for (int i = 0; i < texCount; ++i)
                     {
                         TexturePackHeader texHead = new TexturePackHeader();
 
-                        bytes = readResult.ReadBytes(256);
+                        bytes = reader.ReadBytes(256);
                         texName = System.Text.Encoding.UTF8.GetString(bytes);
                         texName = texName.Trim(new char[] { ' ', '\r', '\n', '\0' });
                         texName = texName.Split('\0')[0];
 
-                        readResult.BaseStream.Seek(256, SeekOrigin.Current);
-                        readResult.BaseStream.Seek(4, SeekOrigin.Current);
+                        reader.BaseStream.Seek(256, SeekOrigin.Current);
+                        reader.BaseStream.Seek(4, SeekOrigin.Current);
 
-                        texHead.width = readResult.ReadInt32();
-                        texHead.height = readResult.ReadInt32();
+                        texHead.width = reader.ReadInt32();
+                        texHead.height = reader.ReadInt32();
 
-                        readResult.BaseStream.Seek(4, SeekOrigin.Current);
+                        reader.BaseStream.Seek(4, SeekOrigin.Current);
 
-                        texHead.startIndex = readResult.ReadInt32();
+                        texHead.startIndex = reader.ReadInt32();
 
-                        readResult.BaseStream.Seek(4, SeekOrigin.Current);
+                        reader.BaseStream.Seek(4, SeekOrigin.Current);
 
                         if (false == _projTexPackHeaders.ContainsKey(texName))
                             _projTexPackHeaders.Add(texName, texHead);
@@ -294,7 +294,7 @@ namespace SysaTix.Core.Files
             {
                 var bytes = File.ReadAllBytes(builder.ToString());
                
-                texResult = IsTextureBodyParsing(bytes, texFileName);
+                texResult = ParseTextureBody(bytes, texFileName);
             }
             catch (Exception e)
             {
@@ -305,7 +305,7 @@ namespace SysaTix.Core.Files
             Resources.UnloadUnusedAssets();
         }
 
-        private Texture2D IsTextureBodyParsing(byte[] bytes, string texFileName)
+        private Texture2D ParseTextureBody(byte[] bytes, string texFileName)
         {
             if (bytes == null || bytes.Length == 0 || string.IsNullOrEmpty(texFileName))
                 return null;
@@ -317,7 +317,7 @@ namespace SysaTix.Core.Files
             byte b = 0x0;
             byte alpha = 0x0;
 
-            BinaryReader readResult = null;
+            BinaryReader reader = null;
             TexturePackHeader texHead = null;
 
             if (false == _projTexPackHeaders.TryGetValue(texFileName, out texHead))
@@ -327,8 +327,8 @@ namespace SysaTix.Core.Files
 
             try
             {
-                readResult = new BinaryReader(new MemoryStream(bytes));
-                readResult.BaseStream.Seek(texHead.startIndex, SeekOrigin.Begin);
+                reader = new BinaryReader(new MemoryStream(bytes));
+                reader.BaseStream.Seek(texHead.startIndex, SeekOrigin.Begin);
 
                 lock (texture)
                 {
@@ -336,10 +336,10 @@ namespace SysaTix.Core.Files
                     {
                         for (int w = 0; w < texHead.width; ++w)
                         {
-                            b = readResult.ReadByte();
-                            g = readResult.ReadByte();
-                            r = readResult.ReadByte();
-                            alpha = readResult.ReadByte();
+                            b = reader.ReadByte();
+                            g = reader.ReadByte();
+                            r = reader.ReadByte();
+                            alpha = reader.ReadByte();
 
                             col = new Color32(r, g, b, alpha);
                             texture.SetPixel(w, h, col);
@@ -356,10 +356,10 @@ namespace SysaTix.Core.Files
             }
             finally
             {
-                if (null != readResult)
+                if (null != reader)
                 {
-                    readResult.Close();
-                    readResult = null;
+                    reader.Close();
+                    reader = null;
                 }
             }
 
@@ -388,10 +388,10 @@ namespace SysaTix.Core.Files
             fileAsset = UnityWebRequest.Get(url);
             fileAsset.SendWebRequest();
 
-            bool isEndless = false;
+            bool isStalled = false;
             int iPrevProgress = 0;
             int iProgress = 0;
-            int iLeftTick = 0;
+            int iStalledTicks = 0;
             int iStartTick = 0;
 
             while (false == fileAsset.isDone)
@@ -400,21 +400,21 @@ namespace SysaTix.Core.Files
                 if (iPrevProgress != iProgress)
                 {
                     iPrevProgress = iProgress;
-                    isEndless = false;
-                    iLeftTick = 0;
+                    isStalled = false;
+                    iStalledTicks = 0;
                     iStartTick = 0;
                 }
                 else
                 {
-                    isEndless = true;
+                    isStalled = true;
                     if (0 == iStartTick)
                         iStartTick = Environment.TickCount;
                 }
 
-                if (true == isEndless)
+                if (true == isStalled)
                 {
-                    iLeftTick = Environment.TickCount - iStartTick;
-                    if (30000 < iLeftTick)
+                    iStalledTicks = Environment.TickCount - iStartTick;
+                    if (30000 < iStalledTicks)
                     {
                         downloadState = NetworkFileState.FAIL_FILESAVE;
                         FileAssetInitialize();
@@ -605,7 +605,7 @@ namespace SysaTix.Core.Files
 
             try
             {
-                XmlDocument xmlDoc = XmlDocumentEX.GetXMLEncoding(xmlBytes);
+                XmlDocument xmlDoc = XmlDocumentEX.LoadXmlDocument(xmlBytes);
                 if (null == xmlDoc || false == xmlDoc.HasChildNodes)
                     return false;
 
@@ -741,23 +741,23 @@ namespace SysaTix.Core.Files
 
             try
             {
-                using (BinaryReader readResult = new BinaryReader(new MemoryStream(assetBytes)))
+                using (BinaryReader reader = new BinaryReader(new MemoryStream(assetBytes)))
                 {
-                    var count = readResult.ReadInt32();
+                    var count = reader.ReadInt32();
 
                     for (int i = 0; i < count; ++i)
                     {
                         var langPackHead = new LanguagePackHead();
 
-                        var readLength = readResult.ReadInt32();
-                        var bytes = readResult.ReadBytes(readLength);
+                        var readLength = reader.ReadInt32();
+                        var bytes = reader.ReadBytes(readLength);
                         langPackHead.language = Encoding.UTF8.GetString(bytes);
                         langPackHead.language = langPackHead.language.Trim(new char[] { ' ', '\r', '\n', '\0' });
                         langPackHead.language = langPackHead.language.Split('\0')[0];
 
-                        langPackHead.lineCount = readResult.ReadInt32();
+                        langPackHead.lineCount = reader.ReadInt32();
 
-                        langPackHead.startIndex = readResult.ReadInt32();
+                        langPackHead.startIndex = reader.ReadInt32();
 
                         _updateHistoryHeads.Add(langPackHead.language, langPackHead);
                     }
@@ -783,26 +783,26 @@ namespace SysaTix.Core.Files
             int idLen = 0;
             int valueLen = 0;
 
-            BinaryReader readResult = null;
+            BinaryReader reader = null;
 
             _updateHistoryDatas.Clear();
 
             try
             {
-                readResult = new BinaryReader(new MemoryStream(assetBytes));
-                readResult.BaseStream.Seek(startIndex, SeekOrigin.Begin);
+                reader = new BinaryReader(new MemoryStream(assetBytes));
+                reader.BaseStream.Seek(startIndex, SeekOrigin.Begin);
 
                 for (int i = 0; i < lineCount; ++i)
                 {
-                    idLen = readResult.ReadInt32();
+                    idLen = reader.ReadInt32();
                     key = string.Empty;
-                    key = Encoding.UTF8.GetString(readResult.ReadBytes(idLen));
+                    key = Encoding.UTF8.GetString(reader.ReadBytes(idLen));
                     key = key.Trim(new char[] { ' ', '\r', '\n', '\0' });
                     key = key.Split('\0')[0];
 
-                    valueLen = readResult.ReadInt32();
+                    valueLen = reader.ReadInt32();
                     value = string.Empty;
-                    value = Encoding.UTF8.GetString(readResult.ReadBytes(valueLen));
+                    value = Encoding.UTF8.GetString(reader.ReadBytes(valueLen));
                     value = value.Trim(new char[] { ' ', '\r', '\n', '\0' });
                     value = value.Split('\0')[0];
 
@@ -816,10 +816,10 @@ namespace SysaTix.Core.Files
             }
             finally
             {
-                if (null != readResult)
+                if (null != reader)
                 {
-                    readResult.Close();
-                    readResult = null;
+                    reader.Close();
+                    reader = null;
                 }
             }
 

@@ -153,7 +153,7 @@ namespace SysaTix.Content.Loader
 			{
 				return;
 			}
-			var dictionary = FileManager.Instance.ReadMobilePack(bytes, delegate
+			var packFiles = FileManager.Instance.ReadMobilePack(bytes, delegate
 			{
 				var stringBuilder = new StringBuilder();
 				stringBuilder.AppendFormat("<color=\"orange\">{0}</color>\r\n", FileManager.Instance.GetLanguageData(90100));
@@ -161,11 +161,11 @@ namespace SysaTix.Content.Loader
 				stringBuilder.AppendLine(FileManager.Instance.GetLanguageData(90103));
 				UIPopupManager.Instance.PopupOpen(PopupButtonType.CHECK, stringBuilder.ToString(), null);
 			});
-			if (dictionary == null)
+			if (packFiles == null)
 			{
 				return;
 			}
-			using (var enumerator = dictionary.GetEnumerator())
+			using (var enumerator = packFiles.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
@@ -175,25 +175,25 @@ namespace SysaTix.Content.Loader
 							this.toggleFindedProj.isOn = true;
 							if (enumerator.Current.Value != null && enumerator.Current.Value.Length != 0)
 							{
-								var xmltempProjectFromByteProject = FileManager.Instance.GetXMLTempProjectFromByteProject(enumerator.Current.Value);
-								if (xmltempProjectFromByteProject != null)
+								var tempProjectXml = FileManager.Instance.GetXMLTempProjectFromByteProject(enumerator.Current.Value);
+								if (tempProjectXml != null)
 								{
-									var stringBuilder2 = new StringBuilder();
-									stringBuilder2.Append(FilePath.GetPersistentPath());
-									stringBuilder2.Append("PROJECT/");
-									if (!Directory.Exists(stringBuilder2.ToString()))
+									var projectPath = new StringBuilder();
+									projectPath.Append(FilePath.GetPersistentPath());
+									projectPath.Append("PROJECT/");
+									if (!Directory.Exists(projectPath.ToString()))
 									{
-										Directory.CreateDirectory(stringBuilder2.ToString());
+										Directory.CreateDirectory(projectPath.ToString());
 									}
-									stringBuilder2.Append(this.strOrderNo);
-									stringBuilder2.Append("/");
-									if (!Directory.Exists(stringBuilder2.ToString()))
+									projectPath.Append(this.strOrderNo);
+									projectPath.Append("/");
+									if (!Directory.Exists(projectPath.ToString()))
 									{
-										Directory.CreateDirectory(stringBuilder2.ToString());
+										Directory.CreateDirectory(projectPath.ToString());
 									}
-									stringBuilder2.Append(this.strOrderNo);
-									stringBuilder2.Append(".troj");
-									this.toggleFindedProj.isOn = FileManager.Instance.ProjectFileSave(xmltempProjectFromByteProject, stringBuilder2.ToString());
+									projectPath.Append(this.strOrderNo);
+									projectPath.Append(".troj");
+									this.toggleFindedProj.isOn = FileManager.Instance.ProjectFileSave(tempProjectXml, projectPath.ToString());
 								}
 							}
 							break;
@@ -238,14 +238,14 @@ namespace SysaTix.Content.Loader
 					}
 				}
 			}
-			dictionary.Clear();
+			packFiles.Clear();
 		}
 
 		private void LoadMobileData()
 		{
-			var array = new[] { new ExtensionFilter(this.packExtInfo.title, this.packExtInfo.extends) };
-			var array2 = FileBrowser.Instance.OpenSingleFile(this.packExtInfo.title, FilePath.GetPersistentPath(), string.Empty, array);
-			if (string.IsNullOrEmpty(array2))
+			var filters = new[] { new ExtensionFilter(this.packExtInfo.title, this.packExtInfo.extends) };
+			var filePath = FileBrowser.Instance.OpenSingleFile(this.packExtInfo.title, FilePath.GetPersistentPath(), string.Empty, filters);
+			if (string.IsNullOrEmpty(filePath))
 			{
 				this.textFileName.text = string.Empty;
 				this.textCreateDate.text = string.Empty;
@@ -259,19 +259,19 @@ namespace SysaTix.Content.Loader
 			else
 			{
 				var stringBuilder = new StringBuilder();
-				for (var i = 0; i < array2.Length; i++)
+				for (var i = 0; i < filePath.Length; i++)
 				{
-					stringBuilder.Append(array2[i]);
+					stringBuilder.Append(filePath[i]);
 				}
-				var array3 = FileManager.Instance.LoadLocalFileBytes(stringBuilder.ToString());
+				var fileBytes = FileManager.Instance.LoadLocalFileBytes(stringBuilder.ToString());
 				UIPopupManager.Instance.WaitClose();
-				if (array3 != null && array3.Length != 0)
+				if (fileBytes != null && fileBytes.Length != 0)
 				{
 					this.toggleFindedProj.isOn = false;
 					this.toggleFindedCTD.isOn = false;
 					this.toggleFindedSMD.isOn = false;
 					this.toggleFindedSTD.isOn = false;
-					this.SaveMobileFiles(array3);
+					this.SaveMobileFiles(fileBytes);
 					this.textFileName.text = Path.GetFileNameWithoutExtension(stringBuilder.ToString()).Normalize(NormalizationForm.FormC);
 					this.textCreateDate.text = this.CreateDate;
 				}

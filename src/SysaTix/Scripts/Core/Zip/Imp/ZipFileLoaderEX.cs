@@ -40,8 +40,8 @@ namespace SysaTix.Core.Zip
                     {
                         if (item.IsFile)
                         {
-                            string[] extensions = item.Name.Split('.');
-                            string ext = extensions[extensions.Length - 1];
+                            string[] nameParts = item.Name.Split('.');
+                            string ext = nameParts[nameParts.Length - 1];
 
                             using (BinaryReader br = new BinaryReader(zipfile.GetInputStream(item)))
                             {
@@ -326,9 +326,9 @@ namespace SysaTix.Core.Zip
                 {
                     if (entry.IsFile)
                     {
-                        string fileName2 = entry.Name;
+                        string entryName = entry.Name;
                         byte[] buffer = new byte[4096];
-                        string fileFullName = Path.Combine(desPath, fileName2);
+                        string fileFullName = Path.Combine(desPath, entryName);
                         if (!IsInsideFolder(desPath, fileFullName))
                             continue;
                         Stream zipStream = zipFile.GetInputStream(entry);
@@ -409,9 +409,9 @@ namespace SysaTix.Core.Zip
 
                     if (entry.IsFile)
                     {
-                        string fileName2 = entry.Name;
+                        string entryName = entry.Name;
                         byte[] buffer = new byte[4096];
-                        string fileFullName = Path.Combine(desPath, fileName2);
+                        string fileFullName = Path.Combine(desPath, entryName);
                         if (!IsInsideFolder(desPath, fileFullName))
                             continue;
                         Stream zipStream = zipFile.GetInputStream(entry);
