@@ -199,9 +199,9 @@ namespace SysaTix.Content.Project
 
             if (UICtrlInstance.GetCurrentObjectType == SelectedObjectType.IMPLANT) {
                 int teethNum = ImplantMgrInstance.GetSelectedImplantNumber;
-                int num = (int)(teethNum / 10.0f);
+                int quadrant = teethNum / 10;
 
-                if (1 < num && num < 4) {
+                if (1 < quadrant && quadrant < 4) {
                     if (teethNum % 10 <= 3) { IsSideCTFlip = true; }
                     else { IsSideCTFlip = false; }
                 }
@@ -467,14 +467,14 @@ namespace SysaTix.Content.Project
             // 8.0 x 7.6 x 10.0 size : pixelSpacing  0.140
 
             // 평판 크기가 Main Camera 위치에 따라 조절됨으로, 해상도 비율로 나누어 준다.
-            float fModeloRate       = ConvertUnitEX.GetPixelRate( ctDataHeadInfo.pixelSpacing );
-            float fTopCTSize        = GetTopSize(fModeloRate);
-            float fHeightCTSize     = GetHeightSize( fModeloRate );
-            float fWidthCTSize      = GetWidthSize( fModeloRate );
-            float fRatio            = directionType == AxisDirection.DIR_Y_AXIS ? fTopCTSize * 0.5f : fHeightCTSize * 0.5f;
-            float fHalfSize         = directionType == AxisDirection.DIR_Y_AXIS ? fTopCTSize * 0.5f : fWidthCTSize * 0.5f;
-            int nMaxCount           = (int)( directionType == AxisDirection.DIR_Y_AXIS ? fTopCTSize : fHeightCTSize );
-            int nMaxCountX          = (int)( directionType == AxisDirection.DIR_Y_AXIS ? fTopCTSize : fWidthCTSize );
+            float fModelRate        = ConvertUnitEX.GetPixelRate( ctDataHeadInfo.pixelSpacing );
+            float fTopCTSize        = GetTopSize(fModelRate);
+            float fHeightCTSize     = GetHeightSize( fModelRate );
+            float fWidthCTSize      = GetWidthSize( fModelRate );
+            float fHalfHeight       = directionType == AxisDirection.DIR_Y_AXIS ? fTopCTSize * 0.5f : fHeightCTSize * 0.5f;
+            float fHalfWidth        = directionType == AxisDirection.DIR_Y_AXIS ? fTopCTSize * 0.5f : fWidthCTSize * 0.5f;
+            int rowCount            = (int)( directionType == AxisDirection.DIR_Y_AXIS ? fTopCTSize : fHeightCTSize );
+            int columnCount         = (int)( directionType == AxisDirection.DIR_Y_AXIS ? fTopCTSize : fWidthCTSize );
 
             // 현재 CT 영상의 로컬 스케일 비율
             Vector3  scale           = Vector3.zero;
@@ -496,33 +496,33 @@ namespace SysaTix.Content.Project
                 CTvSize.y = CTDepth * 0.5f * ( ctDataHeadInfo.thickness / ctDataHeadInfo.pixelSpacing );
                 CTvSize.z = CTHeight * 0.5f * ctDataHeadInfo.CTHeightScale;
             }
-            float half_unit_vx     = 1f / scale.x;
-            float half_unit_vy     = 1f / scale.y;
-            float half_unit_vz     = 1f / scale.z;
+            float invScaleX        = 1f / scale.x;
+            float invScaleY        = 1f / scale.y;
+            float invScaleZ        = 1f / scale.z;
 
             Vector3 vPoint = Vector3.zero;
             Vector3 vPosition = Vector3.zero;
             if ( SceneControl.Instance.IsHighRAMMemory ) {
 
-                NativeArray<byte> normal    = new NativeArray<byte>(nMaxCount * nMaxCountX, Allocator.TempJob);
+                NativeArray<byte> pixels    = new NativeArray<byte>(rowCount * columnCount, Allocator.TempJob);
 
                 // 복셀 테이블의 초기 인덱스.
-                NativeList<Vector3> index   = new NativeList<Vector3>(nMaxCount * nMaxCountX, Allocator.TempJob);
-                NativeList<Vector3> vPos    = new NativeList<Vector3>(nMaxCount * nMaxCountX, Allocator.TempJob);
+                NativeList<Vector3> index   = new NativeList<Vector3>(rowCount * columnCount, Allocator.TempJob);
+                NativeList<Vector3> vPos    = new NativeList<Vector3>(rowCount * columnCount, Allocator.TempJob);
 
                 Vector3 vPosIndex           = Vector3.zero;
-                for ( int x = 0; x < nMaxCount; x++ ) {
-                    for ( int y = 0; y < nMaxCountX; y++ ) {
+                for ( int row = 0; row < rowCount; row++ ) {
+                    for ( int col = 0; col < columnCount; col++ ) {
 
-                        vPosition.x = y - fHalfSize + 0.5f;
-                        vPosition.y = x - fRatio + 0.5f;
+                        vPosition.x = col - fHalfWidth + 0.5f;
+                        vPosition.y = row - fHalfHeight + 0.5f;
 
                         vPoint = matTransform.MultiplyPoint3x4( vPosition );
 
                         // 해당좌표의 복셀데이터를 찾기 위해서 특정 지점의 연산된 복셀 인덱스.
-                        vPosIndex.x = (int)(( vPoint.x - CTvSize.x ) * half_unit_vx);
-                        vPosIndex.y = (int)(( CTvSize.y - vPoint.y ) * half_unit_vy);
-                        vPosIndex.z = (int)(( CTvSize.z - vPoint.z ) * half_unit_vz);
+                        vPosIndex.x = (int)(( vPoint.x - CTvSize.x ) * invScaleX);
+                        vPosIndex.y = (int)(( CTvSize.y - vPoint.y ) * invScaleY);
+                        vPosIndex.z = (int)(( CTvSize.z - vPoint.z ) * invScaleZ);
 
                         // 해당 인덱스의 값이 범위를 넘어서는지를 체크.
                         vPosIndex.x = MathEX.BoundaryCheckValue( (int)vPosIndex.x, 0, CTWidth - 1 );
@@ -540,7 +540,7 @@ namespace SysaTix.Content.Project
                     vCTScale            = scale,
                     isInterpolation     = isInterpolation,
                     CTPixels            = CTPixels,
-                    outPixel            = normal,
+                    outPixel            = pixels,
                     listPixelIndex      = index,
                     listInterpolationPos = vPos,
                 };
@@ -549,10 +549,10 @@ namespace SysaTix.Content.Project
 
                 jobHandle.Complete();
                 if ( jobHandle.IsCompleted ) {
-                    Color[] textureColor    = new Color[normal.Length];
-                    for ( int i = 0; i < normal.Length; i++ ) {
-                        byte CTNormal = normal[i];
-                        textureColor[i] = new Color32( CTNormal, CTNormal, CTNormal, 255 );
+                    Color[] textureColor    = new Color[pixels.Length];
+                    for ( int i = 0; i < pixels.Length; i++ ) {
+                        byte pixel = pixels[i];
+                        textureColor[i] = new Color32( pixel, pixel, pixel, 255 );
                     }
                     texture2D.SetPixels( textureColor );
                     texture2D.Apply();
@@ -560,25 +560,25 @@ namespace SysaTix.Content.Project
 
                 index.Dispose();
                 vPos.Dispose();
-                normal.Dispose();
+                pixels.Dispose();
             }
             else {
                 lock ( texture2D ) {
                     Vector3 vIndex = Vector3.zero;
-                    byte normal = 0;
+                    byte pixel = 0;
 
-                    for ( int x = 0; x < nMaxCount; x++ ) {
-                        for ( int y = 0; y < nMaxCountX; y++ ) {
+                    for ( int row = 0; row < rowCount; row++ ) {
+                        for ( int col = 0; col < columnCount; col++ ) {
 
-                            vPosition.x = y - fHalfSize + 0.5f;
-                            vPosition.y = x - fRatio + 0.5f;
+                            vPosition.x = col - fHalfWidth + 0.5f;
+                            vPosition.y = row - fHalfHeight + 0.5f;
 
                             vPoint = matTransform.MultiplyPoint3x4( vPosition );
 
                             // 해당좌표의 복셀데이터를 찾기 위해서 특정 지점의 연산된 복셀 인덱스.
-                            vIndex.x = (int)(( vPoint.x - CTvSize.x ) * half_unit_vx);
-                            vIndex.y = (int)(( CTvSize.y - vPoint.y ) * half_unit_vy);
-                            vIndex.z = (int)(( CTvSize.z - vPoint.z ) * half_unit_vz);
+                            vIndex.x = (int)(( vPoint.x - CTvSize.x ) * invScaleX);
+                            vIndex.y = (int)(( CTvSize.y - vPoint.y ) * invScaleY);
+                            vIndex.z = (int)(( CTvSize.z - vPoint.z ) * invScaleZ);
 
 
                             // 해당 인덱스의 값이 범위를 넘어서는지를 체크.
@@ -589,11 +589,11 @@ namespace SysaTix.Content.Project
                             // 3차원 복셀 데이터를 삼선 보간을 통해 현재 위치에 해당되는 값 추출
                             Vector3 mpr3DVolumeSize = new Vector3( CTWidth, CTDepth, CTHeight );
 
-                            normal = InterpolationEX.CalculateTrilinearInterpolationPixelValue( ref vIndex, ref vPoint,
+                            pixel = InterpolationEX.CalculateTrilinearInterpolationPixelValue( ref vIndex, ref vPoint,
                                 ref mpr3DVolumeSize, ref scale, ref CTPixels, isInterpolation );
 
                             // 위치와 노말을 이용해 mesh 데이터 입력.
-                            texture2D.SetPixel( y, x, new Color32( normal, normal, normal, 255 ) );
+                            texture2D.SetPixel( col, row, new Color32( pixel, pixel, pixel, 255 ) );
                         }
                     }
                 }
@@ -964,11 +964,11 @@ namespace SysaTix.Content.Project
             if ( cast == null || cast.castModel == null ) { return; }
 
             // MRP Model Pixel 크기 Value 0.044
-            float fModeloRate = ConvertUnitEX.GetPixelRate( ctDataHeadInfo.pixelSpacing );
+            float fModelRate = ConvertUnitEX.GetPixelRate( ctDataHeadInfo.pixelSpacing );
             // Top MPR 크기
-            float fTopCTSize = GetTopSize(fModeloRate);
-            float fHeightCTSize = GetHeightSize( fModeloRate );
-            float fWidthCTSize = GetWidthSize( fModeloRate );
+            float fTopCTSize = GetTopSize(fModelRate);
+            float fHeightCTSize = GetHeightSize( fModelRate );
+            float fWidthCTSize = GetWidthSize( fModelRate );
 
             // 해당 Cast 의 Top제한 절단선 그림
             STLMgrInstance.GetSliceCastModel(vCenterPos, vNormalTop, AxisDirection.DIR_Y_AXIS, true,

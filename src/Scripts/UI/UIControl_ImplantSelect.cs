@@ -373,12 +373,12 @@ namespace SysaTix.Content.Project.UI
 
                         UICtrlCBCTControl.SetVisibleSectionLines(true);
 
-                        string teethNumber = GetDentalNumber(selectedTeethNumber, FileManager.Instance.GetOptionValue.dentalType);
+                        string dentalNumber = GetDentalNumber(selectedTeethNumber, FileManager.Instance.GetOptionValue.dentalType);
 
                         message = new StringBuilder();
                         message.AppendLine(FileManager.Instance.GetLanguageData(92003));
                         message.AppendLine();
-                        message.AppendFormat(FileManager.Instance.GetLanguageData(92004), teethNumber);
+                        message.AppendFormat(FileManager.Instance.GetLanguageData(92004), dentalNumber);
 
                         UIPopupManager.Instance.PopupOpen(PopupButtonType.CONFIRM_CANCEL, message.ToString(),
                             (_type) =>

@@ -164,7 +164,7 @@ namespace SysaTix.Core.Math
             Vector3 vectorAxisDir = Vector3.zero;
             Vector3 vectorCheckAxisDir = Vector3.zero;
 
-            Matrix4x4 rotateMarix = Matrix4x4.identity;
+            Matrix4x4 rotateMatrix = Matrix4x4.identity;
             Quaternion rotateQuat = Quaternion.identity;
 
             switch (viewAxisDir)
@@ -177,28 +177,28 @@ namespace SysaTix.Core.Math
                     vectorAxisDir = vectorAxisDir.normalized;
                     float fDotValue = Vector3.Dot(viewDir, vectorAxisDir);
                     fDotValue = BoundaryCheckValue(fDotValue, 0f, 1f);
-                    float fAngleRad = 57.29578f * Mathf.Acos(fDotValue);
+                    float fAngleDeg = Mathf.Rad2Deg * Mathf.Acos(fDotValue);
 
                     vAxisNoneXZ = Vector3.Cross(vectorAxisDir, vCheckDirY);
                     vAxisNoneXZ.y = 0f;
 
                     
-                    rotateMarix = Matrix4x4.identity;
+                    rotateMatrix = Matrix4x4.identity;
                     rotateQuat = Quaternion.identity;
 
                     if (0f < viewDir.y)
                     {
-                        rotateQuat = Quaternion.AngleAxis(fAngleRad, vAxisNoneXZ);
+                        rotateQuat = Quaternion.AngleAxis(fAngleDeg, vAxisNoneXZ);
                     }
                     else if (viewDir.y < 0f)
                     {
-                        rotateQuat = Quaternion.AngleAxis(-fAngleRad, vAxisNoneXZ);
+                        rotateQuat = Quaternion.AngleAxis(-fAngleDeg, vAxisNoneXZ);
                     }
 
                     NormalizeQuaternion(ref rotateQuat);
-                    rotateMarix.SetTRS(Vector3.zero, rotateQuat, Vector3.one);
+                    rotateMatrix.SetTRS(Vector3.zero, rotateQuat, Vector3.one);
 
-                    vResult = rotateMarix.MultiplyPoint3x4(vCheckDirY);
+                    vResult = rotateMatrix.MultiplyPoint3x4(vCheckDirY);
                     vResult = vResult.normalized;
 
 
@@ -221,23 +221,23 @@ namespace SysaTix.Core.Math
 
                     float fDotValueY = Vector3.Dot(vCheckDirY, vectorAxisDir);
                     fDotValueY = BoundaryCheckValue(fDotValueY, 0f, 1f);
-                    float fAngleRadY = 57.29578f * Mathf.Acos(fDotValueY);
+                    float fAngleDegY = Mathf.Rad2Deg * Mathf.Acos(fDotValueY);
 
-                    Matrix4x4 rotateMarixY = Matrix4x4.identity;
+                    Matrix4x4 rotateMatrixY = Matrix4x4.identity;
                     Quaternion rotateQuatY = Quaternion.identity;
                     if (vectorAxisDir.x < 0f)
                     {
-                        rotateQuatY = Quaternion.AngleAxis(fAngleRadY, Vector3.forward);
+                        rotateQuatY = Quaternion.AngleAxis(fAngleDegY, Vector3.forward);
                     }
                     else if (0f < vectorAxisDir.x)
                     {
-                        rotateQuatY = Quaternion.AngleAxis(-fAngleRadY, Vector3.forward);
+                        rotateQuatY = Quaternion.AngleAxis(-fAngleDegY, Vector3.forward);
                     }
 
                     NormalizeQuaternion(ref rotateQuatY);
-                    rotateMarixY.SetTRS(Vector3.zero, rotateQuatY, Vector3.one);
+                    rotateMatrixY.SetTRS(Vector3.zero, rotateQuatY, Vector3.one);
 
-                    vectorCheckAxisDir = rotateMarixY.MultiplyPoint3x4(vCheckDirX);
+                    vectorCheckAxisDir = rotateMatrixY.MultiplyPoint3x4(vCheckDirX);
 
                     fDotValueY = Vector3.Dot(vectorCheckAxisDir, axisDir);
                     fDotValueY = BoundaryCheckValue(fDotValueY, -1f, 1f);
@@ -273,7 +273,7 @@ namespace SysaTix.Core.Math
                     matY.SetTRS(Vector3.zero, rotate, Vector3.one);
 
                     float gradientRadY = MathEX.GetGradientPlaneAxis(matY, AxisDirection.DIR_Y_AXIS);
-                    float gradientY = 57.29578f * gradientRadY;
+                    float gradientY = Mathf.Rad2Deg * gradientRadY;
                     if (gradientY < -limit || limit < gradientY)
                     {
                         isLimit = true;
@@ -286,8 +286,8 @@ namespace SysaTix.Core.Math
 
                     float gradientRadX = MathEX.GetGradientPlaneAxis(matXZ, AxisDirection.DIR_X_AXIS);
                     float gradientRadZ = MathEX.GetGradientPlaneAxis(matXZ, AxisDirection.DIR_Z_AXIS);
-                    float gradientX = 57.29578f * gradientRadX;
-                    float gradientZ = 57.29578f * gradientRadZ;
+                    float gradientX = Mathf.Rad2Deg * gradientRadX;
+                    float gradientZ = Mathf.Rad2Deg * gradientRadZ;
 
                     if (gradientX < -limit || limit < gradientX)
                     {
@@ -336,7 +336,7 @@ namespace SysaTix.Core.Math
 
             fAngleCos = MathEX.BoundaryCheckValue(fAngleCos, -1f, 1f);
 
-            float fAngle = 57.29578f * Mathf.Acos(fAngleCos);
+            float fAngle = Mathf.Rad2Deg * Mathf.Acos(fAngleCos);
 
 
             Quaternion qRotate = Quaternion.AngleAxis(fAngle, vUnit);
@@ -458,8 +458,8 @@ namespace SysaTix.Core.Math
             Vector3 vDirTopXNormalizedXY = (new Vector3(vDirection.x, vDirection.y, 0f)).normalized;
             Vector3 vYAxis = Vector3.up;
 
-            float fAngleTopZ = 57.29578f * Mathf.Acos(BoundaryCheckValue(Vector3.Dot(vDirTopZNormalizedYZ, vYAxis), -1f, 1f));
-            float fAngleTopX = 57.29578f * Mathf.Acos(BoundaryCheckValue(Vector3.Dot(vDirTopXNormalizedXY, vYAxis), -1f, 1f));
+            float fAngleTopZ = Mathf.Rad2Deg * Mathf.Acos(BoundaryCheckValue(Vector3.Dot(vDirTopZNormalizedYZ, vYAxis), -1f, 1f));
+            float fAngleTopX = Mathf.Rad2Deg * Mathf.Acos(BoundaryCheckValue(Vector3.Dot(vDirTopXNormalizedXY, vYAxis), -1f, 1f));
 
             Matrix4x4 mRotationTopZ = Matrix4x4.identity;
             Matrix4x4 mRotationTopX = Matrix4x4.identity;
@@ -500,7 +500,7 @@ namespace SysaTix.Core.Math
             
             Vector3 vDirAngleZXNormalized = (new Vector3(vDirection.x, 0f, vDirection.z)).normalized;
          
-            float fAngle = 57.29578f * Mathf.Acos(BoundaryCheckValue(Vector3.Dot(vDirAngleZXNormalized, vDirection), -1f, 1f));
+            float fAngle = Mathf.Rad2Deg * Mathf.Acos(BoundaryCheckValue(Vector3.Dot(vDirAngleZXNormalized, vDirection), -1f, 1f));
             Matrix4x4 mRotationX = Matrix4x4.identity;
             
             if (vDirection.y >= 0f)
@@ -514,7 +514,7 @@ namespace SysaTix.Core.Math
             
 
             Vector3 vZAxis = -Vector3.forward;
-            fAngle = 57.29578f * Mathf.Acos(BoundaryCheckValue(Vector3.Dot(vDirAngleZXNormalized, vZAxis), -1f, 1f));
+            fAngle = Mathf.Rad2Deg * Mathf.Acos(BoundaryCheckValue(Vector3.Dot(vDirAngleZXNormalized, vZAxis), -1f, 1f));
             Matrix4x4 mRotationY = Matrix4x4.identity;
 
             if (vDirAngleZXNormalized.x >= 0f)
@@ -548,8 +548,8 @@ namespace SysaTix.Core.Math
 
             Vector3 vYAxis = Vector3.up;
 
-            float fAngleTopZ = 57.29578f * Mathf.Acos(BoundaryCheckValue(Vector3.Dot(vDirTopZNormalizedYZ, vYAxis), -1f, 1f));
-            float fAngleTopX = 57.29578f * Mathf.Acos(BoundaryCheckValue(Vector3.Dot(vDirTopXNormalizedXY, vYAxis), -1f, 1f));
+            float fAngleTopZ = Mathf.Rad2Deg * Mathf.Acos(BoundaryCheckValue(Vector3.Dot(vDirTopZNormalizedYZ, vYAxis), -1f, 1f));
+            float fAngleTopX = Mathf.Rad2Deg * Mathf.Acos(BoundaryCheckValue(Vector3.Dot(vDirTopXNormalizedXY, vYAxis), -1f, 1f));
 
             Matrix4x4 mRotationTopZ = Matrix4x4.identity;
             Matrix4x4 mRotationTopX = Matrix4x4.identity;
@@ -595,8 +595,8 @@ namespace SysaTix.Core.Math
             float fDotZ = Vector3.Dot(vDirAngleZXNormalized, vZAxis);
             fDotZ = BoundaryCheckValue(fDotZ, -1f, 1f);
 
-            float fAngle = 57.29578f * Mathf.Acos(fDot);
-            float fAngleZ = 57.29578f * Mathf.Acos(fDotZ);
+            float fAngle = Mathf.Rad2Deg * Mathf.Acos(fDot);
+            float fAngleZ = Mathf.Rad2Deg * Mathf.Acos(fDotZ);
             Quaternion qRotationX = Quaternion.identity;
             Quaternion qRotationY = Quaternion.identity;
 

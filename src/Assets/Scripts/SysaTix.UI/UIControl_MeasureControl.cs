@@ -1252,11 +1252,11 @@ namespace SysaTix.Content.Project.UI
             if (ruler == null)
                 return;
 
-            Vector3 result = (vEndPos - vStartPos).normalized;                          // 방향전환 벡터
-            Vector3 vertex = new Vector3(-result.y, result.x, result.z);                // 수직방향 벡터
+            Vector3 direction = (vEndPos - vStartPos).normalized;                       // 방향전환 벡터
+            Vector3 perpendicular = new Vector3(-direction.y, direction.x, direction.z); // 수직방향 벡터
 
-            float angleSave = Vector3.Dot(Vector3.right, result);                       // 각도 계산 용도 변수
-            float angle = result.y < 0.0f ? 360.0f - (57.29578f * Mathf.Acos(angleSave)) : (57.29578f * Mathf.Acos(angleSave)); // 라인 각도 계산
+            float cosAngle = Vector3.Dot(Vector3.right, direction);                     // 각도 계산 용도 변수
+            float angle = direction.y < 0.0f ? 360.0f - (Mathf.Acos(cosAngle) * Mathf.Rad2Deg) : (Mathf.Acos(cosAngle) * Mathf.Rad2Deg); // 라인 각도 계산
 
             float distance = Vector3.Distance(vStartPos, vEndPos);
             float realDist = ConvertUnitEX.Pixel2Millimeter(distance, FileManager.Instance.CTDataHeadInfo.pixelSpacing);
@@ -1267,10 +1267,10 @@ namespace SysaTix.Content.Project.UI
             ruler.vStartPos = vStartPos;
             ruler.vEndPos = vEndPos;
 
-            ruler.btnStartPoint.transform.localPosition = vStartPos + (-result * RulerBtnPointInterval * pixelRate);    // 라인의 시작점
-            ruler.btnEndPoint.transform.localPosition = vEndPos + (result * RulerBtnPointInterval * pixelRate);          // 라인의 끝점
+            ruler.btnStartPoint.transform.localPosition = vStartPos + (-direction * RulerBtnPointInterval * pixelRate); // 라인의 시작점
+            ruler.btnEndPoint.transform.localPosition = vEndPos + (direction * RulerBtnPointInterval * pixelRate);       // 라인의 끝점
 
-            ruler.btnMove.transform.localPosition = ruler.btnStartPoint.transform.localPosition + (-result * RulerBtnMoveInterval * pixelRate);         // 오브젝트 이동 버튼
+            ruler.btnMove.transform.localPosition = ruler.btnStartPoint.transform.localPosition + (-direction * RulerBtnMoveInterval * pixelRate);      // 오브젝트 이동 버튼
 
             ruler.btnLine.transform.localPosition = vStartPos;                          // 버튼의 위치지정
 
@@ -1282,8 +1282,8 @@ namespace SysaTix.Content.Project.UI
             ruler.trEndSideLine.localPosition = vEndPos;                                // SubLine 위치 지정
             ruler.trEndSideLine.sizeDelta = new Vector2(GridLineWidth, 5.0f);           // 사이즈
 
-            ruler.trDistance.localPosition = vStartPos + (result * distance * 0.5f) +
-                (vertex * RulerBtnPointInterval * pixelRate);                           // 거리 텍스트 위치
+            ruler.trDistance.localPosition = vStartPos + (direction * distance * 0.5f) +
+                (perpendicular * RulerBtnPointInterval * pixelRate);                    // 거리 텍스트 위치
             ruler.trDistance.sizeDelta = new Vector2((distanceText.Length - 2) * 60.0f, 100.0f); // 사이즈
 
             ruler.textDistance.text = distanceText;                                     // 텍스트 내용 출력
@@ -1324,7 +1324,7 @@ namespace SysaTix.Content.Project.UI
                 case RulerButtonType.MOVE:
                     line = ruler.vEndPos - ruler.vStartPos;
                     dir = line.normalized;
-                    start = vPos + (dir * 37.0f * pixelRate);
+                    start = vPos + (dir * (RulerBtnPointInterval + RulerBtnMoveInterval) * pixelRate);
                     end = start + line;
                     break;
                 default:

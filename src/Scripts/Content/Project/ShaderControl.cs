@@ -404,12 +404,12 @@ namespace SysaTix.Content.Project
         }
 
         /// <summary>광원 방향</summary>
-        /// <param name="sourctTr">광원 기준 좌표계</param>
+        /// <param name="sourceTr">광원 기준 좌표계</param>
         /// <param name="targetRot">텍스쳐가 뿌려진 오브젝트의 회전</param>
         /// <returns>광원 방향</returns>
-        public Vector4 GetLightDirection(Transform sourctTr, Quaternion targetRot)
+        public Vector4 GetLightDirection(Transform sourceTr, Quaternion targetRot)
         {
-            if (sourctTr == null)
+            if (sourceTr == null)
             {
                 return Vector4.zero;
             }
@@ -418,13 +418,13 @@ namespace SysaTix.Content.Project
             Vector4 normalizedLightDirection;
 
             // 입력 값을 통해 4X4 행렬 생성
-            Matrix4x4 imTestMatrix = Matrix4x4.Rotate(Quaternion.Inverse(targetRot) * sourctTr.rotation);
+            Matrix4x4 rotationMatrix = Matrix4x4.Rotate(Quaternion.Inverse(targetRot) * sourceTr.rotation);
 
             // 월드 좌표에서 방향벡터로 사용할 float3를 4X4 행렬과의 곱으로 좌표 변환 필요
             // 하지만 현재 입력 벡터는 direction에 있는 1,0,0 단위 벡터이므로 이동대신 회전 연산만 가능한 상황
             // 따라서 필요한 방향벡터를 얻기위해 1,0,0 단위 벡터를 사용
             // 이후 좌표 변환의 반대로 1,0,0 벡터의 변환을 위해 4X4 행렬에서 inverse를 해준 상태 input값에 직관적으로 방향 벡터임이 적용되지 않음
-            normalizedLightDirection = imTestMatrix.inverse.MultiplyPoint3x4(Vector3.forward).normalized;
+            normalizedLightDirection = rotationMatrix.inverse.MultiplyPoint3x4(Vector3.forward).normalized;
 
             normalizedLightDirection.w = 1f;
 
@@ -432,36 +432,36 @@ namespace SysaTix.Content.Project
         }
 
         /// <summary>광원 방향(Cast, Crown, Antagonist)</summary>
-        /// <param name="sourctTr">광원 기준 좌표계</param>
+        /// <param name="sourceTr">광원 기준 좌표계</param>
         /// <param name="targetRot">텍스쳐가 뿌려진 오브젝트의 회전</param>
         /// <param name="mat">광원 방향을 적용할 오브젝트의 메테리얼</param>
-        public void SetLightDirection(Transform sourctTr, Quaternion targetRot, Material mat)
+        public void SetLightDirection(Transform sourceTr, Quaternion targetRot, Material mat)
         {
-            if (sourctTr == null || mat == null)
+            if (sourceTr == null || mat == null)
             {
                 return;
             }
 
             // 광원 방향
-            Vector4 lightDir = GetLightDirection(sourctTr, targetRot);
+            Vector4 lightDir = GetLightDirection(sourceTr, targetRot);
 
             mat.SetVector("_LightDir", lightDir);
         }
 
         /// <summary>광원 방향(Implant)</summary>
-        /// <param name="sourctTr">광원 기준 좌표계</param>
+        /// <param name="sourceTr">광원 기준 좌표계</param>
         /// <param name="targetRot">텍스쳐가 뿌려진 오브젝트의 회전</param>
         /// <param name="matFixture">광원 방향을 적용할 픽스쳐 메테리얼</param>
         /// <param name="matColorFix">광원 방향을 적용할 픽스쳐 컬러 메테리얼</param>
         /// <param name="matAbutment">광원 방향을 적용할 어버트먼트 메테리얼</param>
-        public void SetLightDirectionImplant(Transform sourctTr, Quaternion targetRot, Material matFixture, Material matColorFix, Material matAbutment)
+        public void SetLightDirectionImplant(Transform sourceTr, Quaternion targetRot, Material matFixture, Material matColorFix, Material matAbutment)
         {
-            if (sourctTr == null || matFixture == null || matColorFix == null || matAbutment == null)
+            if (sourceTr == null || matFixture == null || matColorFix == null || matAbutment == null)
             {
                 return;
             }
 
-            Transform fixtureTr = sourctTr.Find("IMPLANT");
+            Transform fixtureTr = sourceTr.Find("IMPLANT");
             if (fixtureTr != null)
             {
                 Vector4 lightDir = GetLightDirection(fixtureTr, targetRot);
@@ -470,7 +470,7 @@ namespace SysaTix.Content.Project
                 matColorFix.SetVector("_LightDir", lightDir);
             }
 
-            Transform abTr = sourctTr.Find("ABUTMENT");
+            Transform abTr = sourceTr.Find("ABUTMENT");
             if (abTr != null)
             {
                 Vector4 lightDir = GetLightDirection(abTr, targetRot);

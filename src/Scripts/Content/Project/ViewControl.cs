@@ -212,39 +212,39 @@ namespace SysaTix.Content.Project
 
         public void ResetCamera(bool isModelReset = true)
         {
-            var pixelSize = ConvertUnitEX.GetPixelRate(FileManager.Instance.CTDataHeadInfo.pixelSpacing);
+            var pixelRate = ConvertUnitEX.GetPixelRate(FileManager.Instance.CTDataHeadInfo.pixelSpacing);
             switch (currentCameraState)
             {
                 case CameraState.TOP_BIG:
-                    ctTopCamTargetSize = resetCameraTopSize * pixelSize * 1.5f;
-                    ctSideCamTargetSize = resetCameraSideSize * pixelSize;
-                    ctFrontCamTargetSize = resetCameraFrontSize * pixelSize;
-                    stlModelCamTargetSize = resetCameraModelSize * pixelSize;
+                    ctTopCamTargetSize = resetCameraTopSize * pixelRate * 1.5f;
+                    ctSideCamTargetSize = resetCameraSideSize * pixelRate;
+                    ctFrontCamTargetSize = resetCameraFrontSize * pixelRate;
+                    stlModelCamTargetSize = resetCameraModelSize * pixelRate;
                     break;
                 case CameraState.SIDE_BIG:
-                    ctTopCamTargetSize = resetCameraTopSize * pixelSize;
-                    ctSideCamTargetSize = resetCameraSideSize * pixelSize * 1.5f;
-                    ctFrontCamTargetSize = resetCameraFrontSize * pixelSize;
-                    stlModelCamTargetSize = resetCameraModelSize * pixelSize;
+                    ctTopCamTargetSize = resetCameraTopSize * pixelRate;
+                    ctSideCamTargetSize = resetCameraSideSize * pixelRate * 1.5f;
+                    ctFrontCamTargetSize = resetCameraFrontSize * pixelRate;
+                    stlModelCamTargetSize = resetCameraModelSize * pixelRate;
                     break;
                 case CameraState.FRONT_BIG:
-                    ctTopCamTargetSize = resetCameraTopSize * pixelSize;
-                    ctSideCamTargetSize = resetCameraSideSize * pixelSize;
-                    ctFrontCamTargetSize = resetCameraFrontSize * pixelSize * 1.5f;
-                    stlModelCamTargetSize = resetCameraModelSize * pixelSize;
+                    ctTopCamTargetSize = resetCameraTopSize * pixelRate;
+                    ctSideCamTargetSize = resetCameraSideSize * pixelRate;
+                    ctFrontCamTargetSize = resetCameraFrontSize * pixelRate * 1.5f;
+                    stlModelCamTargetSize = resetCameraModelSize * pixelRate;
                     break;
                 case CameraState.MODEL_BIG:
-                    ctTopCamTargetSize = resetCameraTopSize * pixelSize;
-                    ctSideCamTargetSize = resetCameraSideSize * pixelSize;
-                    ctFrontCamTargetSize = resetCameraFrontSize * pixelSize;
-                    stlModelCamTargetSize = resetCameraModelSize * pixelSize * 1.5f;
+                    ctTopCamTargetSize = resetCameraTopSize * pixelRate;
+                    ctSideCamTargetSize = resetCameraSideSize * pixelRate;
+                    ctFrontCamTargetSize = resetCameraFrontSize * pixelRate;
+                    stlModelCamTargetSize = resetCameraModelSize * pixelRate * 1.5f;
                     break;
                 case CameraState.NORMAL:
                 default:
-                    ctTopCamTargetSize = resetCameraTopSize * pixelSize;
-                    ctSideCamTargetSize = resetCameraSideSize * pixelSize;
-                    ctFrontCamTargetSize = resetCameraFrontSize * pixelSize;
-                    stlModelCamTargetSize = resetCameraModelSize * pixelSize;
+                    ctTopCamTargetSize = resetCameraTopSize * pixelRate;
+                    ctSideCamTargetSize = resetCameraSideSize * pixelRate;
+                    ctFrontCamTargetSize = resetCameraFrontSize * pixelRate;
+                    stlModelCamTargetSize = resetCameraModelSize * pixelRate;
                     break;
             }
 
@@ -407,7 +407,6 @@ namespace SysaTix.Content.Project
                 
                 uiPosMin = (screenRatio - safeWidth) * 0.5f;     
             }
-            var propx = uiPosMin;
             var finalScreenWidth = 74;
 
             screenWidth = width;
@@ -415,19 +414,19 @@ namespace SysaTix.Content.Project
 
             float ratio = (float)(screenHeight) / UICtrlInstance.UIHeight;
 
-            float toSide = (propx + propx + finalScreenWidth + 50 + 50) * ratio;
+            float toSide = (uiPosMin + uiPosMin + finalScreenWidth + 50 + 50) * ratio;
             float willscale = toSide / screenWidth;
             float toDown = finalScreenWidth * ratio / screenHeight;
 
-            cameraNormalX1 = (propx + finalScreenWidth + 50) * ratio / screenWidth; // 0.156f
+            cameraNormalX1 = (uiPosMin + finalScreenWidth + 50) * ratio / screenWidth; // 0.156f
             cameraNormalWidth = (1.0f - willscale) / 2.0f;
             cameraNormalX2 = cameraNormalX1 + cameraNormalWidth;    // 0.4953f
 
             cameraSmallWidth = (299) * ratio / screenWidth;// 0.1255f;
             cameraSmallHeight = (1.0f - toDown) / 3.0f; // 0.3042f;
-            cameraSmallX = 1.0f - (cameraSmallWidth + (propx * ratio / screenWidth));// 0.8345f;
+            cameraSmallX = 1.0f - (cameraSmallWidth + (uiPosMin * ratio / screenWidth));// 0.8345f;
 
-            cameraBigX = (propx + finalScreenWidth + 50) * ratio / screenWidth;
+            cameraBigX = (uiPosMin + finalScreenWidth + 50) * ratio / screenWidth;
             cameraBigWidth = 1.0f - (willscale + cameraSmallWidth);
             cameraBigHeight = 1.0f - toDown;
         }

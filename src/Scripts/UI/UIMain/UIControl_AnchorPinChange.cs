@@ -160,10 +160,9 @@ namespace SysaTix.Content.Project.UI
             foreach (var pin in pinList)
             {
                 int nPinType = pin.type;
-                var pinInfo = pin;
                 bool isSelected = (selectedTypeSelection == nPinType);
 
-                ModelPackHeader modelInfo = (models != null && models.TryGetValue(pinInfo.fileName, out modelPack)) ? modelPack : null;
+                ModelPackHeader modelInfo = (models != null && models.TryGetValue(pin.fileName, out modelPack)) ? modelPack : null;
 
                 var strTitle = modelInfo == null ? string.Empty : modelInfo.title;
 
@@ -188,9 +187,7 @@ namespace SysaTix.Content.Project.UI
 
             SoundManager.Instance.PlayOneShotClick();
 
-            var name = item.name;
-
-            switch (name)
+            switch (item.name)
             {
                 case "btnAnchorPinChangeOk":
                     {

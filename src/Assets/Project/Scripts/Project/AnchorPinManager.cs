@@ -121,9 +121,8 @@ namespace SysaTix.Content.Project
 			Matrix4x4 tempMatrixTRS = Matrix4x4.identity;
 			tempMatrixTRS.SetTRS(Vector3.zero, rotation, Vector3.one);
 
-			const float RAD2DEG = (float)(180.0f / System.Math.PI);
-			DegreeTop =  RAD2DEG * (float)MathEX.GetGradientPlaneAxis(tempMatrixTRS, AxisDirection.DIR_Y_AXIS);
-			DegreeSide = RAD2DEG * (float)MathEX.GetGradientPlaneAxis(tempMatrixTRS, AxisDirection.DIR_X_AXIS);
+			DegreeTop =  Mathf.Rad2Deg * MathEX.GetGradientPlaneAxis(tempMatrixTRS, AxisDirection.DIR_Y_AXIS);
+			DegreeSide = Mathf.Rad2Deg * MathEX.GetGradientPlaneAxis(tempMatrixTRS, AxisDirection.DIR_X_AXIS);
 
 			UICtrlMainInstance.SetWorldUIRotation(ViewKind.TOP, -DegreeTop);
 			UICtrlMainInstance.SetWorldUIRotation(ViewKind.SIDE, -DegreeSide);
@@ -154,28 +153,28 @@ namespace SysaTix.Content.Project
 				SelectAnchorPin(selectedAnchorPinData.pinNumber, false);
 
 			// 2. (1) Project의 Anchor Pin Dictionary의 데이터를 Delete 혹은 초기 상태로 변경
-			int deletePinIndex = 0;
-			ProjectAnchorPinData deleteAnchorPinData = null;
+			int pinNumber = 0;
+			ProjectAnchorPinData pinData = null;
 			Dictionary<int, ProjectAnchorPinData>.Enumerator anchorPinEnumerator = anchorPinDatas.GetEnumerator();
 			while (anchorPinEnumerator.MoveNext())
 			{
-				deletePinIndex = anchorPinEnumerator.Current.Key;
-				deleteAnchorPinData = anchorPinEnumerator.Current.Value;
+				pinNumber = anchorPinEnumerator.Current.Key;
+				pinData = anchorPinEnumerator.Current.Value;
 
 				// Anchor Pin Section Point 지우기
-				CTMgrInstance.RemoveAnchorPinSectionLine(deletePinIndex);
+				CTMgrInstance.RemoveAnchorPinSectionLine(pinNumber);
 
 				// 2-1. 프로젝트에서 생성한 Anchor Pin은 비활성화, 기본 파일에서 생성된 Anchor Pin은 리소스 해제
-				if(deleteAnchorPinData.isGeneratedByProject == true)
+				if(pinData.isGeneratedByProject == true)
 				{
-					deleteAnchorPinData.stlModel.SetActive(false);
-					deleteAnchorPinDatas.Add(deletePinIndex, deleteAnchorPinData);
+					pinData.stlModel.SetActive(false);
+					deleteAnchorPinDatas.Add(pinNumber, pinData);
 				}
 				else
 				{
-					Destroy(deleteAnchorPinData.stlModel);
-					Destroy(deleteAnchorPinData.anchorPinMaterial);
-					deleteAnchorPinData = null;
+					Destroy(pinData.stlModel);
+					Destroy(pinData.anchorPinMaterial);
+					pinData = null;
 				}
 			}
 			anchorPinDatas.Clear();
@@ -185,25 +184,25 @@ namespace SysaTix.Content.Project
 			Dictionary<int, ProjectAnchorPinData>.Enumerator deleteAnchorPinEnumerator = deleteAnchorPinDatas.GetEnumerator();
 			while (deleteAnchorPinEnumerator.MoveNext())
 			{
-				deletePinIndex = deleteAnchorPinEnumerator.Current.Key;
-				deleteAnchorPinData = deleteAnchorPinEnumerator.Current.Value;
+				pinNumber = deleteAnchorPinEnumerator.Current.Key;
+				pinData = deleteAnchorPinEnumerator.Current.Value;
 
-				anchorPinDatas.Add(deletePinIndex, deleteAnchorPinData);
+				anchorPinDatas.Add(pinNumber, pinData);
 
-				if (deleteAnchorPinData.isChanged == true)
+				if (pinData.isChanged == true)
 				{
-					deleteAnchorPinData.currentPosition = deleteAnchorPinData.originPosition;
-					deleteAnchorPinData.currentRotation = deleteAnchorPinData.originRotation;
-					STLMgrInstance.SetPositionAnchorPin(deleteAnchorPinData, deleteAnchorPinData.originPosition);
-					STLMgrInstance.SetRotationAnchorPin(deleteAnchorPinData, deleteAnchorPinData.originRotation);
-					ChangeAnchorPin(deletePinIndex, deleteAnchorPinData.originPinType, null);
-					deleteAnchorPinData.isChanged = false;
+					pinData.currentPosition = pinData.originPosition;
+					pinData.currentRotation = pinData.originRotation;
+					STLMgrInstance.SetPositionAnchorPin(pinData, pinData.originPosition);
+					STLMgrInstance.SetRotationAnchorPin(pinData, pinData.originRotation);
+					ChangeAnchorPin(pinNumber, pinData.originPinType, null);
+					pinData.isChanged = false;
 				}
 
-				if (deleteAnchorPinData.stlModel == null)
-					STLMgrInstance.CreateAnchorPinModel(deleteAnchorPinData);
+				if (pinData.stlModel == null)
+					STLMgrInstance.CreateAnchorPinModel(pinData);
 				else
-					deleteAnchorPinData.stlModel.SetActive(true);
+					pinData.stlModel.SetActive(true);
 			}
 			deleteAnchorPinDatas.Clear();
 		}
@@ -215,11 +214,9 @@ namespace SysaTix.Content.Project
 				return;
 
 			// 2. ModelObject 생성
-			int tempIndex = 0;
 			ProjectAnchorPinData data = null;
 			Dictionary<int, ProjectAnchorPinData>.Enumerator enumerator = anchorPinDatas.GetEnumerator();
 			while(enumerator.MoveNext()){
-			    tempIndex = enumerator.Current.Key;
 			    data = enumerator.Current.Value;
 			    STLMgrInstance.CreateAnchorPinModel(data);
 			}
@@ -509,15 +506,14 @@ namespace SysaTix.Content.Project
 				return;
 			
 			// 1. Euler 값을 Quaternion 값으로 변환하여 곱해준다.
-			Quaternion temp = Quaternion.identity;
-			temp = selectedAnchorPinData.currentRotation * Quaternion.Euler(euler);
+			Quaternion newRotation = selectedAnchorPinData.currentRotation * Quaternion.Euler(euler);
 
 			// 2. 회전 값을 세팅한다.
 			selectedAnchorPinData.isChanged = true;
-			selectedAnchorPinData.currentRotation = temp;
-			CTMgrInstance.SetCTRotation = temp;
-			SetRotationAnchorPinOnCTSection(temp);
-			STLMgrInstance.SetRotationAnchorPin(selectedAnchorPinData, temp);
+			selectedAnchorPinData.currentRotation = newRotation;
+			CTMgrInstance.SetCTRotation = newRotation;
+			SetRotationAnchorPinOnCTSection(newRotation);
+			STLMgrInstance.SetRotationAnchorPin(selectedAnchorPinData, newRotation);
 		}
 
 		// 2023-09-14 Anchor Pin Change Add Type Function

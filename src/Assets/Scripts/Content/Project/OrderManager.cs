@@ -270,11 +270,11 @@ namespace SysaTix.Content.Project
 
                 if (isSuccess)
                 {
-                    var dicTempOrder = FileManager.Instance.GetProjectList;
+                    var dicProjectOrder = FileManager.Instance.GetProjectList;
                     var dicSaveProjOrder = FileManager.Instance.GetSavedProjectList;
 
                     OrderInfoValue tempValue;
-                    if (dicTempOrder.TryGetValue(this.orderNo, out tempValue))
+                    if (dicProjectOrder.TryGetValue(this.orderNo, out tempValue))
                     {
                         switch (UploadSubmitType)
                         {
@@ -290,7 +290,7 @@ namespace SysaTix.Content.Project
                                 tempValue.CurrentState = OrderStatusType.Order;
                                 break;
                         }
-                        dicTempOrder[this.orderNo] = tempValue;
+                        dicProjectOrder[this.orderNo] = tempValue;
                         FileManager.Instance.ProjectListSave();
                     }
                     if (dicSaveProjOrder.TryGetValue(this.orderNo, out tempValue))

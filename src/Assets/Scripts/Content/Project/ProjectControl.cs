@@ -99,7 +99,7 @@ namespace SysaTix.Content.Project
                 {
                     // check origin company name
                     var companyCode = data.originCompanyCode;
-                    var nameKor = FileManager.Instance.GetImplantCompanyName(companyCode);
+                    var companyName = FileManager.Instance.GetImplantCompanyName(companyCode);
 
                     // check origin brand
                     var brandInfo = FileManager.Instance.GetImplantBrandDataByCode(companyCode, data.originBrandCode);
@@ -107,7 +107,7 @@ namespace SysaTix.Content.Project
 
                     // set origin brand code
                     data.originCompanyCode = companyCode;
-                    data.originCompanyName = nameKor;
+                    data.originCompanyName = companyName;
                     
                     data.originBrandCode = brandInfo.code;
                     data.originBrandName = brandInfo.name;
@@ -115,14 +115,14 @@ namespace SysaTix.Content.Project
 
                 // check current company name
                 var curCompanyCode = data.currentCompanyCode;
-                var curNameKor = FileManager.Instance.GetImplantCompanyName(curCompanyCode);
+                var curCompanyName = FileManager.Instance.GetImplantCompanyName(curCompanyCode);
 
                 var curBrandInfo = FileManager.Instance.GetImplantBrandDataByCode(curCompanyCode, data.currentBrandCode);
                 if (curBrandInfo == null || curBrandInfo.details.Count <= 0) return true;
 
                 // set currnet brand code
                 data.currentCompanyCode = curCompanyCode;
-                data.currentCompanyName = curNameKor;
+                data.currentCompanyName = curCompanyName;
 
                 data.currentBrandCode = curBrandInfo.code;
                 data.currentBrandName = curBrandInfo.name;

@@ -130,8 +130,7 @@ namespace SysaTix.Content.Project
 
             ProjectImplantData      implantData     = implantDatas.ToList().FirstOrDefault().Value;
 
-            string                  companyCode     = implantData.currentCompanyCode;
-            return companyCode;
+            return implantData.currentCompanyCode;
         }
 
         /// <summary>
@@ -146,8 +145,7 @@ namespace SysaTix.Content.Project
 
             ProjectImplantData      implantData = implantDatas.ToList().FirstOrDefault().Value;
 
-            string                  brandCode   = implantData.currentBrandCode;
-            return brandCode;
+            return implantData.currentBrandCode;
         }
 
         #region Implant Section
@@ -360,12 +358,10 @@ namespace SysaTix.Content.Project
 
         public void CreateAllImplants()
         {
-            int                     teethNumber     = 0;
             ProjectImplantData      implantData     = null;
 
             foreach (var tempImplant in implantDatas)
             {
-                teethNumber                         = tempImplant.Key;
                 implantData                         = tempImplant.Value;
 
                 STLMgrInstance.CreateImplantModel(implantData);

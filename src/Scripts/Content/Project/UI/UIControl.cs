@@ -140,9 +140,9 @@ namespace SysaTix.Content.Project.UI
             if (0.0f <= Screen.safeArea.x)
             {
                 var fValueUIRatioWidth = (float)Screen.width / (float)Screen.height * UIHeight;
-                var fValueRightAreaRatioWidth = (Screen.safeArea.width / Screen.height) * UIHeight;
+                var fValueSafeAreaRatioWidth = (Screen.safeArea.width / Screen.height) * UIHeight;
 
-                safeAreaOffset = (fValueUIRatioWidth - fValueRightAreaRatioWidth) * 0.5f;
+                safeAreaOffset = (fValueUIRatioWidth - fValueSafeAreaRatioWidth) * 0.5f;
             }
 
             rtLeftSpace.sizeDelta = new Vector2(safeAreaOffset, Screen.height);
@@ -283,8 +283,7 @@ namespace SysaTix.Content.Project.UI
             }
 
             var pixelSpacing = FileManager.Instance.CTDataHeadInfo.pixelSpacing;
-            var jawTypeText = $"{SurgeryCtrlInstance.CurrentJawType.ToString().ToLower()} / {pixelSpacing.ToString("F3")}mm";
-            textJawType.text = jawTypeText;
+            textJawType.text = $"{SurgeryCtrlInstance.CurrentJawType.ToString().ToLower()} / {pixelSpacing.ToString("F3")}mm";
             textInformation.text = string.Empty;
 
             btnSwitchImplantToAnchorPin.transform.gameObject.SetActive(false);
@@ -434,9 +433,9 @@ namespace SysaTix.Content.Project.UI
             switch (currentObjectType)
             {
                 case SelectedObjectType.IMPLANT:
-                    var dicSelectedImplants = FileManager.Instance.ProjImplantDatas;
+                    var projImplants = FileManager.Instance.ProjImplantDatas;
                     ProjectImplantData selectedImplantData = null;
-                    if (dicSelectedImplants.TryGetValue(UICtrlImplantSelect.GetSelectedTeethNum, out selectedImplantData))
+                    if (projImplants.TryGetValue(UICtrlImplantSelect.GetSelectedTeethNum, out selectedImplantData))
                     {
                         string currentAbmtTypeName = FileManager.Instance.GetAbutmentBaseData(selectedImplantData.currentAbutmentBaseType).typeName;
                         string currentAbmtSubTypeName = FileManager.Instance.GetAbutmentSubTypeName(selectedImplantData.currentAbutmentBaseType, selectedImplantData.currentAbutmentSubType);
@@ -644,8 +643,8 @@ namespace SysaTix.Content.Project.UI
             var projPins = FileManager.Instance.ProjAnchorPinDatas;
             var currentPinEnumerator = projPins.GetEnumerator();
             var deletePins = AnchorPinMgrInstance.GetDeleteAnchorPinDatas;
-            var anchorPinKeyCollection = deletePins.Keys;
-            foreach (int currentPinKey in anchorPinKeyCollection)
+            var deletePinKeyCollection = deletePins.Keys;
+            foreach (int currentPinKey in deletePinKeyCollection)
             {
                 iKey = currentPinKey;
                 if (!projPins.ContainsKey(iKey))
@@ -1273,8 +1272,7 @@ namespace SysaTix.Content.Project.UI
                 SoundManager.Instance.PlayOneShotClick();
 
                 // 컨트롤 이동 중인 경우 메뉴 버튼을 선택할 수 없도록 조정합니다.
-                bool isMoveControl = SurgeryCtrlInstance.IsControlMove;
-                if (isMoveControl)
+                if (SurgeryCtrlInstance.IsControlMove)
                 {
                     item.isOn = false;
                     return;
@@ -1351,8 +1349,7 @@ namespace SysaTix.Content.Project.UI
                 return;
 
             // 컨트롤 이동 중인 경우 메뉴 버튼을 선택할 수 없도록 조정합니다.
-            bool isMoveControl = SurgeryCtrlInstance.IsControlMove;
-            if (isMoveControl)
+            if (SurgeryCtrlInstance.IsControlMove)
             {
                 return;
             }
@@ -1373,20 +1370,20 @@ namespace SysaTix.Content.Project.UI
                     SetHighLevelMenuState(UIHighLevelState.IMPLANT);
                     btnSwitchImplantToAnchorPin.transform.gameObject.SetActive(false);
                     btnSwitchAnchorPinToImplant.transform.gameObject.SetActive(true);
-                    var tMovedImplant = ImplantMgrInstance.GetSelectedImplant;
-                    if(tMovedImplant !=null)
+                    var selectedImplant = ImplantMgrInstance.GetSelectedImplant;
+                    if(selectedImplant !=null)
                     {
-                        UICtrlMeasureControl.SetGridStartPos(tMovedImplant.currentPosition);
+                        UICtrlMeasureControl.SetGridStartPos(selectedImplant.currentPosition);
                     }
                     break;
                 case "btnSwitchAnchorPinToImplant":
                     SetHighLevelMenuState(UIHighLevelState.ANCHOR_PIN);
                     btnSwitchImplantToAnchorPin.transform.gameObject.SetActive(true);
                     btnSwitchAnchorPinToImplant.transform.gameObject.SetActive(false);
-                    var tMovedAnchorPin = AnchorPinMgrInstance.GetSelectedAnchorPin;
-                    if(tMovedAnchorPin !=null)
+                    var selectedAnchorPin = AnchorPinMgrInstance.GetSelectedAnchorPin;
+                    if(selectedAnchorPin !=null)
                     {
-                        UICtrlMeasureControl.SetGridStartPos(tMovedAnchorPin.currentPosition);
+                        UICtrlMeasureControl.SetGridStartPos(selectedAnchorPin.currentPosition);
                     }
                     break;
                 default:
@@ -1419,8 +1416,7 @@ namespace SysaTix.Content.Project.UI
                     break;
                 case "btnOption":
                     // 컨트롤 이동 중인 경우 메뉴 버튼을 선택할 수 없도록 조정합니다.
-                    bool isMoveControl = SurgeryCtrlInstance.IsControlMove;
-                    if (isMoveControl)
+                    if (SurgeryCtrlInstance.IsControlMove)
                     {
                         return;
                     }
@@ -1452,8 +1448,7 @@ namespace SysaTix.Content.Project.UI
                     break;
                 case "btnExit":
                     // 컨트롤 이동 중인 경우 메뉴 버튼을 선택할 수 없도록 조정합니다.
-                    var isMoving = SurgeryCtrlInstance.IsControlMove;
-                    if (isMoving)
+                    if (SurgeryCtrlInstance.IsControlMove)
                     {
                         return;
                     }
@@ -1531,8 +1526,7 @@ namespace SysaTix.Content.Project.UI
             {
                 case "btnEditFirst":
                     // 컨트롤 이동 중인 경우 메뉴 버튼을 선택할 수 없도록 조정합니다.
-                    var isMoving = SurgeryCtrlInstance.IsControlMove;
-                    if (isMoving)
+                    if (SurgeryCtrlInstance.IsControlMove)
                     {
                         return;
                     }
@@ -1541,8 +1535,7 @@ namespace SysaTix.Content.Project.UI
                     break;
                 case "btnEditSecond":
                     // 컨트롤 이동 중인 경우 메뉴 버튼을 선택할 수 없도록 조정합니다.
-                    var isMoving2 = SurgeryCtrlInstance.IsControlMove;
-                    if (isMoving2)
+                    if (SurgeryCtrlInstance.IsControlMove)
                     {
                         return;
                     }
@@ -1561,8 +1554,7 @@ namespace SysaTix.Content.Project.UI
                     break;
                 case "btnEditThird":
                     // 컨트롤 이동 중인 경우 메뉴 버튼을 선택할 수 없도록 조정합니다.
-                    var isMoving3 = SurgeryCtrlInstance.IsControlMove;
-                    if (isMoving3)
+                    if (SurgeryCtrlInstance.IsControlMove)
                     {
                         return;
                     }
@@ -1581,8 +1573,7 @@ namespace SysaTix.Content.Project.UI
                     break;
                 case "btnEditFourth":
                     // 컨트롤 이동 중인 경우 메뉴 버튼을 선택할 수 없도록 조정합니다.
-                    var isMoving4 = SurgeryCtrlInstance.IsControlMove;
-                    if (isMoving4)
+                    if (SurgeryCtrlInstance.IsControlMove)
                     {
                         return;
                     }
@@ -1601,8 +1592,7 @@ namespace SysaTix.Content.Project.UI
                     break;
                 case "btnNormalFirst":
                     // 컨트롤 이동 중인 경우 메뉴 버튼을 선택할 수 없도록 조정합니다.
-                    var isMoving5 = SurgeryCtrlInstance.IsControlMove;
-                    if (isMoving5)
+                    if (SurgeryCtrlInstance.IsControlMove)
                     {
                         return;
                     }
@@ -1611,8 +1601,7 @@ namespace SysaTix.Content.Project.UI
                     break;
                 case "btnNormalSecond":
                     // 컨트롤 이동 중인 경우 메뉴 버튼을 선택할 수 없도록 조정합니다.
-                    var isMoving6 = SurgeryCtrlInstance.IsControlMove;
-                    if (isMoving6)
+                    if (SurgeryCtrlInstance.IsControlMove)
                     {
                         return;
                     }
@@ -1621,8 +1610,7 @@ namespace SysaTix.Content.Project.UI
                     break;
                 case "btnNormalThird":
                     // 컨트롤 이동 중인 경우 메뉴 버튼을 선택할 수 없도록 조정합니다.
-                    var isMoving7 = SurgeryCtrlInstance.IsControlMove;
-                    if (isMoving7)
+                    if (SurgeryCtrlInstance.IsControlMove)
                     {
                         return;
                     }
@@ -1631,8 +1619,7 @@ namespace SysaTix.Content.Project.UI
                     break;
                 case "btnNormalFourth":
                     // 컨트롤 이동 중인 경우 메뉴 버튼을 선택할 수 없도록 조정합니다.
-                    var isMoving8 = SurgeryCtrlInstance.IsControlMove;
-                    if (isMoving8)
+                    if (SurgeryCtrlInstance.IsControlMove)
                     {
                         return;
                     }

@@ -154,20 +154,20 @@ namespace SysaTix.Content.Project.UI
                 ProjectAnchorPinData data = null;
                 if (datas.TryGetValue(i + 1, out data))
                 {
-                    UIButtonInfo getInfo = new UIButtonInfo();
-                    getInfo.button = btnPin;
-                    getInfo.image = btnPin.image;
-                    getInfo.image.color = data.isGeneratedByProject ? existButtonColor : newButtonColor;
-                    getInfo.isChanged = data.isChanged;
+                    UIButtonInfo btnInfo = new UIButtonInfo();
+                    btnInfo.button = btnPin;
+                    btnInfo.image = btnPin.image;
+                    btnInfo.image.color = data.isGeneratedByProject ? existButtonColor : newButtonColor;
+                    btnInfo.isChanged = data.isChanged;
 
                     Transform tr = btnPin.transform.Find(ChangedMarkerName);
                     if (tr != null)
                     {
-                        getInfo.changedMark = tr.gameObject;
-                        getInfo.changedMark.SetActive(getInfo.isChanged);
+                        btnInfo.changedMark = tr.gameObject;
+                        btnInfo.changedMark.SetActive(btnInfo.isChanged);
                     }
 
-                    pinButtons.Add(i + 1, getInfo);
+                    pinButtons.Add(i + 1, btnInfo);
                 }
                 else
                 {
@@ -213,20 +213,20 @@ namespace SysaTix.Content.Project.UI
                 return;
             }
 
-            UIButtonInfo getInfo = new UIButtonInfo();
-            getInfo.button = targetBtnPin;
-            getInfo.image = targetBtnPin.image;
-            getInfo.image.color = newButtonColor;
-            getInfo.isChanged = true;
+            UIButtonInfo btnInfo = new UIButtonInfo();
+            btnInfo.button = targetBtnPin;
+            btnInfo.image = targetBtnPin.image;
+            btnInfo.image.color = newButtonColor;
+            btnInfo.isChanged = true;
 
             Transform tr = targetBtnPin.transform.Find(ChangedMarkerName);
             if (tr != null)
             {
-                getInfo.changedMark = tr.gameObject;
-                getInfo.changedMark.SetActive(true);
+                btnInfo.changedMark = tr.gameObject;
+                btnInfo.changedMark.SetActive(true);
             }
 
-            pinButtons.Add(pinNumber, getInfo);
+            pinButtons.Add(pinNumber, btnInfo);
         }
 
         public void RemoveAnchorPin(int pinNumber)

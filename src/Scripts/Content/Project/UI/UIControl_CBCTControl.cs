@@ -166,31 +166,31 @@ namespace SysaTix.Content.Project.UI
                 return;
             }
 
-            float sliderValue = slider.maxValue - slider.minValue;
+            float range = slider.maxValue - slider.minValue;
 
-            int percetage = (int)(((slider.value - slider.minValue) / sliderValue) * 100);
-            string text = string.Format("{0}%", percetage.ToString());
+            int percentage = (int)(((slider.value - slider.minValue) / range) * 100);
+            string text = string.Format("{0}%", percentage.ToString());
 
             switch (slider.name)
             {
                 case "sliderBrightness":
                     {
                         ShaderCtrlInstance.ChangeBrightness(slider.value);
-                        textBrightnessPercentage.text = text.ToString();
+                        textBrightnessPercentage.text = text;
                     }
                     break;
 
                 case "sliderContrast":
                     {
                         ShaderCtrlInstance.ChangeContrast(slider.value);
-                        textContrastPercentage.text = text.ToString();
+                        textContrastPercentage.text = text;
                     }
                     break;
 
                 case "sliderSharpness":
                     {
                         ShaderCtrlInstance.ChangeSharpness(slider.value);
-                        textSharpnessPercentage.text = text.ToString();
+                        textSharpnessPercentage.text = text;
                     }
                     break;
             }

@@ -101,7 +101,7 @@ namespace SysaTix.Content.Project.UI
             {
                 case "sliderCastAlpha":
                     ShaderCtrlInstance.ChangeCastAlpha(slider.value);
-                    textCastAlphaPercentage.text = percentageStr.ToString();
+                    textCastAlphaPercentage.text = percentageStr;
 
                     break;
 
@@ -109,19 +109,19 @@ namespace SysaTix.Content.Project.UI
                     if (dropWaxupList.value == 0)
                     {
                         ShaderCtrlInstance.ChangeWaxupAlpha(slider.value);
-                        textWaxupAlphaPercentage.text = percentageStr.ToString();
+                        textWaxupAlphaPercentage.text = percentageStr;
                     }
                     else
                     {
                         ShaderCtrlInstance.ChangeWaxupAlpha(dropWaxupList.options[dropWaxupList.value].text, slider.value);
-                        textWaxupAlphaPercentage.text = percentageStr.ToString();
+                        textWaxupAlphaPercentage.text = percentageStr;
                     }
 
                     break;
 
                 case "sliderAntagonistAlpha":
                     ShaderCtrlInstance.ChangeAntagonistAlpha(slider.value);
-                    textAntagonistAlphaPercentage.text = percentageStr.ToString();
+                    textAntagonistAlphaPercentage.text = percentageStr;
 
                     break;
             }

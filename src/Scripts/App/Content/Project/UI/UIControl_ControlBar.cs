@@ -1084,13 +1084,11 @@ namespace SysaTix.Content.Project.UI
             {
                 if (selectedType == SelectedObjectType.IMPLANT)
                 {
-                    var teethNumber = UICtrlImplantSelect.GetSelectedTeethNum;
                     this.SetImplantEditRotate(true, ViewKind.SIDE, false);
                     this.UICtrlMainInstance.ChangeImplantDegree();
                 }
                 else if (selectedType == SelectedObjectType.ANCHOR_PIN)
                 {
-                    var pinNumber = UICtrlAnchorPinSelect.GetSelectedPinNum;
                     this.SetAnchorPinEditRotate(true, ViewKind.SIDE, false);
                 }
             }
@@ -1098,13 +1096,11 @@ namespace SysaTix.Content.Project.UI
             {
                 if (selectedType == SelectedObjectType.IMPLANT)
                 {
-                    var teethNumber = UICtrlImplantSelect.GetSelectedTeethNum;
                     this.SetImplantEditRotate(true, ViewKind.SIDE, true);
                     this.UICtrlMainInstance.ChangeImplantDegree();
                 }
                 else if (selectedType == SelectedObjectType.ANCHOR_PIN)
                 {
-                    var pinNumber = UICtrlAnchorPinSelect.GetSelectedPinNum;
                     this.SetAnchorPinEditRotate(true, ViewKind.SIDE, true);
                 }
             }
@@ -1112,12 +1108,10 @@ namespace SysaTix.Content.Project.UI
             {
                 if (selectedType == SelectedObjectType.IMPLANT)
                 {
-                    var teethNumber = UICtrlImplantSelect.GetSelectedTeethNum;
                     this.SetImplantEditMoveX(ViewKind.SIDE, false);
                 }
                 else if (selectedType == SelectedObjectType.ANCHOR_PIN)
                 {
-                    var pinNumber = UICtrlAnchorPinSelect.GetSelectedPinNum;
                     this.SetAnchorPinEditMoveX(ViewKind.SIDE, false);
                 }
             }
@@ -1125,12 +1119,10 @@ namespace SysaTix.Content.Project.UI
             {
                 if (selectedType == SelectedObjectType.IMPLANT)
                 {
-                    var teethNumber = UICtrlImplantSelect.GetSelectedTeethNum;
                     this.SetImplantEditMoveX(ViewKind.SIDE, true);
                 }
                 else if (selectedType == SelectedObjectType.ANCHOR_PIN)
                 {
-                    var pinNumber = UICtrlAnchorPinSelect.GetSelectedPinNum;
                     this.SetAnchorPinEditMoveX(ViewKind.SIDE, true);
                 }
             }
@@ -1138,12 +1130,10 @@ namespace SysaTix.Content.Project.UI
             {
                 if (selectedType == SelectedObjectType.IMPLANT)
                 {
-                    var teethNumber = UICtrlImplantSelect.GetSelectedTeethNum;
                     this.SetImplantEditMoveY(ViewKind.SIDE, false);
                 }
                 else if (selectedType == SelectedObjectType.ANCHOR_PIN)
                 {
-                    var pinNumber = UICtrlAnchorPinSelect.GetSelectedPinNum;
                     this.SetAnchorPinEditMoveY(ViewKind.SIDE, false);
                 }
             }
@@ -1151,12 +1141,10 @@ namespace SysaTix.Content.Project.UI
             {
                 if (selectedType == SelectedObjectType.IMPLANT)
                 {
-                    var teethNumber = UICtrlImplantSelect.GetSelectedTeethNum;
                     this.SetImplantEditMoveY(ViewKind.SIDE, true);
                 }
                 else if (selectedType == SelectedObjectType.ANCHOR_PIN)
                 {
-                    var pinNumber = UICtrlAnchorPinSelect.GetSelectedPinNum;
                     this.SetAnchorPinEditMoveY(ViewKind.SIDE, true);
                 }
             }
@@ -1188,13 +1176,11 @@ namespace SysaTix.Content.Project.UI
             {
                 if (selectedType == SelectedObjectType.IMPLANT)
                 {
-                    var teethNumber = UICtrlImplantSelect.GetSelectedTeethNum;
                     this.SetImplantEditRotate(true, ViewKind.TOP, false);
                     this.UICtrlMainInstance.ChangeImplantDegree();
                 }
                 else if (selectedType == SelectedObjectType.ANCHOR_PIN)
                 {
-                    var pinNumber = UICtrlAnchorPinSelect.GetSelectedPinNum;
                     this.SetAnchorPinEditRotate(true, ViewKind.TOP, false);
                 }
             }
@@ -1202,13 +1188,11 @@ namespace SysaTix.Content.Project.UI
             {
                 if (selectedType == SelectedObjectType.IMPLANT)
                 {
-                    var teethNumber = UICtrlImplantSelect.GetSelectedTeethNum;
                     this.SetImplantEditRotate(true, ViewKind.TOP, true);
                     this.UICtrlMainInstance.ChangeImplantDegree();
                 }
                 else if (selectedType == SelectedObjectType.ANCHOR_PIN)
                 {
-                    var pinNumber = UICtrlAnchorPinSelect.GetSelectedPinNum;
                     this.SetAnchorPinEditRotate(true, ViewKind.TOP, true);
                 }
             }
@@ -1216,12 +1200,10 @@ namespace SysaTix.Content.Project.UI
             {
                 if (selectedType == SelectedObjectType.IMPLANT)
                 {
-                    var teethNumber = UICtrlImplantSelect.GetSelectedTeethNum;
                     this.SetImplantEditMoveX(ViewKind.TOP, false);
                 }
                 else if (selectedType == SelectedObjectType.ANCHOR_PIN)
                 {
-                    var pinNumber = UICtrlAnchorPinSelect.GetSelectedPinNum;
                     this.SetAnchorPinEditMoveX(ViewKind.TOP, false);
                 }
             }
@@ -1229,12 +1211,10 @@ namespace SysaTix.Content.Project.UI
             {
                 if (selectedType == SelectedObjectType.IMPLANT)
                 {
-                    var teethNumber = UICtrlImplantSelect.GetSelectedTeethNum;
                     this.SetImplantEditMoveX(ViewKind.TOP, true);
                 }
                 else if (selectedType == SelectedObjectType.ANCHOR_PIN)
                 {
-                    var pinNumber = UICtrlAnchorPinSelect.GetSelectedPinNum;
                     this.SetAnchorPinEditMoveX(ViewKind.TOP, true);
                 }
             }
@@ -1242,12 +1222,10 @@ namespace SysaTix.Content.Project.UI
             {
                 if (selectedType == SelectedObjectType.IMPLANT)
                 {
-                    var teethNumber = UICtrlImplantSelect.GetSelectedTeethNum;
                     this.SetImplantEditMoveY(ViewKind.TOP, false);
                 }
                 else if (selectedType == SelectedObjectType.ANCHOR_PIN)
                 {
-                    var pinNumber = UICtrlAnchorPinSelect.GetSelectedPinNum;
                     this.SetAnchorPinEditMoveY(ViewKind.TOP, false);
                 }
             }
@@ -1255,12 +1233,10 @@ namespace SysaTix.Content.Project.UI
             {
                 if (selectedType == SelectedObjectType.IMPLANT)
                 {
-                    var teethNumber = UICtrlImplantSelect.GetSelectedTeethNum;
                     this.SetImplantEditMoveY(ViewKind.TOP, true);
                 }
                 else if (selectedType == SelectedObjectType.ANCHOR_PIN)
                 {
-                    var pinNumber = UICtrlAnchorPinSelect.GetSelectedPinNum;
                     this.SetAnchorPinEditMoveY(ViewKind.TOP, true);
                 }
             }
@@ -1292,13 +1268,11 @@ namespace SysaTix.Content.Project.UI
             {
                 if (selectedType == SelectedObjectType.IMPLANT)
                 {
-                    var teethNumber = UICtrlImplantSelect.GetSelectedTeethNum;
                     this.SetImplantEditRotate(true, ViewKind.FRONT, false);
                     this.UICtrlMainInstance.ChangeImplantDegree();
                 }
                 else if (selectedType == SelectedObjectType.ANCHOR_PIN)
                 {
-                    var pinNumber = UICtrlAnchorPinSelect.GetSelectedPinNum;
                     this.SetAnchorPinEditRotate(true, ViewKind.FRONT, false);
                 }
             }
@@ -1306,13 +1280,11 @@ namespace SysaTix.Content.Project.UI
             {
                 if (selectedType == SelectedObjectType.IMPLANT)
                 {
-                    var teethNumber = UICtrlImplantSelect.GetSelectedTeethNum;
                     this.SetImplantEditRotate(true, ViewKind.FRONT, true);
                     this.UICtrlMainInstance.ChangeImplantDegree();
                 }
                 else if (selectedType == SelectedObjectType.ANCHOR_PIN)
                 {
-                    var pinNumber = UICtrlAnchorPinSelect.GetSelectedPinNum;
                     this.SetAnchorPinEditRotate(true, ViewKind.FRONT, true);
                 }
             }
@@ -1320,12 +1292,10 @@ namespace SysaTix.Content.Project.UI
             {
                 if (selectedType == SelectedObjectType.IMPLANT)
                 {
-                    var teethNumber = UICtrlImplantSelect.GetSelectedTeethNum;
                     this.SetImplantEditMoveX(ViewKind.FRONT, false);
                 }
                 else if (selectedType == SelectedObjectType.ANCHOR_PIN)
                 {
-                    var pinNumber = UICtrlAnchorPinSelect.GetSelectedPinNum;
                     this.SetAnchorPinEditMoveX(ViewKind.FRONT, false);
                 }
             }
@@ -1333,12 +1303,10 @@ namespace SysaTix.Content.Project.UI
             {
                 if (selectedType == SelectedObjectType.IMPLANT)
                 {
-                    var teethNumber = UICtrlImplantSelect.GetSelectedTeethNum;
                     this.SetImplantEditMoveX(ViewKind.FRONT, true);
                 }
                 else if (selectedType == SelectedObjectType.ANCHOR_PIN)
                 {
-                    var pinNumber = UICtrlAnchorPinSelect.GetSelectedPinNum;
                     this.SetAnchorPinEditMoveX(ViewKind.FRONT, true);
                 }
             }
@@ -1346,12 +1314,10 @@ namespace SysaTix.Content.Project.UI
             {
                 if (selectedType == SelectedObjectType.IMPLANT)
                 {
-                    var teethNumber = UICtrlImplantSelect.GetSelectedTeethNum;
                     this.SetImplantEditMoveY(ViewKind.FRONT, false);
                 }
                 else if (selectedType == SelectedObjectType.ANCHOR_PIN)
                 {
-                    var pinNumber = UICtrlAnchorPinSelect.GetSelectedPinNum;
                     this.SetAnchorPinEditMoveY(ViewKind.FRONT, false);
                 }
             }
@@ -1359,12 +1325,10 @@ namespace SysaTix.Content.Project.UI
             {
                 if (selectedType == SelectedObjectType.IMPLANT)
                 {
-                    var teethNumber = UICtrlImplantSelect.GetSelectedTeethNum;
                     this.SetImplantEditMoveY(ViewKind.FRONT, true);
                 }
                 else if (selectedType == SelectedObjectType.ANCHOR_PIN)
                 {
-                    var pinNumber = UICtrlAnchorPinSelect.GetSelectedPinNum;
                     this.SetAnchorPinEditMoveY(ViewKind.FRONT, true);
                 }
             }
@@ -1400,13 +1364,11 @@ namespace SysaTix.Content.Project.UI
                     {
                         if (selectedType == SelectedObjectType.IMPLANT)
                         {
-                            var teethNumber = UICtrlImplantSelect.GetSelectedTeethNum;
                             this.SetImplantEditRotate(true, viewKind, false);
                             this.UICtrlMainInstance.ChangeImplantDegree();
                         }
                         else if (selectedType == SelectedObjectType.ANCHOR_PIN)
                         {
-                            var pinNumber = UICtrlAnchorPinSelect.GetSelectedPinNum;
                             this.SetAnchorPinEditRotate(true, viewKind, false);
                         }
                         break;
@@ -1417,13 +1379,11 @@ namespace SysaTix.Content.Project.UI
                     {
                         if (selectedType == SelectedObjectType.IMPLANT)
                         {
-                            var teethNumber = UICtrlImplantSelect.GetSelectedTeethNum;
                             this.SetImplantEditRotate(true, viewKind, true);
                             this.UICtrlMainInstance.ChangeImplantDegree();
                         }
                         else if (selectedType == SelectedObjectType.ANCHOR_PIN)
                         {
-                            var pinNumber = UICtrlAnchorPinSelect.GetSelectedPinNum;
                             this.SetAnchorPinEditRotate(true, viewKind, true);
                         }
                         break;
@@ -1434,12 +1394,10 @@ namespace SysaTix.Content.Project.UI
                     {
                         if (selectedType == SelectedObjectType.IMPLANT)
                         {
-                            var teethNumber = UICtrlImplantSelect.GetSelectedTeethNum;
                             this.SetImplantEditMoveX(viewKind, false);
                         }
                         else if (selectedType == SelectedObjectType.ANCHOR_PIN)
                         {
-                            var pinNumber = UICtrlAnchorPinSelect.GetSelectedPinNum;
                             this.SetAnchorPinEditMoveX(viewKind, false);
                         }
                         break;
@@ -1450,12 +1408,10 @@ namespace SysaTix.Content.Project.UI
                     {
                         if (selectedType == SelectedObjectType.IMPLANT)
                         {
-                            var teethNumber = UICtrlImplantSelect.GetSelectedTeethNum;
                             this.SetImplantEditMoveX(viewKind, true);
                         }
                         else if (selectedType == SelectedObjectType.ANCHOR_PIN)
                         {
-                            var pinNumber = UICtrlAnchorPinSelect.GetSelectedPinNum;
                             this.SetAnchorPinEditMoveX(viewKind, true);
                         }
                         break;
@@ -1466,12 +1422,10 @@ namespace SysaTix.Content.Project.UI
                     {
                         if (selectedType == SelectedObjectType.IMPLANT)
                         {
-                            var teethNumber = UICtrlImplantSelect.GetSelectedTeethNum;
                             this.SetImplantEditMoveY(viewKind, false);
                         }
                         else if (selectedType == SelectedObjectType.ANCHOR_PIN)
                         {
-                            var pinNumber = UICtrlAnchorPinSelect.GetSelectedPinNum;
                             this.SetAnchorPinEditMoveY(viewKind, false);
                         }
                         break;
@@ -1482,12 +1436,10 @@ namespace SysaTix.Content.Project.UI
                     {
                         if (selectedType == SelectedObjectType.IMPLANT)
                         {
-                            var teethNumber = UICtrlImplantSelect.GetSelectedTeethNum;
                             this.SetImplantEditMoveY(viewKind, true);
                         }
                         else if (selectedType == SelectedObjectType.ANCHOR_PIN)
                         {
-                            var pinNumber = UICtrlAnchorPinSelect.GetSelectedPinNum;
                             this.SetAnchorPinEditMoveY(viewKind, true);
                         }
                         break;
@@ -1496,7 +1448,6 @@ namespace SysaTix.Content.Project.UI
                 // Yaw -
                 case "btnEditYawMinus":
                     {
-                        int teethNumber = UICtrlImplantSelect.GetSelectedTeethNum;
                         ImplantMgrInstance.SetImplantYaw(false);
                         this.UICtrlMainInstance.ChangeImplantDegree();
                         break;
@@ -1505,7 +1456,6 @@ namespace SysaTix.Content.Project.UI
                 // Yaw +
                 case "btnEditYawPlus":
                     {
-                        int teethNumber = UICtrlImplantSelect.GetSelectedTeethNum;
                         ImplantMgrInstance.SetImplantYaw(true);
                         this.UICtrlMainInstance.ChangeImplantDegree();
                         break;

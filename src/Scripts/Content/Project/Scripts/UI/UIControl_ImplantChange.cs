@@ -215,8 +215,8 @@ namespace SysaTix.Content.Project.UI
             {
                 string keyName = implantInfo.code;
                 string valueName = implantInfo.name;
-                bool isVisibled = string.Equals(selectedManufacture, keyName);
-                var item = ScrollViewItemEX.CreateScrollViewItem(prefabScrollViewItem.gameObject, scrollImplantManufactures.content, keyName, valueName, isVisibled);
+                bool isSelected = string.Equals(selectedManufacture, keyName);
+                var item = ScrollViewItemEX.CreateScrollViewItem(prefabScrollViewItem.gameObject, scrollImplantManufactures.content, keyName, valueName, isSelected);
                 var itemToggle = item.GetComponent<Toggle>();
                 if (itemToggle != null)
                 {
@@ -225,7 +225,7 @@ namespace SysaTix.Content.Project.UI
                         OnChangeToggleCompany(itemToggle);
                     });
                 }
-                if (isVisibled)
+                if (isSelected)
                 {
                     scrollImplantManufacturesVerticalPosition = itemToggle.transform.localPosition.y;
                 }
@@ -247,8 +247,8 @@ namespace SysaTix.Content.Project.UI
             {
                 string keyName = implantBrand.code;
                 string valueName = implantBrand.name;
-                bool isVisibled = string.Equals(selectedProduct, keyName);
-                var item = ScrollViewItemEX.CreateScrollViewItem(prefabScrollViewItem.gameObject, scrollImplantProducts.content, keyName, valueName, isVisibled);
+                bool isSelected = string.Equals(selectedProduct, keyName);
+                var item = ScrollViewItemEX.CreateScrollViewItem(prefabScrollViewItem.gameObject, scrollImplantProducts.content, keyName, valueName, isSelected);
                 var itemToggle = item.GetComponent<Toggle>();
                 if (itemToggle != null)
                 {
@@ -257,7 +257,7 @@ namespace SysaTix.Content.Project.UI
                         OnChangeToggleBrand(itemToggle);
                     });
                 }
-                if (isVisibled)
+                if (isSelected)
                 {
                     scrollImplantProductsVerticalPosition = itemToggle.transform.localPosition.y;
                 }
@@ -289,8 +289,8 @@ namespace SysaTix.Content.Project.UI
             {
                 keyName = implantDetail.code;
                 valueName = implantDetail.title;
-                bool isVisibled = string.Equals(selectedInformation, keyName);
-                var item = ScrollViewItemEX.CreateScrollViewItem(prefabScrollViewItem.gameObject, scrollImplantInfomations.content, keyName, valueName, isVisibled);
+                bool isSelected = string.Equals(selectedInformation, keyName);
+                var item = ScrollViewItemEX.CreateScrollViewItem(prefabScrollViewItem.gameObject, scrollImplantInfomations.content, keyName, valueName, isSelected);
                 var itemToggle = item.GetComponent<Toggle>();
                 if (itemToggle != null)
                 {
@@ -299,7 +299,7 @@ namespace SysaTix.Content.Project.UI
                         OnChangeToggleInformation(itemToggle);
                     });
                 }
-                if (isVisibled)
+                if (isSelected)
                 {
                     scrollImplantDetailsVerticalPosition = itemToggle.transform.localPosition.y;
                 }
@@ -350,12 +350,12 @@ namespace SysaTix.Content.Project.UI
                 // 클라운 기준 정보 세분화 타입 리스트 생성
                 foreach (var item in sortBaseGroupItems)
                 {
-                    int baseKeyName = item.Key;
-                    AbutmentBaseData baseValueName = item.Value;
-                    bool isVisibled = (selectedBaseType == baseKeyName);
+                    int baseType = item.Key;
+                    AbutmentBaseData baseData = item.Value;
+                    bool isSelected = (selectedBaseType == baseType);
 
                     // 클라운 기준 정보 필터링 처리
-                    if (fileMgr.IsShowAbutmentList(baseValueName.type, selectedManufacture, selectedProduct) == false)
+                    if (fileMgr.IsShowAbutmentList(baseData.type, selectedManufacture, selectedProduct) == false)
                         continue;
 
                     if (false == isCreateGroupObject)
@@ -365,7 +365,7 @@ namespace SysaTix.Content.Project.UI
                         isCreateGroupObject = true;
                     }
 
-                    var cloneItem = ScrollViewItemEX.CreateScrollViewItem(prefabScrollViewItem.gameObject, scrollImplantBaseType.content, baseKeyName.ToString(), baseValueName.typeName, isVisibled);
+                    var cloneItem = ScrollViewItemEX.CreateScrollViewItem(prefabScrollViewItem.gameObject, scrollImplantBaseType.content, baseType.ToString(), baseData.typeName, isSelected);
                     var cloneItemToggle = cloneItem.GetComponent<Toggle>();
                     if (cloneItemToggle != null)
                     {
@@ -374,7 +374,7 @@ namespace SysaTix.Content.Project.UI
                             OnChangeToggleBaseType(cloneItemToggle);
                         });
                     }
-                    if (isVisibled)
+                    if (isSelected)
                     {
                         RectTransform scrollImplantBaseTypeRectTransform = scrollImplantBaseType.GetComponent<RectTransform>();
                         float height = Mathf.Abs(groupObject.transform.localPosition.y - cloneItemToggle.transform.localPosition.y);
@@ -401,16 +401,16 @@ namespace SysaTix.Content.Project.UI
                 return;
 
             // 클라운 세분화 정보 세팅
-            AbutmentSubTypeData valueName;
+            AbutmentSubTypeData subTypeData;
             float scrollImplantSubTypeVerticalPosition = 0f;
             var sortSubTypeItems = implantAbutmentSubTypes.ToList();
             sortSubTypeItems.Sort((x, y) => x.index.CompareTo(y.index));
             foreach (var item in sortSubTypeItems)
             {
-                int subTypeKeyName = item.type;
-                valueName = item;
-                bool isVisibled = (selectedSubType == subTypeKeyName);
-                var cloneItem = ScrollViewItemEX.CreateScrollViewItem(prefabScrollViewItem.gameObject, scrollImplantSubType.content, subTypeKeyName.ToString(), valueName.typeName, isVisibled);
+                int subType = item.type;
+                subTypeData = item;
+                bool isSelected = (selectedSubType == subType);
+                var cloneItem = ScrollViewItemEX.CreateScrollViewItem(prefabScrollViewItem.gameObject, scrollImplantSubType.content, subType.ToString(), subTypeData.typeName, isSelected);
                 var cloneItemToggle = cloneItem.GetComponent<Toggle>();
                 if (cloneItemToggle != null)
                 {
@@ -419,7 +419,7 @@ namespace SysaTix.Content.Project.UI
                         OnChangeToggleSubType(cloneItemToggle);
                     });
                 }
-                if (isVisibled)
+                if (isSelected)
                 {
                     scrollImplantSubTypeVerticalPosition = cloneItemToggle.transform.localPosition.y;
                 }
