@@ -8,13 +8,13 @@ namespace OBRANOR.Mobile.Framework.Net
         private string _fileUri = String.Empty;
         private string _fileName = String.Empty;
         private string _localPath = String.Empty;
-        private FileTransferMode _transerMode;
+        private FileTransferMode _transferMode;
 
         /// <summary>Gets or sets the file transfer mode (e.g., as byte stream) in this request.</summary>
         public FileTransferMode TransferMode
         {
-            get { return _transerMode; }
-            set { _transerMode = value; }
+            get { return _transferMode; }
+            set { _transferMode = value; }
         }
 
         /// <summary>Get or set the full uri of a request file.</summary>

@@ -5,7 +5,7 @@ using System.Threading;
 namespace OBRANOR.Mobile.Framework.Net
 {
     /// <summary>IFileTransfer Extensions</summary>
-    public static class IFileTransferExtensions
+    public static class FileTransferExtensions
     {
         /// <summary>File transfer.</summary>
         /// <param name="fileTransfer">Ifile transfer interface.</param>

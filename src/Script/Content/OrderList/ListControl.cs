@@ -230,7 +230,7 @@ namespace SysaTix.Content.OrderList
 				string filePath = string.Empty;
 				for ( int i = 0; i < commandLineArgs.Length; i++ )
 				{
-					filePath = commandLineArgs[i].ToString();
+					filePath = commandLineArgs[i];
 
 					if ( filePath.Contains(".mpack") )
 					{
@@ -306,8 +306,8 @@ namespace SysaTix.Content.OrderList
 				switch ( info.Key )
 				{
 					case ".proj":
-						System.Xml.XmlDocument dataChunck = FileManager.Instance.GetXMLTempProjectFromByteProject(info.Value);
-						if ( dataChunck == null )
+						System.Xml.XmlDocument projectXml = FileManager.Instance.GetXMLTempProjectFromByteProject(info.Value);
+						if ( projectXml == null )
 							continue;
 								
 						StringBuilder sbPath = new StringBuilder();
@@ -329,7 +329,7 @@ namespace SysaTix.Content.OrderList
 						sbPath.Append(".troj");
 						
 						FileManager.Instance.ProjectFileSave(
-							dataChunck, sbPath.ToString()); // strID를 파일명으로 통일해본다
+							projectXml, sbPath.ToString()); // strID를 파일명으로 통일해본다
 						break;
 					case ".troj" :
 						FileManager.Instance.MobileDataFileSave(
@@ -1095,12 +1095,11 @@ namespace SysaTix.Content.OrderList
 		{
 			for ( int i = 0; i < buttons.Length; i++ )
 			{
-				int index = i;
-				Button idx = buttons[index];
+				Button button = buttons[i];
 
-				EventTriggerEX.Add(idx.gameObject, EventTriggerType.PointerClick, (eventData) =>
+				EventTriggerEX.Add(button.gameObject, EventTriggerType.PointerClick, (eventData) =>
 				{
-					OnClickButton(idx);
+					OnClickButton(button);
 				});
 			}
 		}
@@ -1109,10 +1108,10 @@ namespace SysaTix.Content.OrderList
 		{
 			for ( int i = 0; i < buttons.Length; i++ )
 			{
-				Button idx = buttons[i];
-				if ( idx != null )
+				Button button = buttons[i];
+				if ( button != null )
 				{
-					EventTriggerEX.Remove(idx.gameObject);
+					EventTriggerEX.Remove(button.gameObject);
 				}
 			}
 		}
@@ -1320,7 +1319,7 @@ namespace SysaTix.Content.OrderList
 				{
 					if ( popupEvent == PopupEvent.CONFIRM )
 					{
-						ExcuteDownload(orderinfo);
+						ExecuteDownload(orderinfo);
 					}
 				});
 		}
@@ -1345,14 +1344,14 @@ namespace SysaTix.Content.OrderList
 				}
 
 				// 서버 파일 정보 있는지 체크
-				if ( !serverOrderList.TryGetValue(item.name, out OrderInfoValue orderList) )
+				if ( !serverOrderList.TryGetValue(item.name, out OrderInfoValue orderInfo) )
 				{
 					UnityEngine.Debug.Log("주문 목록에 없는 주문번호 실행 요청.");
 					UIPopupManager.Instance.WarningOpen(ErrorCode.Not_Exist_Order_Number_on_Online_Order_List, new string[] { item.name }, null);
 					return;
 				}
 
-				if ( (int)orderList.CurrentState < (int)OrderStatusType.Diagnose )
+				if ( (int)orderInfo.CurrentState < (int)OrderStatusType.Diagnose )
 				{
 					// 진단 단계 전이므로 진단정보가 없다.
 					StringBuilder text = new StringBuilder();
@@ -1364,7 +1363,7 @@ namespace SysaTix.Content.OrderList
 				}
 
 				// 서버에 요청하여 서비스 파일 정보 요청
-				var isDiagnose = orderList.CurrentState == OrderStatusType.Diagnose;
+				var isDiagnose = orderInfo.CurrentState == OrderStatusType.Diagnose;
 				RalsaBexEX.GetAttachedFiles(item.name, isDiagnose, UpdateServerOrderList);
 			}
 		}
@@ -1462,10 +1461,10 @@ namespace SysaTix.Content.OrderList
 			}
 			else if ( topBlank <= this.ScrollRectItemHeight * -0.5f )
 			{
-				float index = Mathf.Abs(topBlank) / 100f;
-				textTopLabel.color = new Color(1f, 1f, 1f, index);
+				float fade = Mathf.Abs(topBlank) / 100f;
+				textTopLabel.color = new Color(1f, 1f, 1f, fade);
 				textTopLabel.text = FileManager.Instance.GetLanguageData(21003); // 밑으로 끌어내리면 리프레시
-				textTopLabel.transform.localScale = Vector3.one * index;
+				textTopLabel.transform.localScale = Vector3.one * fade;
 			}
 			else
 			{
@@ -1488,10 +1487,10 @@ namespace SysaTix.Content.OrderList
 			}
 			else if ( this.ScrollRectItemHeight * 0.5f <= botBlank )
 			{
-				float index = botBlank / 100f;
-				textBotLabel.color = new Color(1f, 1f, 1f, index);
+				float fade = botBlank / 100f;
+				textBotLabel.color = new Color(1f, 1f, 1f, fade);
 				textBotLabel.text = FileManager.Instance.GetLanguageData(21005);
-				textBotLabel.transform.localScale = Vector3.one * index;
+				textBotLabel.transform.localScale = Vector3.one * fade;
 			}
 			else
 			{
@@ -1640,7 +1639,7 @@ namespace SysaTix.Content.OrderList
 			}
 		}
 
-		private void ExcuteDownload(OrderInfoValue orderinfo)
+		private void ExecuteDownload(OrderInfoValue orderinfo)
 		{
 			bool isWarningSA = false;
 			StartCoroutine(

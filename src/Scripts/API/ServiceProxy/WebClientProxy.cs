@@ -169,9 +169,7 @@ namespace OBRANOR.Mobile.API.ServiceProxy
                     BaseUri = BaseUri
                 };
 
-                var observable = webClient.Get(webRequestMessage);
-
-                return observable.SelectMany(webResponseMessage =>
+                return webClient.Get(webRequestMessage).SelectMany(webResponseMessage =>
                 {
                     if (webResponseMessage.IsError == false && webResponseMessage.StatusCode == WebStatusCode.OK)
                     {

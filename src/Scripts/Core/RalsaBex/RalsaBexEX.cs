@@ -529,9 +529,9 @@ namespace SysaTix.Core.RalsaBex
                         else
                         {
                             // 에러 팝업
-                            FunctionCode errorCode = orderFlow.Step == OrderStep.GetCount ? FunctionCode.GetOrderCount : FunctionCode.GetOrderInfos;
+                            FunctionCode functionCode = orderFlow.Step == OrderStep.GetCount ? FunctionCode.GetOrderCount : FunctionCode.GetOrderInfos;
                             UIPopupManager.Instance.WaitClose();
-                            ResponseError(orderFlow.Error, errorCode);
+                            ResponseError(orderFlow.Error, functionCode);
                             onNext?.Invoke(null, 0);
                         }
                     },
@@ -602,9 +602,9 @@ namespace SysaTix.Core.RalsaBex
                         else
                         {
                             // 에러 팝업
-                            FunctionCode errorCode = orderFlow.Step == OrderStep.GetCount ? FunctionCode.GetOrderCount : FunctionCode.GetOrderInfos;
+                            FunctionCode functionCode = orderFlow.Step == OrderStep.GetCount ? FunctionCode.GetOrderCount : FunctionCode.GetOrderInfos;
                             UIPopupManager.Instance.WaitClose();
-                            ResponseError(orderFlow.Error, errorCode);
+                            ResponseError(orderFlow.Error, functionCode);
                             onNext?.Invoke(null, 0);
                         }
                     },

@@ -66,7 +66,7 @@ namespace OBRANOR.Mobile.Framework.Net.Web
 
             yield return tmpUnityWebRequest.SendWebRequest();
 
-            var webResponseMessage = this._WebReponseMessage(tmpUnityWebRequest);
+            var webResponseMessage = this._WebResponseMessage(tmpUnityWebRequest);
 
             observer.OnNext(webResponseMessage);
             observer.OnCompleted();
@@ -113,7 +113,7 @@ namespace OBRANOR.Mobile.Framework.Net.Web
             return tmpUnityWebRequest;
         }
 
-        private WebResponseMessage _WebReponseMessage(UnityWebRequest unityWebRequest)
+        private WebResponseMessage _WebResponseMessage(UnityWebRequest unityWebRequest)
         {
             var webResponseMessage = new WebResponseMessage();
 

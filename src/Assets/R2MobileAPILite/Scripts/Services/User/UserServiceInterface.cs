@@ -52,7 +52,7 @@ namespace OBRANOR.Mobile.API.FGLite.Services.User
 
 		protected override void Eval()
 		{
-			switch ((WebStatusCode)StatusCode)
+			switch (StatusCode)
 			{
 				default:
 					break;

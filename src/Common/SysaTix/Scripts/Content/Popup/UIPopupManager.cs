@@ -327,17 +327,17 @@ namespace SysaTix.Content.Popup
                             StringBuilder warning = new StringBuilder();
                             if (isSuccess)
                             {
-                                warning.AppendLine($"{FileManager.Instance.GetLanguageData(10002)}");
+                                warning.AppendLine(FileManager.Instance.GetLanguageData(10002));
                                 warning.AppendLine();
-                                warning.AppendLine($"{FileManager.Instance.GetLanguageData(91082)}");
-                                warning.AppendLine($"{FileManager.Instance.GetLanguageData(91083)}");
+                                warning.AppendLine(FileManager.Instance.GetLanguageData(91082));
+                                warning.AppendLine(FileManager.Instance.GetLanguageData(91083));
                             }
                             else
                             {
-                                warning.AppendLine($"{FileManager.Instance.GetLanguageData(10002)}");
+                                warning.AppendLine(FileManager.Instance.GetLanguageData(10002));
                                 warning.AppendLine();
-                                warning.AppendLine($"{FileManager.Instance.GetLanguageData(91002)}");
-                                warning.AppendLine($"{FileManager.Instance.GetLanguageData(99004)}");
+                                warning.AppendLine(FileManager.Instance.GetLanguageData(91002));
+                                warning.AppendLine(FileManager.Instance.GetLanguageData(99004));
                             }
 
                             PopupOpen(PopupButtonType.CHECK, warning.ToString(), null);
@@ -630,7 +630,7 @@ namespace SysaTix.Content.Popup
                     break;
 
                 case ErrorCode.Language_List_Loading_Fail:
-                    warning.AppendLine($"Language data error\r\n\r\nPlease contact Contoso service team.");
+                    warning.AppendLine("Language data error\r\n\r\nPlease contact Contoso service team.");
                     break;
 
                 case ErrorCode.Not_Exist_Implant_Information:

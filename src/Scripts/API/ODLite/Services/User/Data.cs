@@ -31,7 +31,6 @@ namespace OBRANOR.Mobile.API.ODLite.Services.User
 
         protected override void Eval()
         {
-            var webStatusCode = StatusCode;
         }
     }
 

@@ -25,7 +25,7 @@ namespace SysaTix.Core.Sceen
         private static SceneControl instance = null;
         private static object thisLock = new object();
 
-        private const float HIGH_MEMORY_RAM_SIZE_MB = 8.0f;
+        private const float HIGH_MEMORY_RAM_SIZE_GB = 8.0f;
 
         private LoadingControl loadCtrlInstance = null;
         private VersionControl versionCtrlInstance = null;
@@ -100,8 +100,8 @@ namespace SysaTix.Core.Sceen
         {
             Application.wantsToQuit += ApplicationQuit;
             Debug.Log(string.Format("system memory size : {0}gb", (SystemInfo.systemMemorySize / 1024.0f).ToString("F1")));
-            float ramMemorySize = SystemInfo.systemMemorySize / (float)1024;
-            IsHighRAMMemory = (HIGH_MEMORY_RAM_SIZE_MB < Mathf.Round(ramMemorySize)) ? true : false;
+            float ramMemorySize = SystemInfo.systemMemorySize / 1024f;
+            IsHighRAMMemory = (HIGH_MEMORY_RAM_SIZE_GB < Mathf.Round(ramMemorySize)) ? true : false;
 
             IsLogin = false;
             IsOffLineMode = false;

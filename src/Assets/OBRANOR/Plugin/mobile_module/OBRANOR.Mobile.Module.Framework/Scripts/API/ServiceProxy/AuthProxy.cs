@@ -138,9 +138,8 @@ namespace OBRANOR.Mobile.API.ServiceProxy
             requestMessage.Headers.Add("X-APP-TYPE", AuthenticationUtility.GetAppTypeString(Singleton<ProxySettings>.Instance.AccessType));
 
             var client = new WebClient() { BaseUri = new Uri(Singleton<ProxySettings>.Instance.AuthServiceEndPoint) };
-            var responseMessage = client.Get(requestMessage);
 
-            return responseMessage.SelectMany(webResponseMessage =>
+            return client.Get(requestMessage).SelectMany(webResponseMessage =>
             {
                 if (webResponseMessage.IsError == false && webResponseMessage.StatusCode == WebStatusCode.OK)
                 {

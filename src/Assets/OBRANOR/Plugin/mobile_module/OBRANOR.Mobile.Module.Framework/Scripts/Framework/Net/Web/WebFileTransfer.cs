@@ -53,13 +53,11 @@ namespace OBRANOR.Mobile.Framework.Net.Web
                 {
                     currentProgress = webRequest.downloadProgress;
 
-                    var temp = new FileTransferProgress()
+                    progress.Report(new FileTransferProgress()
                     {
                         Progress = (int)((totalProgress + currentProgress) * 100.0f),
                         Entity = fileTransferEntity
-                    };
-
-                    progress.Report(temp);
+                    });
                 }
                 
                 yield return null;
@@ -163,13 +161,11 @@ namespace OBRANOR.Mobile.Framework.Net.Web
                     {
                         currentProgress = webRequest.downloadProgress / fileTransferEntities.Count();
 
-                        var temp = new FileTransferProgress()
+                        progress.Report(new FileTransferProgress()
                         {
                             Progress = (int)((totalProgress + currentProgress) * 100.0f),
                             Entity = currentProcessTransferEntity
-                        };
-
-                        progress.Report(temp);
+                        });
                     }
 
                     yield return null;
