@@ -144,7 +144,7 @@ namespace SysaTix.Core.Files
                     {
                         string contentsPath = iter.Current.Key;
 
-                        if (IsPathInsideFolder(destPath, destPath + contentsPath) == false)
+                        if (ZipFileLoaderEX.IsInsideFolder(destPath, destPath + contentsPath) == false)
                         {
                             Debug.Log(string.Format("restory file path not allowed : {0}", contentsPath));
                             isSuccess = false;
@@ -666,7 +666,7 @@ namespace SysaTix.Core.Files
             {
                 string targetPath = Path.Combine(restoreFolder, entry.RelativePath);
 
-                if (IsPathInsideFolder(restoreFolder, targetPath))
+                if (ZipFileLoaderEX.IsInsideFolder(restoreFolder, targetPath))
                     yield return RunSafely(ReadFileDataCoroutine(reader, targetPath, entry), e => restoreError = e);
                 else
                     restoreError = new IOException($"복원 경로 허용 안 됨: {entry.RelativePath}");
@@ -827,7 +827,7 @@ namespace SysaTix.Core.Files
             }
         }
 
-        private IEnumerator RunSafely(IEnumerator routine, Action<Exception> onError)
+        internal static IEnumerator RunSafely(IEnumerator routine, Action<Exception> onError)
         {
             while (true)
             {
@@ -866,22 +866,6 @@ namespace SysaTix.Core.Files
             catch (Exception e)
             {
                 Debug.LogWarning($"백업 파일 삭제 실패: {filePath} - {e.Message}");
-            }
-        }
-
-        private static bool IsPathInsideFolder(string folder, string path)
-        {
-            try
-            {
-                string root = Path.GetFullPath(folder);
-                if (root.EndsWith(Path.DirectorySeparatorChar.ToString()) == false && root.EndsWith(Path.AltDirectorySeparatorChar.ToString()) == false)
-                    root += Path.DirectorySeparatorChar;
-
-                return Path.GetFullPath(path).StartsWith(root, StringComparison.Ordinal);
-            }
-            catch (Exception)
-            {
-                return false;
             }
         }
 

@@ -371,7 +371,7 @@ namespace SysaTix.Core.Zip
                 return;
             }
 
-            behaviour.StartCoroutine(RunGuarded(ExtractFolderAsync(
+            behaviour.StartCoroutine(FileManager.RunSafely(ExtractFolderAsync(
                 fileName,
                 password,
                 desPath,
@@ -379,7 +379,11 @@ namespace SysaTix.Core.Zip
             () =>
             {
                 onNext?.Invoke(true);
-            }), () => onNext?.Invoke(false)));
+            }), ex =>
+            {
+                Debug.Log("ExtractZipFile fail : " + ex.Message);
+                onNext?.Invoke(false);
+            }));
         }
 
         private static IEnumerator ExtractFolderAsync(string fileName, string password, string desPath, Action<int, int> progress, Action done)
@@ -443,28 +447,9 @@ namespace SysaTix.Core.Zip
 
             done?.Invoke();
         }
-
-        private static IEnumerator RunGuarded(IEnumerator routine, Action fail)
-        {
-            while (true)
-            {
-                try
-                {
-                    if (!routine.MoveNext())
-                        yield break;
-                }
-                catch (Exception ex)
-                {
-                    Debug.Log("ExtractZipFile fail : " + ex.Message);
-                    fail?.Invoke();
-                    yield break;
-                }
-                yield return routine.Current;
-            }
-        }
         #endregion
 
-        private static bool IsInsideFolder(string folder, string fullName)
+        internal static bool IsInsideFolder(string folder, string fullName)
         {
             string root = Path.GetFullPath(string.IsNullOrEmpty(folder) ? "." : folder);
             if (!root.EndsWith(Path.DirectorySeparatorChar.ToString()) && !root.EndsWith(Path.AltDirectorySeparatorChar.ToString()))
