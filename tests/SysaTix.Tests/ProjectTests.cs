@@ -349,6 +349,21 @@ namespace SysaTix.Tests
             Assert.Equal(state, GameObject.Find(Order).transform.Find("textOrderState").GetComponent<UnityEngine.UI.Text>().text);
         }
 
+        [Fact]
+        public void AnUploadWithoutImplantsWarnsAndClosesAndExitKeepsTheProject()
+        {
+            OpenSample();
+            Manager<ImplantManager>().RemoveImplant(36);
+            Manager<OrderManager>().UploadProject(OrderProcessType.Rework, ProjectListType.Project);
+            Until("has no implant to upload.");
+            Assert.DoesNotContain("Uploading the project", Screen());
+
+            Do("click btnPopupCheck");
+            Surgery.ExitSurgery(false);
+            Until("textID: \"" + Order + "\"");
+            Assert.True(File.Exists(Path.Combine(_data, "PROJECT", Order, Order + ".proj")));
+        }
+
         /// <summary>The file of that kind the server got for the order, read back from the server.</summary>
         private string Uploaded(string extension)
         {

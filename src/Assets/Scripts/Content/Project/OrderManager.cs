@@ -110,6 +110,8 @@ namespace SysaTix.Content.Project
 
             if (items.Count <= 0)
             {
+                InitUploadSubmitType();
+                UIPopupManager.Instance.UploadClose();
                 UIPopupManager.Instance.WarningOpen(ErrorCode.Not_Exist_Implant_Info_To_Upload, new string[] { orderNo }, null);
                 return;
             }
