@@ -265,7 +265,7 @@ namespace SysaTix.Server
                         if (missing.Length > 0)
                             return Error(400, "SystemError", "Not uploaded: " + missing);
                         foreach (FileRecord f in order.Pending)
-                            f.CreateDate = DateTime.Now.ToString("yyyyMMdd");
+                            f.CreateDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                         order.Files.AddRange(order.Pending);
                     }
                     order.Pending.Clear();

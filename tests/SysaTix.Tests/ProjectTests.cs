@@ -347,6 +347,9 @@ namespace SysaTix.Tests
             Do("toggle toggleOnlyDiagnose off");
             StepUntil(() => GameObject.Find(Order)?.transform.Find("textOrderState") != null, "the order in the list of all orders");
             Assert.Equal(state, GameObject.Find(Order).transform.Find("textOrderState").GetComponent<UnityEngine.UI.Text>().text);
+
+            Do("click " + Order);
+            Until("The order files will be downloaded from the server.");
         }
 
         [Fact]

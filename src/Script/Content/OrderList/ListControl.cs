@@ -547,8 +547,8 @@ namespace SysaTix.Content.OrderList
 				return;
 			}
 
-			int lastDate = 0;
-			int compareDate = 0;
+			long lastDate = 0;
+			long compareDate = 0;
 			using ( var enumerator = files.GetEnumerator() )
 			{
 				while ( enumerator.MoveNext() )
@@ -564,8 +564,8 @@ namespace SysaTix.Content.OrderList
 					if ( file.Name.Contains(".proj") )
 					{
 						value.FileName = System.IO.Path.GetFileNameWithoutExtension(file.Name);
-						lastDate    = string.IsNullOrEmpty(value.projDate)  ? 0 : ConvertUnitEX.IntParse(value.projDate.Trim(new char[] { '-', ' ', ':' }));
-						compareDate = string.IsNullOrEmpty(file.CreateDate) ? 0 : ConvertUnitEX.IntParse(file.CreateDate.Trim(new char[] { '-', ' ', ':' }));
+						lastDate    = string.IsNullOrEmpty(value.projDate)  ? 0 : ConvertUnitEX.LongParse(string.Concat(value.projDate.Split(new char[] { '-', ' ', ':' })));
+						compareDate = string.IsNullOrEmpty(file.CreateDate) ? 0 : ConvertUnitEX.LongParse(string.Concat(file.CreateDate.Split(new char[] { '-', ' ', ':' })));
 						if ( lastDate < compareDate )
 						{
 							value.projDate = file.CreateDate;
@@ -574,8 +574,8 @@ namespace SysaTix.Content.OrderList
 					}
 					else if ( file.Name.Contains(".ctd") )
 					{
-						lastDate    = string.IsNullOrEmpty(value.ctdDate)   ? 0 : ConvertUnitEX.IntParse(value.ctdDate.Trim(new char[] { '-', ' ', ':' }));
-						compareDate = string.IsNullOrEmpty(file.CreateDate) ? 0 : ConvertUnitEX.IntParse(file.CreateDate.Trim(new char[] { '-', ' ', ':' }));
+						lastDate    = string.IsNullOrEmpty(value.ctdDate)   ? 0 : ConvertUnitEX.LongParse(string.Concat(value.ctdDate.Split(new char[] { '-', ' ', ':' })));
+						compareDate = string.IsNullOrEmpty(file.CreateDate) ? 0 : ConvertUnitEX.LongParse(string.Concat(file.CreateDate.Split(new char[] { '-', ' ', ':' })));
 						if ( lastDate < compareDate )
 						{
 							value.ctdDate = file.CreateDate;
@@ -584,8 +584,8 @@ namespace SysaTix.Content.OrderList
 					}
 					else if ( file.Name.Contains(".smd") )
 					{
-						lastDate    = string.IsNullOrEmpty(value.smdDate)   ? 0 : ConvertUnitEX.IntParse(value.smdDate.Trim(new char[] { '-', ' ', ':' }));
-						compareDate = string.IsNullOrEmpty(file.CreateDate) ? 0 : ConvertUnitEX.IntParse(file.CreateDate.Trim(new char[] { '-', ' ', ':' }));
+						lastDate    = string.IsNullOrEmpty(value.smdDate)   ? 0 : ConvertUnitEX.LongParse(string.Concat(value.smdDate.Split(new char[] { '-', ' ', ':' })));
+						compareDate = string.IsNullOrEmpty(file.CreateDate) ? 0 : ConvertUnitEX.LongParse(string.Concat(file.CreateDate.Split(new char[] { '-', ' ', ':' })));
 						if ( lastDate < compareDate )
 						{
 							value.smdDate = file.CreateDate;
@@ -598,8 +598,8 @@ namespace SysaTix.Content.OrderList
 						if ( isDiagnosis == true )
 						{
 							value.FileName = System.IO.Path.GetFileNameWithoutExtension(file.Name);
-							lastDate    = string.IsNullOrEmpty(value.projDate) ? 0 : ConvertUnitEX.IntParse(value.projDate.Trim(new char[] { '-', ' ', ':' }));
-							compareDate = string.IsNullOrEmpty(file.CreateDate) ? 0 : ConvertUnitEX.IntParse(file.CreateDate.Trim(new char[] { '-', ' ', ':' }));
+							lastDate    = string.IsNullOrEmpty(value.projDate) ? 0 : ConvertUnitEX.LongParse(string.Concat(value.projDate.Split(new char[] { '-', ' ', ':' })));
+							compareDate = string.IsNullOrEmpty(file.CreateDate) ? 0 : ConvertUnitEX.LongParse(string.Concat(file.CreateDate.Split(new char[] { '-', ' ', ':' })));
 							if ( lastDate < compareDate )
 							{
 								value.projDate = file.CreateDate;
@@ -650,13 +650,13 @@ namespace SysaTix.Content.OrderList
 
 			if ( projectList.TryGetValue(orderNo, out OrderInfoValue projInfo) )
 			{
-				int serverProjInfo = string.IsNullOrEmpty(serverInfo.projDate) ? 0 : ConvertUnitEX.IntParse(serverInfo.projDate.Trim(new char[] { '-', ' ', ':' }));
-				int serverCtdInfo  = string.IsNullOrEmpty(serverInfo.ctdDate)  ? 0 : ConvertUnitEX.IntParse(serverInfo.ctdDate.Trim(new char[] { '-', ' ', ':' }));
-				int serverSmdInfo  = string.IsNullOrEmpty(serverInfo.smdDate)  ? 0 : ConvertUnitEX.IntParse(serverInfo.smdDate.Trim(new char[] { '-', ' ', ':' }));
+				long serverProjInfo = string.IsNullOrEmpty(serverInfo.projDate) ? 0 : ConvertUnitEX.LongParse(string.Concat(serverInfo.projDate.Split(new char[] { '-', ' ', ':' })));
+				long serverCtdInfo  = string.IsNullOrEmpty(serverInfo.ctdDate)  ? 0 : ConvertUnitEX.LongParse(string.Concat(serverInfo.ctdDate.Split(new char[] { '-', ' ', ':' })));
+				long serverSmdInfo  = string.IsNullOrEmpty(serverInfo.smdDate)  ? 0 : ConvertUnitEX.LongParse(string.Concat(serverInfo.smdDate.Split(new char[] { '-', ' ', ':' })));
 
-				int clientProjInfo = string.IsNullOrEmpty(projInfo.projDate)   ? 0 : ConvertUnitEX.IntParse(projInfo.projDate.Trim(new char[] { '-', ' ', ':' }));
-				int clientCtdInfo  = string.IsNullOrEmpty(projInfo.ctdDate)    ? 0 : ConvertUnitEX.IntParse(projInfo.ctdDate.Trim(new char[] { '-', ' ', ':' }));
-				int clientSmdInfo  = string.IsNullOrEmpty(projInfo.smdDate)    ? 0 : ConvertUnitEX.IntParse(projInfo.smdDate.Trim(new char[] { '-', ' ', ':' }));
+				long clientProjInfo = string.IsNullOrEmpty(projInfo.projDate)   ? 0 : ConvertUnitEX.LongParse(string.Concat(projInfo.projDate.Split(new char[] { '-', ' ', ':' })));
+				long clientCtdInfo  = string.IsNullOrEmpty(projInfo.ctdDate)    ? 0 : ConvertUnitEX.LongParse(string.Concat(projInfo.ctdDate.Split(new char[] { '-', ' ', ':' })));
+				long clientSmdInfo  = string.IsNullOrEmpty(projInfo.smdDate)    ? 0 : ConvertUnitEX.LongParse(string.Concat(projInfo.smdDate.Split(new char[] { '-', ' ', ':' })));
 
 				if ( clientProjInfo < serverProjInfo || clientCtdInfo < serverCtdInfo || clientSmdInfo < serverSmdInfo )
 				{

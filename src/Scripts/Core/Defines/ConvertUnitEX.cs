@@ -18,6 +18,12 @@ namespace SysaTix.Core.Defines
             return int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out result) ? result : 0;
         }
 
+        public static long LongParse(string value)
+        {
+            long result;
+            return long.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out result) ? result : 0;
+        }
+
         public static float FloatParse(string value)
         {
             float result;
