@@ -126,13 +126,14 @@ namespace SysaTix.Server
         public int RPoint { get; set; }
     }
 
-    /// <summary>One sign-in: its identity (access) key, refresh key and API key.</summary>
+    /// <summary>One sign-in: its identity (access) key, refresh key, API key and the app type that asked for the key.</summary>
     internal sealed class Session
     {
         public string UserId;
         public string Identity;
         public string Refresh;
         public string ApiKey;
+        public string AppType;
     }
 
     internal sealed class OrderRecord

@@ -67,7 +67,8 @@ namespace SysaTix.Server
                 lock (s.Lock)
                 {
                     Session session = s.Sessions.FirstOrDefault(x => x.Identity == r.Headers["X-ACCESS-KEY"]);
-                    if (session == null)
+                    // The key serves the app that signed in: its first key request names it, later ones must match.
+                    if (session == null || (session.AppType ??= r.Headers["X-APP-TYPE"]) != r.Headers["X-APP-TYPE"])
                         return Results.Unauthorized();
                     session.ApiKey = NewKey();
                     return Json(new { Key = session.ApiKey });

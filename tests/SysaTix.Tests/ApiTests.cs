@@ -247,6 +247,11 @@ namespace SysaTix.Tests
 
             Assert.True(user.IsSuccess);
             Assert.Equal(new[] { "GET /api/me 401", "PUT /api/auth/refresh 200", "GET /api/auth/keys/APIKey 200", "GET /api/me 200" }, _server.Server.Requests);
+
+            _server.Configure<FGLite.Configuration>();
+            Assert.True(Run(FGLite.Auth.Login(Doctor, Password)).IsSuccess);
+            _server.Server.ExpireApiKeys();
+            Assert.True(Run(Factory<FGLite.Services.User.IUserService>("FGLite", "GetUserService").GetUserInfo()).IsSuccess);
         }
     }
 }

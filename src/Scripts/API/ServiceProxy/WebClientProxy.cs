@@ -162,7 +162,7 @@ namespace OBRANOR.Mobile.API.ServiceProxy
                 };
 
                 webRequestMessage.Headers.Add("X-ACCESS-KEY", Singleton<AuthenticationSettings>.Instance.IdentityToken);
-                webRequestMessage.Headers.Add("X-APP-TYPE", (Singleton<ProxySettings>.Instance.AccessType == AccessType.Lite) ? "R2GATE_MOBILE" : "R2GATE_MOBILE_ODLITE");
+                webRequestMessage.Headers.Add("X-APP-TYPE", AuthenticationUtility.GetAppTypeString(Singleton<ProxySettings>.Instance.AccessType));
 
                 var webClient = new WebClient()
                 {
