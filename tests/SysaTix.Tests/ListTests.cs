@@ -176,8 +176,9 @@ namespace SysaTix.Tests
 
             Directory.Delete(Path.Combine(_data, "PROJECT"), true);
             Do("file " + backup, "click btnRestore", "click btnPopupConfirm");
-            StepUntil(() => File.Exists(Path.Combine(_data, "PROJECT", id, "m_" + id + ".ctd")), "the restored files");
-            Do("click btnOptionConfirm", "click toggleLocalProject");
+            Until("Completed.");
+            Assert.True(File.Exists(Path.Combine(_data, "PROJECT", id, "m_" + id + ".ctd")));
+            Do("click btnPopupCheck", "click btnOptionConfirm", "click toggleLocalProject");
             Until("textFileName: \"sample\"");
         }
 
