@@ -57,7 +57,8 @@ namespace SysaTix.Tests
             var clock = Stopwatch.StartNew();
             while (!done())
             {
-                Assert.True(clock.Elapsed.TotalSeconds < 20, "the screen never showed " + what + "; it showed:\n" + Screen());
+                if (clock.Elapsed.TotalSeconds >= 20)
+                    Assert.Fail("the screen never showed " + what + "; it showed:\n" + Screen());
                 Engine.Step(TestServer.Frame * 5);
                 Thread.Sleep(1);
             }
